@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace QuavoVik.Presentation.Dialogs.PressureSensor
+{
+    public partial class PressureSensorView
+    {
+        public PressureSensorView()
+        {
+            InitializeComponent();
+        }
+    }
+}

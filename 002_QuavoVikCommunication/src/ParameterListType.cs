@@ -1,0 +1,11 @@
+namespace QuavoVik.Communication
+{
+    /// <summary>
+    /// Selects which member id list is read or written.
+    /// </summary>
+    public enum ParameterListType
+    {
+        ChartAnalyzer,
+        InformationList
+    }
+    }

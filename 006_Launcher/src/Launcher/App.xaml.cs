@@ -1,0 +1,8 @@
+namespace Launcher
+{
+    using System.Windows;
+
+    public partial class App : Application
+    {
+    }
+}
