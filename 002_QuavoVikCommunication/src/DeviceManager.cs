@@ -70,14 +70,14 @@ namespace QuavoVik.Communication
         try
         {
           TBL_Device.Open(index);
-          var revision = TBL_Device.GetDeviceInfoInteger(TBL_InfoType.BcdDevice);
+          var revision = TBL_Device.GetDeviceInfoInteger(TBL_InfoType.TBL_DEVINFO_INT_DEVREV);
           if (revision < cBcdDeviceNewFirmware)
           {
             _devices.Add(new DeviceInfo((int) index, revision, null));
           }
           else
           {
-            var serialNumber = TBL_Device.GetDeviceInfoString(TBL_InfoType.SerialNumberString);
+            var serialNumber = TBL_Device.GetDeviceInfoString(TBL_InfoType.TBL_DEVINFO_STRING_USB_SERIAL);
             if (IsValidSerialNumber(serialNumber))
             {
               _devices.Add(new DeviceInfo((int) index, revision, serialNumber));

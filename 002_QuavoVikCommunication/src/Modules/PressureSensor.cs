@@ -1,4 +1,4 @@
-using ParameterId = QuavoVik.Communication.ParameterId;
+using ParameterId = QuavoVik.Communication.Modules.ParameterId;
 using QuavoVik.Communication.Parameters;
 using QuavoVik.Communication.Interface;
 

@@ -5,22 +5,6 @@ namespace QuavoVik.Communication.Parameters
     using System.Linq;
     using QuavoVik.Communication.Interface;
 
-    public enum DataType : byte
-    {
-        Bool = 0,
-        UInt8 = 1,
-        SInt8 = 2,
-        UInt16 = 3,
-        SInt16 = 4,
-        UInt32 = 5,
-        SInt32 = 6,
-        UInt64 = 7,
-        SInt64 = 8,
-        Float32 = 9,
-        Double = 10,
-        String = 11
-    }
-
     public static class DataTypeHelper
     {
         public static bool IsNumeric(this DataType dataType)
@@ -32,14 +16,6 @@ namespace QuavoVik.Communication.Parameters
         {
             return (dataType == DataType.Float32) || (dataType == DataType.Double);
         }
-    }
-
-    public enum ParameterState : byte
-    {
-        VisibleInactive,
-        VisibleMainWindowOnly,
-        VisibleAll,
-        HiddenVital
     }
 
     public static class ParameterStateHelper

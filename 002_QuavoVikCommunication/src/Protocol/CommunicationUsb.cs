@@ -167,7 +167,7 @@ namespace QuavoVik.Communication.Protocol
             // its content is read.
             if (_packetIn.UniqueId != _packetOut.UniqueId)
             {
-                throw new ApiException((THidApiStatus)(-1),
+                throw new ApiException(THidApiStatus.FAILED,
                     string.Format("Unique ID mismatch, got {0}, exp {1}", _packetIn.UniqueId, _packetOut.UniqueId));
             }
 
@@ -176,15 +176,15 @@ namespace QuavoVik.Communication.Protocol
                 // An error reply must be exactly 12 bytes long to hold an error code.
                 if (_packetIn.MessageLength != 12)
                 {
-                    throw new ApiException((THidApiStatus)(-1),
+                    throw new ApiException(THidApiStatus.FAILED,
                         string.Format("Error response length mismatch, got {0}, exp {1}", _packetIn.MessageLength, 12));
                 }
-                throw new ApiException((THidApiStatus)(-1), string.Format("Error response, errorCode 0x{0:X}", _packetIn.GetPayload(0)));
+                throw new ApiException(THidApiStatus.FAILED, string.Format("Error response, errorCode 0x{0:X}", _packetIn.GetPayload(0)));
             }
 
             if (_packetIn.MessageCode != _packetOut.MessageCode)
             {
-                throw new ApiException((THidApiStatus)(-1),
+                throw new ApiException(THidApiStatus.FAILED,
                     string.Format("Message code ID mismatch, got 0x{0:X}, exp 0x{1:X}", _packetIn.MessageCode,
                         _packetOut.MessageCode));
             }

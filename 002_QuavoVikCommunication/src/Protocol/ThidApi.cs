@@ -22,7 +22,7 @@ namespace QuavoVik.Communication.Protocol
         {
             // Only devices with this vendor and product ID are enumerated afterwards.
             THidApiStatus status = ThidApiWrapper.Instance.THID_API_EnableFilter.Call(usbVendorId, usbProductId);
-            if (status != THidApiStatus.THID_API_STATUS_OK)
+            if (status != THidApiStatus.SUCCESS)
             {
                 throw new ApiException(status, "THID_API_EnableFilter failed");
             }
@@ -34,7 +34,7 @@ namespace QuavoVik.Communication.Protocol
         public static void EnumerateDevices()
         {
             THidApiStatus status = ThidApiWrapper.Instance.THID_API_EnumerateDevices.Call();
-            if (status != THidApiStatus.THID_API_STATUS_OK)
+            if (status != THidApiStatus.SUCCESS)
             {
                 throw new ApiException(status, "THID_API_EnumerateDevices failed");
             }
@@ -49,7 +49,7 @@ namespace QuavoVik.Communication.Protocol
         {
             uint deviceHandle;
             THidApiStatus status = ThidApiWrapper.Instance.THID_API_OpenDeviceByIndex.Call(index, out deviceHandle);
-            if (status != THidApiStatus.THID_API_STATUS_OK)
+            if (status != THidApiStatus.SUCCESS)
             {
                 throw new ApiException(status, "THID_API_OpenDeviceByIndex() failed");
             }
@@ -67,7 +67,7 @@ namespace QuavoVik.Communication.Protocol
         {
             // Drops stale input reports so the next read sees only the reply to the next write.
             THidApiStatus status = ThidApiWrapper.Instance.THID_API_FlushInputReportQueue.Call(deviceHandle);
-            if (status != THidApiStatus.THID_API_STATUS_OK)
+            if (status != THidApiStatus.SUCCESS)
             {
                 throw new ApiException(status, "THID_API_FlushInputReportQueue() failed. ErrorCode: " + status);
             }
@@ -77,7 +77,7 @@ namespace QuavoVik.Communication.Protocol
         {
             THidApiStatus status = ThidApiWrapper.Instance.THID_API_WriteHidReport.Call(deviceHandle, hidReport,
                 hidReportSize);
-            if (status != THidApiStatus.THID_API_STATUS_OK)
+            if (status != THidApiStatus.SUCCESS)
             {
                 throw new ApiException(status, "THID_API_WriteHidReport() failed. ErrorCode: " + status);
             }
@@ -89,7 +89,7 @@ namespace QuavoVik.Communication.Protocol
             THidApiStatus status = ThidApiWrapper.Instance.THID_API_ReadHidReport.Call(deviceHandle, hidReport,
                 (uint)hidReportBufferSize, out hidReportSize,
                 readTimeoutMilliseconds);
-            if (status != THidApiStatus.THID_API_STATUS_OK)
+            if (status != THidApiStatus.SUCCESS)
             {
                 throw new ApiException(status, "THID_API_ReadHidReport() failed. ErrorCode: " + status);
             }

@@ -20,6 +20,14 @@ namespace QuavoVik.Communication.Protocol
             RspError = 0x80,
         }
 
+        /// <summary>
+        /// Error codes in payload byte 0 of a RspError reply.
+        /// </summary>
+        public enum ErrorCode : byte
+        {
+            ErrorVersionTooOld = 0x01,
+        }
+
 
         public const int HeaderSize = 8;            
         private const int HeaderIdLow = 1;          
@@ -81,7 +89,7 @@ namespace QuavoVik.Communication.Protocol
             // Only the upper bound is checked; a negative index throws IndexOutOfRangeException
             // from the array.
             if(PayloadStart + index >= _buffer.Length)
-                throw new ApiException(THidApiStatus.TAO_API_INVALID_HANDLE, "Invalid index");
+                throw new ApiException(THidApiStatus.FAILED, "Invalid index");
                 
             _buffer[PayloadStart + index] = value;  
         }
@@ -89,7 +97,7 @@ namespace QuavoVik.Communication.Protocol
         public byte GetPayload(int index)
         {
             if (PayloadStart + index >= _buffer.Length)                                                    
-                throw new ApiException(THidApiStatus.TAO_API_INVALID_HANDLE, "Invalid index");
+                throw new ApiException(THidApiStatus.FAILED, "Invalid index");
 
             return _buffer[PayloadStart + index];                                           
         }
