@@ -111,17 +111,17 @@ namespace QuavoVik.Firmware.Business
 			{
 				// A reset makes the device drop off the bus, so a removed-device error here counts
 				// as success.
-				if (tblApiException.ErrorCode == TBL_ErrorCode.STATUS_TBL_DEVICE_REMOVED)
+				if (tblApiException.ErrorCode == TBL_Status.TBL_STATUS_DEVICE_IS_RESTARTING)
 				{
 					return;
 				}
 
-				if (tblApiException.ErrorCode == TBL_ErrorCode.STATUS_TBL_TOO_MANY_DEVICES)
+				if (tblApiException.ErrorCode == TBL_Status.TBL_STATUS_NOT_POSSIBLE)
 				{
 					throw new FirmwareLoaderException("Too many devices are connected. Please connect exactly one device and try again.");
 				}
 
-				if (tblApiException.ErrorCode == TBL_ErrorCode.STATUS_TBL_DEVICE_NOT_FOUND)
+				if (tblApiException.ErrorCode == TBL_Status.TBL_STATUS_NO_SUCH_DEVICE)
 				{
 					throw new FirmwareLoaderException("No USB Device found with serial number '" + serialNumber + "'");
 				}
@@ -171,9 +171,9 @@ namespace QuavoVik.Firmware.Business
 						{
 							count1DeviceOpen = true;
 						}
-						else if (TBL_Device.GetDeviceInfoInteger(TBL_InfoType.TBL_INFO_BCD_DEVICE) >= BcdDeviceNewFirmware)
+						else if (TBL_Device.GetDeviceInfoInteger(TBL_InfoType.TBL_DEVINFO_INT_DEVREV) >= BcdDeviceNewFirmware)
 						{
-							if (TBL_Device.GetDeviceInfoString(TBL_InfoType.TBL_INFO_SERIALNUMBER) == serialNumber)
+							if (TBL_Device.GetDeviceInfoString(TBL_InfoType.TBL_DEVINFO_STRING_USB_SERIAL) == serialNumber)
 							{
 								count1DeviceOpen = true;
 							}
@@ -209,7 +209,7 @@ namespace QuavoVik.Firmware.Business
 			{
 				// The image must be loaded into the library before StartDownloadEx; the target
 				// number is passed on as the download target.
-				TBL_FirmwareUpdate.LoadFirmwareImageFromBuffer(firmwareBuffer, TBL_Flags.TBL_FLAG_VALIDATE_CONTENT);
+				TBL_FirmwareUpdate.LoadFirmwareImageFromBuffer(firmwareBuffer, 0);
 				TBL_FirmwareUpdate.StartDownloadEx((uint) target, 0);
 			}
 			catch (TBL_ApiException)
@@ -247,8 +247,8 @@ namespace QuavoVik.Firmware.Business
 			do
 			{
 				Thread.Sleep(DownloadProgressDisplayTime);
-				state = TBL_FirmwareUpdate.GetDownloadStatus(ref numBytesDownloaded, ref numBytesTotal);
-				if (state == TBL_DownloadState.TBL_DOWNLOAD_FAILED)
+				state = TBL_FirmwareUpdate.GetDownloadStatus(out numBytesDownloaded, out numBytesTotal);
+				if (state == TBL_DownloadState.DownloadStateFailed)
 				{
 					throw new FirmwareLoaderException("Download failed");
 				}
@@ -258,7 +258,7 @@ namespace QuavoVik.Firmware.Business
 				string message = string.Format("{0} of {1} bytes downloaded...", numBytesDownloaded, numBytesTotal);
 
 				ReportProgress(percentage, message);
-			} while (state != TBL_DownloadState.TBL_DOWNLOAD_SUCCESSFUL);
+			} while (state != TBL_DownloadState.DownloadStateFinished);
 		}
 
 		private void RestartDevice(int target)
@@ -268,7 +268,7 @@ namespace QuavoVik.Firmware.Business
 
 			if (target == 0)
 			{
-				TBL_Device.RebootDevice(TBL_Runmode.TBL_RUNMODE_BEGIN, 0);
+				TBL_Device.RebootDevice(TBL_Runmode.TBL_RUNMODE_APP, 0);
 
 				ReportProgress(0, "Restarting...");
 
@@ -299,15 +299,15 @@ namespace QuavoVik.Firmware.Business
 
 				switch (updateFirmwareState.Type)
 				{
-					case UpdateFirmwareStateType.Connect:
+					case UpdateFirmwareStateType.NotSupported:
 						doCheck = false;
 						break;
 
-					case UpdateFirmwareStateType.Reconnect:
+					case UpdateFirmwareStateType.NoAnswer:
 						TryConnect(device);
 						break;
 
-					case UpdateFirmwareStateType.CheckFirmwareState:
+					case UpdateFirmwareStateType.Valid:
 
 						ReportProgress(-1, "Updating firmware...");
 						if (updateFirmwareState.Value == 1)
@@ -345,7 +345,7 @@ namespace QuavoVik.Firmware.Business
 		}
 
 		/// <summary>
-		/// Waits until the device reports Connect, or reports state 0, after the restart.
+		/// Waits until the device reports NotSupported, or reports state 0, after the restart.
 		/// </summary>
 		private void WaitForDeviceReady(bool hasTimeout)
 		{
@@ -360,15 +360,15 @@ namespace QuavoVik.Firmware.Business
 
 				switch (updateFirmwareState.Type)
 				{
-					case UpdateFirmwareStateType.Reconnect:
+					case UpdateFirmwareStateType.NoAnswer:
 						TryConnect(device);
 						break;
 
-					case UpdateFirmwareStateType.Connect:
+					case UpdateFirmwareStateType.NotSupported:
 						disconnectOccurred = true;
 						break;
 
-					case UpdateFirmwareStateType.CheckFirmwareState:
+					case UpdateFirmwareStateType.Valid:
 						if (updateFirmwareState.Value == 0)
 						{
 							disconnectOccurred = true;
