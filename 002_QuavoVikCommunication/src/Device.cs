@@ -328,7 +328,7 @@ namespace QuavoVik.Communication
             path = Path.Combine(path, "CommunicationLog.txt");
             _communication.CreateLog(path);
             // Opens the log file with the program the shell associates with .txt files.
-            Process.Start(path);
+            Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
         }
 
         private void AddLogEntry(string message)

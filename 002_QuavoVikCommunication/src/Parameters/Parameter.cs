@@ -88,6 +88,12 @@ namespace QuavoVik.Communication.Parameters
 
         public void Write(ICommunication communication, ParameterValue newValue)
         {
+            // Type and number of elements must be known before the value is sent.
+            if (!IsInitialized)
+            {
+                communication.InitializeParameter(this);
+                IsInitialized = true;
+            }
             communication.SetValue(this, newValue);
         }
 
