@@ -8,7 +8,7 @@ namespace QuavoVik.DeviceSimulator
     /// <summary>
     /// Wire codes of the parameter data types (item 0 of a g:1E21 record).
     /// </summary>
-    public enum DataType
+    internal enum DataType
     {
         Bool,
         UInt8,
@@ -27,7 +27,7 @@ namespace QuavoVik.DeviceSimulator
     /// <summary>
     /// A parameter of the stand-in: the attributes a g:1E21 record sends and one value per element.
     /// </summary>
-    public class DeviceParameter
+    internal class DeviceParameter
     {
         public const ushort ReadOnly = 2;
         public const ushort ScaleGroupB = 0x20;

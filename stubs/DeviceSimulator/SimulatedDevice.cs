@@ -29,8 +29,8 @@ namespace QuavoVik.DeviceSimulator
         private readonly List<DeviceParameter> _parameters = ParameterTable.Create();
         private readonly Stopwatch _clock = Stopwatch.StartNew();
         private readonly Thread _thread;
-        private int _master;
-        private int _slave;
+        private readonly int _master;
+        private readonly int _slave;
         private volatile bool _running;
         private string _pending = EndMarker;
         private TimeSpan _restartEnd;
