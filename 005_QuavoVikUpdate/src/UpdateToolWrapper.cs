@@ -102,7 +102,7 @@ namespace QuavoVik.Update
             try
             {
                 communicationDevice.Connect(true);
-                var parameterInformation = new ParameterInformation(ParameterInformationType.ParameterVerification);
+                var parameterInformation = new ParameterInformation(ParameterInformationType.Diagnostic);
                 parameterInformation.Write(communicationDevice, filePath);
             }
             catch (Exception ex)

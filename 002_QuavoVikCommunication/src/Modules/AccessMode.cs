@@ -7,6 +7,12 @@ namespace QuavoVik.Communication.Modules
     {
         Local = 0,
         Remote = 1,
-        Locked = 2
+        Locked = 2,
+
+        /// <summary>
+        /// The update tool offers to switch this mode to Local; the controller's number for it is not
+        /// known from the code.
+        /// </summary>
+        LocalLocked = 3
     }
     }

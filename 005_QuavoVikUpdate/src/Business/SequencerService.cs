@@ -35,7 +35,7 @@ namespace QuavoVik.Update.Business
             _sequenceWorker = new SequenceWorker(device, null);
             // Stops at the first failing command, so the report ends at the failure.
             _sequenceWorker.StopOnError = true;
-            _sequenceWorker.ValueFormat = ValueFormat.Internal;
+            _sequenceWorker.ValueFormat = ValueFormat.Hexadecimal;
             _sequenceWorker.SequenceStateChanged += SequenceWorker_OnSequenceStateChanged;
             _sequenceWorker.CommandExecuted += SequenceWorker_OnCommandExecuted;
         }
@@ -74,7 +74,7 @@ namespace QuavoVik.Update.Business
 
         private void SequenceWorker_OnSequenceStateChanged(object sender, SequenceStateChangedEventArgs args)
         {
-            if (args.State == SequenceState.Stopped)
+            if (args.State == SequenceState.Ready)
             {
                 // A sequence that stops without executing any command counts as a failure.
                 if (_commandCount == 0)

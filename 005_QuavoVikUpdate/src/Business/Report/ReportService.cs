@@ -63,7 +63,7 @@ namespace QuavoVik.Update.Business.Report
             string filePath = Path.Combine(tempDirectoryName, "Report.txt");
             CreateReport(filePath);
             // This opens the file with the shell's default application for .txt files.
-            Process.Start(filePath);
+            Process.Start(new ProcessStartInfo(filePath) { UseShellExecute = true });
         }
 
 
@@ -84,7 +84,7 @@ namespace QuavoVik.Update.Business.Report
         {
             // Only Information parameters are listed, each as "Name = DisplayValue", followed by a
             // blank separator line.
-            IEnumerable<IParameter> parameterList = device.GetParameterList(ParameterListType.Information);
+            IEnumerable<IParameter> parameterList = device.GetParameterList(ParameterListType.InformationList);
             _lines.Add("Device Information:");
             foreach (IParameter parameter in parameterList)
             {

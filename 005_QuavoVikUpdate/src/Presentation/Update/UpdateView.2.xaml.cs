@@ -24,7 +24,7 @@ namespace QuavoVik.Update.Presentation.Update
             {
                 // Lets the view model read the list box selection without holding a reference to
                 // the control.
-                _viewModel.RequestSelectedItems = () => FileListBox.SelectedItems.Cast<FileType>();
+                _viewModel.RequestSelectedItems = () => ListView.SelectedItems.Cast<FileType>();
             }
 
         }

@@ -405,7 +405,7 @@ namespace QuavoVik.Update.Presentation.Update
                             result = AskChangeAccessMode();
                             break;
                         
-                        case AccessMode.RemoteLocked:
+                        case AccessMode.Locked:
                             ShowLockedAccessModeMessage();
                             result = false;
                             break;
