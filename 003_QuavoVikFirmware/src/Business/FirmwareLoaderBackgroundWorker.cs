@@ -280,7 +280,7 @@ namespace QuavoVik.Firmware.Business
 		}
 
 		/// <summary>
-		/// Watches the state value until it reaches 2 or more, or until the state type is Connect.
+		/// Watches the state value until it reaches 2 or more, or until the state type is NotSupported.
 		/// A value of 0 after a 1 means the device restarted partway. A final value above 2 is a
 		/// device error code.
 		/// </summary>
