@@ -1,0 +1,184 @@
+// Stand-in for the chart control of the ComponentOne WPF chart library (C1.WPF.C1Chart), which no
+// registry serves. It keeps what is set on it and raises the events that the program handles, but
+// draws no series.
+using System;
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Markup;
+using System.Windows.Media;
+
+[assembly: XmlnsDefinition("http://schemas.componentone.com/winfx/2006/xaml", "C1.WPF.C1Chart")]
+
+namespace C1.WPF.C1Chart
+{
+    public enum ChartType
+    {
+        Line
+    }
+
+    /// <summary>
+    /// Chart control. A drag with the left mouse button is a chart action: pressing raises
+    /// ActionEnter, releasing lets each action of Actions work on the dragged rectangle and then
+    /// raises ActionLeave.
+    /// </summary>
+    public class C1Chart : Control, INotifyPropertyChanged
+    {
+        public static readonly DependencyProperty ChartTypeProperty = DependencyProperty.Register(
+            "ChartType", typeof(ChartType), typeof(C1Chart), new PropertyMetadata(ChartType.Line, OnChartPropertyChanged));
+
+        public static readonly DependencyProperty DataProperty = DependencyProperty.Register(
+            "Data", typeof(ChartData), typeof(C1Chart), new PropertyMetadata(null, OnChartPropertyChanged));
+
+        private readonly ActionCollection _actions = new ActionCollection();
+        private ChartView _view;
+        private Point? _actionStart;
+        private int _updateCount;
+
+        public event EventHandler ActionEnter;
+
+        public event EventHandler ActionLeave;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public ChartType ChartType
+        {
+            get { return (ChartType)GetValue(ChartTypeProperty); }
+            set { SetValue(ChartTypeProperty, value); }
+        }
+
+        public ChartData Data
+        {
+            get { return (ChartData)GetValue(DataProperty); }
+            set { SetValue(DataProperty, value); }
+        }
+
+        /// <summary>
+        /// The view with the axes; it is a logical child of the chart, so it and its axes share
+        /// the chart's DataContext.
+        /// </summary>
+        public ChartView View
+        {
+            get { return _view; }
+            set
+            {
+                RemoveLogicalChild(_view);
+                _view = value;
+                AddLogicalChild(_view);
+            }
+        }
+
+        public ActionCollection Actions => _actions;
+
+        protected override IEnumerator LogicalChildren
+        {
+            get
+            {
+                if (_view != null)
+                {
+                    yield return _view;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Holds back drawing until the matching EndUpdate.
+        /// </summary>
+        public void BeginUpdate()
+        {
+            _updateCount++;
+        }
+
+        public void EndUpdate()
+        {
+            if (_updateCount > 0 && --_updateCount == 0)
+            {
+                InvalidateVisual();
+            }
+        }
+
+        private static void OnChartPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var chart = (C1Chart)d;
+            chart.PropertyChanged?.Invoke(chart, new PropertyChangedEventArgs(e.Property.Name));
+        }
+
+        /// <summary>
+        /// Fills the plot area, so that the mouse finds the chart.
+        /// </summary>
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            drawingContext.DrawRectangle(Background ?? Brushes.Transparent, null, new Rect(RenderSize));
+        }
+
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+            if (_actions.Count > 0 && CaptureMouse())
+            {
+                _actionStart = e.GetPosition(this);
+                ActionEnter?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            if (_actionStart != null)
+            {
+                Point start = _actionStart.Value;
+                _actionStart = null;
+                ReleaseMouseCapture();
+                foreach (ZoomAction action in _actions)
+                {
+                    action.Zoom(this, start, e.GetPosition(this));
+                }
+                ActionLeave?.Invoke(this, EventArgs.Empty);
+            }
+        }
+    }
+
+    public class ActionCollection : Collection<ZoomAction>
+    {
+    }
+
+    /// <summary>
+    /// Zooms every axis to the dragged rectangle.
+    /// </summary>
+    public class ZoomAction
+    {
+        internal void Zoom(C1Chart chart, Point start, Point end)
+        {
+            double width = chart.ActualWidth;
+            double height = chart.ActualHeight;
+            foreach (Axis axis in chart.View.Axes)
+            {
+                if (axis.AxisType == AxisType.X)
+                {
+                    axis.Zoom(Math.Min(start.X, end.X) / width, Math.Max(start.X, end.X) / width);
+                }
+                else
+                {
+                    axis.Zoom(1 - Math.Max(start.Y, end.Y) / height, 1 - Math.Min(start.Y, end.Y) / height);
+                }
+            }
+        }
+    }
+
+    public static class LineAreaOptions
+    {
+        public static readonly DependencyProperty OptimizationRadiusProperty = DependencyProperty.RegisterAttached(
+            "OptimizationRadius", typeof(double), typeof(LineAreaOptions));
+
+        /// <summary>
+        /// Kept only: the stand-in draws no lines to optimize.
+        /// </summary>
+        public static void SetOptimizationRadius(DependencyObject element, double value)
+        {
+            element.SetValue(OptimizationRadiusProperty, value);
+        }
+    }
+}
