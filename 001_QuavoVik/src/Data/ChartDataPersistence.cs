@@ -8,7 +8,6 @@ using System.Windows;
 
 namespace QuavoVik.Data
 {
-    using AxisSettings = QuavoVik.Data.AxisSettings;
     using System.Windows.Media;
     using QuavoVik.Business.ValveData;
 

@@ -22,7 +22,7 @@ namespace QuavoVik.Data
                 string serialNumber = device.GetSerialNumber();
                 serialNumber = FileDialog.GetFilenameSerialNumber(serialNumber);
 
-                string fileName = type == ParameterInformationType.Public
+                string fileName = type == ParameterInformationType.Manual
                     ? "Public_Parameters.csv"
                     : "Parameters.csv";
                 fileName = $"{serialNumber}_{fileName}";
@@ -45,7 +45,7 @@ namespace QuavoVik.Data
 
             try
             {
-                var service = new ParameterInformation(ParameterInformationType.Standard);
+                var service = new ParameterInformation(ParameterInformationType.Diagnostic);
                 service.Write(device, filePath);
             }
             catch (Exception ex)

@@ -49,7 +49,7 @@ namespace QuavoVik.Business.ValveData
         /// <param name="updateThread"> </param>
         public DataManager(IDevice device, UpdateThread updateThread)
         {
-            _displayElement = device.GetDisplayElement(DisplayElementType.ChartAnalyzer);
+            _displayElement = device.GetDisplayElement(DisplayElementType.Chart);
             _displayElement.ParametersChanged += ParametersChanged;
             _parameterNames = ParameterNames.Instance;
             _chartData = InitializeValveData();
@@ -105,7 +105,7 @@ namespace QuavoVik.Business.ValveData
                     // The first five chart slots use the first axis and the rest the second; null
                     // slots still count toward the index but get no series, and the colour uses
                     // only the number of series actually added.
-                    var axis = index < 5 ? DisplayAxis.Axis1 : DisplayAxis.Axis2;
+                    var axis = index < 5 ? DisplayAxis.Left : DisplayAxis.Right;
 
                     var colorSettings = ApplicationConfig.Instance.LineColors;
                     var color = colorSettings.GetColor(valveData.DataSeries.Count());

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using QuavoVik.Communication;
 using QuavoVik.Communication.Interface;
 using QuavoVik.Data;
 

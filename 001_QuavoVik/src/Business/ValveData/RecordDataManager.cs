@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using QuavoVik.Communication.Interface;
 using QuavoVik.Data;
-using QuavoVik.Presentation.Charts;
 using QuavoVik.Presentation.Dialogs;
 using QuavoVik.Presentation.Dialogs.Record;
 

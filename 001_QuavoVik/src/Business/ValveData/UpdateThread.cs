@@ -59,29 +59,29 @@ namespace QuavoVik.Business.ValveData
 
         private void InitializeUpdateSequence()
         {
-            if (IsElementVisible(DisplayElementType.Main))
+            if (IsElementVisible(DisplayElementType.ValveStatus))
             {
-                _updateSequence.Add(DisplayElementType.Main);
+                _updateSequence.Add(DisplayElementType.ValveStatus);
             }
 
-            if (IsElementVisible(DisplayElementType.Extended))
+            if (IsElementVisible(DisplayElementType.Buttons))
             {
-                _updateSequence.Add(DisplayElementType.Extended);
+                _updateSequence.Add(DisplayElementType.Buttons);
             }
 
-            if (IsElementVisible(DisplayElementType.Display1))
+            if (IsElementVisible(DisplayElementType.LedDisplay))
             {
-                _updateSequence.Add(DisplayElementType.Display1);
+                _updateSequence.Add(DisplayElementType.LedDisplay);
             }
 
-            if (IsElementVisible(DisplayElementType.Display2))
+            if (IsElementVisible(DisplayElementType.PositionControls))
             {
-                _updateSequence.Add(DisplayElementType.Display2);
+                _updateSequence.Add(DisplayElementType.PositionControls);
             }
 
-            if (IsElementVisible(DisplayElementType.Display3))
+            if (IsElementVisible(DisplayElementType.PressureControls))
             {
-                _updateSequence.Add(DisplayElementType.Display3);
+                _updateSequence.Add(DisplayElementType.PressureControls);
             }
 
             _updateIndex = 0;

@@ -52,9 +52,9 @@ namespace QuavoVik.Presentation.Dialogs
       _toolbarButtonLocal.IsActive = accessMode == AccessMode.Local;
       _toolbarButtonRemote.IsActive = accessMode == AccessMode.Remote;
 
-      // While the mode is Cycling, neither mode can be chosen.
-      _toolbarButtonLocal.IsEnabled = accessMode != AccessMode.Cycling;
-      _toolbarButtonRemote.IsEnabled = accessMode != AccessMode.Cycling;
+      // While the mode is Locked, neither mode can be chosen.
+      _toolbarButtonLocal.IsEnabled = accessMode != AccessMode.Locked;
+      _toolbarButtonRemote.IsEnabled = accessMode != AccessMode.Locked;
     }
 
     private void Device_OnAccessModeChanged(object sender, EventArgs args)

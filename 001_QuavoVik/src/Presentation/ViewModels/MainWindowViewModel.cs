@@ -116,7 +116,7 @@ namespace QuavoVik.Presentation.ViewModels
 
         private void CreateViewModels()
         {
-            if (IsElementVisible(DisplayElementType.Status))
+            if (IsElementVisible(DisplayElementType.ValveStatus))
             {
                 _valveStatusViewModel = new ValveStatusViewModel(_device);
             }
@@ -131,17 +131,17 @@ namespace QuavoVik.Presentation.ViewModels
                 _ledDisplayViewModel = new LedDisplayViewModel(_device);
             }
 
-            if (IsElementVisible(DisplayElementType.ValvePosition))
+            if (IsElementVisible(DisplayElementType.PositionControls))
             {
-                _positionManager = new ValveControlManager(_device, DisplayElementType.ValvePosition);
+                _positionManager = new ValveControlManager(_device, DisplayElementType.PositionControls);
                 // The gauge colours are fixed ARGB values: opaque blue for position here and
                 // opaque green for pressure below.
                 _positionViewModel = new GaugeViewModel(_positionManager, Color.FromArgb(0xff, 0x00, 0x79, 0xdc));
             }
 
-            if (IsElementVisible(DisplayElementType.SensorPressure))
+            if (IsElementVisible(DisplayElementType.PressureControls))
             {
-                _pressureManager = new ValveControlManager(_device, DisplayElementType.SensorPressure);
+                _pressureManager = new ValveControlManager(_device, DisplayElementType.PressureControls);
                 _pressureViewModel = new GaugeViewModel(_pressureManager, Color.FromArgb(0xff, 0x00, 0xc8, 0x00));
             }
 
@@ -194,7 +194,7 @@ namespace QuavoVik.Presentation.ViewModels
         /// </summary>
         private bool IsElementVisible(DisplayElementType elementType)
         {
-            DisplayElementData data = _device.GetDisplayElement(elementType);
+            IDisplayElement data = _device.GetDisplayElement(elementType);
             // The result is not checked for null before Visible is read.
             return data.Visible;
         }
@@ -343,7 +343,7 @@ namespace QuavoVik.Presentation.ViewModels
         private void UpdateAccessMode()
         {
             AccessMode mode = _device.GetAccessMode();
-            // Any mode other than Local disables the manual controls, including the Invalid mode.
+            // Any mode other than Local disables the manual controls, including the Locked mode.
             var isLocal = mode == AccessMode.Local;
 
             if (_valveButtonsViewModel != null)
@@ -364,9 +364,9 @@ namespace QuavoVik.Presentation.ViewModels
             _toolbarButtonLocal.IsActive = (mode == AccessMode.Local);
             _toolbarButtonRemote.IsActive = (mode == AccessMode.Remote);
             // Both buttons stay enabled while the mode is known, so the user can switch from
-            // either one. They are disabled only for Invalid.
-            _toolbarButtonLocal.IsEnabled = (mode != AccessMode.Invalid);
-            _toolbarButtonRemote.IsEnabled = (mode != AccessMode.Invalid);
+            // either one. They are disabled only for Locked.
+            _toolbarButtonLocal.IsEnabled = (mode != AccessMode.Locked);
+            _toolbarButtonRemote.IsEnabled = (mode != AccessMode.Locked);
         }
 
         private void Device_OnControlModeChanged(object sender, EventArgs args)

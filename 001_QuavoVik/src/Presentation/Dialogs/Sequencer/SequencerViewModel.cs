@@ -43,7 +43,7 @@ namespace QuavoVik.Presentation.Dialogs.Sequencer
         /// DuDl1 is the format only until a user or the worker changes it; after that the last
         /// format is kept for the rest of the process.
         /// </summary>
-        static SequencerViewModel() { _data = new SequenceData(); _valueFormat = ValueFormat.DuDl1; }
+        static SequencerViewModel() { _data = new SequenceData(); _valueFormat = ValueFormat.Hexadecimal; }
 
         public static int TargetCycles { get; set; }
 
@@ -202,7 +202,7 @@ namespace QuavoVik.Presentation.Dialogs.Sequencer
         private void Start(object args)
         {
             // Clear communication data and start new data collection when starting a new sequence
-            if (State == SequenceState.Stopped)
+            if (State == SequenceState.Ready)
                 _transmissionHistoryViewModel.ClearCommand.Execute(null);
 
             var settings = new SequenceSettings { Sequence = _data, TargetCycles = TargetCycles, RetryOnError = false, };
@@ -238,7 +238,7 @@ namespace QuavoVik.Presentation.Dialogs.Sequencer
             {
                 switch (State)
                 {
-                    case SequenceState.Stopped: return "Start";
+                    case SequenceState.Ready: return "Start";
                     case SequenceState.Running: return "Pause";
                     case SequenceState.Paused: return "Resume";
                     // Any state other than the three handled ones throws.
@@ -307,7 +307,7 @@ namespace QuavoVik.Presentation.Dialogs.Sequencer
 
         public TransmissionHistoryViewModel TransmissionHistory { get { return _transmissionHistoryViewModel; } }
 
-        public bool CanEditSequence { get { return State == SequenceState.Stopped; } }
+        public bool CanEditSequence { get { return State == SequenceState.Ready; } }
 
         #region SaveToClipboard
 
