@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using QuavoVik.Business.LearnDataAnalyzer;
+using QuavoVik.Business.ValveData;
+using QuavoVik.Communication;
+using QuavoVik.Communication.Interface;
+using QuavoVik.Presentation.Dialogs.ChartAnalyzer;
+using QuavoVik.Presentation.Dialogs.ChartSettings;
+using QuavoVik.Presentation.Dialogs.CommunicationError;
+using QuavoVik.Presentation.Dialogs.Connect;
+using QuavoVik.Presentation.Dialogs.Help;
+using QuavoVik.Presentation.Dialogs.HelpAbout;
+using QuavoVik.Presentation.Dialogs.Manual;
+using QuavoVik.Presentation.Dialogs.Record;
+using QuavoVik.Presentation.Dialogs.WriteLearnData;
+
+namespace QuavoVik.Presentation.Dialogs
+{
+    /// <summary>
+    /// Creates the dialogs and shows each in a DialogWindow with its view. Dialogs are modal,
+    /// except the chart analyzer and the help, which stay open beside the main window.
+    /// </summary>
+    internal class DialogFactory
+    {
+        private static DialogFactory _instance;
+
+        /// <summary>
+        /// View models of the dialogs that Show opens, by dialog type.
+        /// </summary>
+        private readonly Dictionary<DialogType, Func<IDevice, IDataManager, DialogViewModel>> _viewModels;
+
+        /// <summary>
+        /// Views by the type of their view model.
+        /// </summary>
+        private readonly Dictionary<Type, Func<FrameworkElement>> _views;
+
+        private readonly Dictionary<DialogType, Window> _openWindows;
+
+        public static DialogFactory Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new DialogFactory();
+                }
+                return _instance;
+            }
+        }
+
+        private DialogFactory()
+        {
+            _viewModels = new Dictionary<DialogType, Func<IDevice, IDataManager, DialogViewModel>>
+            {
+                { DialogType.Connect, (device, dataManager) => CreateConnectViewModel(device) },
+                { DialogType.HelpAbout, (device, dataManager) => new HelpAboutViewModel() },
+                { DialogType.HelpNotAvailable, (device, dataManager) => new HelpNotAvailableViewModel() },
+                { DialogType.Manual, (device, dataManager) => new ManualViewModel() },
+            };
+            _views = new Dictionary<Type, Func<FrameworkElement>>
+            {
+                { typeof(ConnectViewModel), () => new ConnectView() },
+                { typeof(CommunicationErrorViewModel), () => new CommunicationErrorView() },
+                { typeof(HelpAboutViewModel), () => new HelpAboutView() },
+                { typeof(HelpViewModel), () => new HelpView() },
+                { typeof(HelpNotAvailableViewModel), () => new HelpNotAvailableView() },
+                { typeof(ManualViewModel), () => new ManualView() },
+            };
+            _openWindows = new Dictionary<DialogType, Window>();
+        }
+
+        public void Show(DialogType dialogType, IDevice device, IDataManager dataManager)
+        {
+            ShowModal(_viewModels[dialogType](device, dataManager));
+        }
+
+        /// <summary>
+        /// Opens the analyzer beside the main window, replacing an open one, and returns its view
+        /// model; recordData selects the recorded data instead of the live chart's.
+        /// </summary>
+        public ChartAnalyzerViewModel ShowChartAnalyzer(IDevice device, IDataManager dataManager, bool recordData)
+        {
+            var viewModel = new ChartAnalyzerViewModel(device, dataManager, recordData);
+            ShowModeless(DialogType.ChartAnalyzer, viewModel);
+            return viewModel;
+        }
+
+        public void ShowHelp(HelpViewModel viewModel)
+        {
+            ShowModeless(DialogType.Help, viewModel);
+        }
+
+        /// <summary>
+        /// Closes the open dialog of this type, if any.
+        /// </summary>
+        public void Close(DialogType dialogType)
+        {
+            Window window;
+            if (_openWindows.TryGetValue(dialogType, out window))
+            {
+                window.Close();
+            }
+        }
+
+        public RecordDialogResult ShowRecordDialog(RecordViewModel viewModel)
+        {
+            ShowModal(viewModel);
+            return viewModel.Result;
+        }
+
+        public bool ShowChartSettingsDialog(ChartSettingsViewModel viewModel)
+        {
+            return ShowModal(viewModel);
+        }
+
+        public void ShowWriteLearnDataDialog(IDevice device, LearnDataModel learnData)
+        {
+            ShowModal(new WriteLearnDataViewModel(device, learnData));
+        }
+
+        /// <summary>
+        /// Returns false when the user gives up; otherwise deviceInfo holds the valve to connect to.
+        /// </summary>
+        public bool CreateCommunicationErrorWindow(IDevice device, ref DeviceInfo deviceInfo)
+        {
+            var viewModel = new CommunicationErrorViewModel(deviceInfo);
+            bool result = ShowModal(viewModel);
+            deviceInfo = viewModel.DeviceInfo;
+            return result;
+        }
+
+        private static ConnectViewModel CreateConnectViewModel(IDevice device)
+        {
+            ConnectViewModel viewModel = null;
+            // The view model calls back once connected or started offline, which closes the dialog.
+            viewModel = new ConnectViewModel(device, () => viewModel.Close(true));
+            return viewModel;
+        }
+
+        private bool ShowModal(DialogViewModel viewModel)
+        {
+            DialogWindow window = CreateWindow(viewModel);
+            window.ShowDialog();
+            return window.Result;
+        }
+
+        private void ShowModeless(DialogType dialogType, DialogViewModel viewModel)
+        {
+            Close(dialogType);
+            DialogWindow window = CreateWindow(viewModel);
+            _openWindows[dialogType] = window;
+            window.Closed += (sender, args) => _openWindows.Remove(dialogType);
+            window.Show();
+        }
+
+        private DialogWindow CreateWindow(DialogViewModel viewModel)
+        {
+            var window = new DialogWindow(viewModel, _views[viewModel.GetType()]());
+            Window owner = Application.Current.MainWindow;
+            if (owner != null && owner.IsVisible)
+            {
+                window.Owner = owner;
+            }
+            return window;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace QuavoVik.Presentation.Dialogs.HelpAbout
+{
+    public partial class HelpAboutView : UserControl
+    {
+        public HelpAboutView()
+        {
+            InitializeComponent();
+        }
+    }
+}
