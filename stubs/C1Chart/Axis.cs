@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Windows;
 using System.Windows.Data;
+using System.Windows.Media;
 
 namespace C1.WPF.C1Chart
 {
@@ -37,6 +38,9 @@ namespace C1.WPF.C1Chart
         public static readonly DependencyProperty LogBaseProperty = DependencyProperty.Register(
             "LogBase", typeof(double), typeof(Axis), new PropertyMetadata(double.NaN));
 
+        public static readonly DependencyProperty MajorGridStrokeProperty = DependencyProperty.Register(
+            "MajorGridStroke", typeof(Brush), typeof(Axis));
+
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             "ItemsSource", typeof(IEnumerable), typeof(Axis));
 
@@ -56,6 +60,15 @@ namespace C1.WPF.C1Chart
         {
             get { return (double)GetValue(LogBaseProperty); }
             set { SetValue(LogBaseProperty, value); }
+        }
+
+        /// <summary>
+        /// Brush of the grid lines at the major ticks; null draws none.
+        /// </summary>
+        public Brush MajorGridStroke
+        {
+            get { return (Brush)GetValue(MajorGridStrokeProperty); }
+            set { SetValue(MajorGridStrokeProperty, value); }
         }
 
         /// <summary>
