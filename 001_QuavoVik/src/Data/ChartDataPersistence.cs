@@ -268,15 +268,15 @@ namespace QuavoVik.Data
             }
             else
             {
+                // With no time axis every sample is written.
                 startIndex = 0;
-                // With no time axis the end is Count-1, and the widening below cannot go past
-                // Count-1, so the last sample is left out in this case.
-                endIndex = _recordData.TimeSeconds.Count - 1;
+                endIndex = _recordData.TimeSeconds.Count;
             }
 
-            // Widening by one sample on each side keeps the curve drawn up to the axis edges.
+            // Widening by one sample on each side keeps the curve drawn up to the axis edges. The
+            // end index is exclusive, so it can grow up to Count.
             if (startIndex > 0) { startIndex--; }
-            if (endIndex < _recordData.TimeSeconds.Count - 1) { endIndex++; }
+            if (endIndex < _recordData.TimeSeconds.Count) { endIndex++; }
         }
 
         /// <summary>

@@ -81,9 +81,13 @@ namespace QuavoVik.Presentation.Helpers
                 {
                     foreach (ValveDataSeries item in dataSeries)
                     {
-                        // Unlike the other overload, NaN values are not filtered out here, and a
-                        // NaN can end up as a limit.
+                        // NaN values are skipped, as in the other overload.
                         double value = item.Values[ii];
+
+                        if (Double.IsNaN(value))
+                        {
+                            continue;
+                        }
 
                         if (!first)
                         {

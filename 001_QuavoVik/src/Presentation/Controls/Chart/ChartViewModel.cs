@@ -508,8 +508,8 @@ namespace QuavoVik.Presentation.Controls.Chart
         }
 
         /// <summary>
-        /// Saves the color in the config, then updates both the source series and its stroke. The
-        /// legend brushes are then refreshed from ValveDataSeries.Color.
+        /// Saves the color in the config, then updates the source series and, if it is shown, its
+        /// stroke. The legend brushes are then refreshed from ValveDataSeries.Color.
         /// </summary>
         private void UpdateChartColors(int index, Color color)
         {
@@ -519,7 +519,12 @@ namespace QuavoVik.Presentation.Controls.Chart
                 var dataSeries = _chartData.Children[index];
                 var valve = (ValveDataSeries)dataSeries.Tag;
                 valve.Color = color;
-                dataSeries.ConnectionStroke = new SolidColorBrush(valve.Color);
+                // A hidden series stays transparent; the legend gives it the new colour when it
+                // is shown again.
+                if (valve.Visible)
+                {
+                    dataSeries.ConnectionStroke = new SolidColorBrush(valve.Color);
+                }
                 _chartLegendViewModel.UpdateColors();
             }
         }

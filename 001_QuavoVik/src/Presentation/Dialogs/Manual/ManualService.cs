@@ -248,10 +248,10 @@ namespace QuavoVik.Presentation.Dialogs.Manual
                     {
                         // some versions for first releases were only created by the digits of the version without a separator
                         int version419 = int.Parse(versionString);
-                        // The form without a separator assumes a one-digit minor, e.g. "419" gives
-                        // 4.9 and "431" gives 4.31 becomes 43.1.
-                        int major = version419 / 10;
-                        int minor = version419 % 10;
+                        // The form without a separator has a one-digit major and a two-digit
+                        // minor, e.g. "419" gives 4.19 and "431" gives 4.31.
+                        int major = version419 / 100;
+                        int minor = version419 % 100;
                         version = new Version(major, minor);
                     }
                 }
