@@ -5,7 +5,9 @@ using QuavoVik.Business.LearnDataAnalyzer;
 using QuavoVik.Business.ValveData;
 using QuavoVik.Communication;
 using QuavoVik.Communication.Interface;
+using QuavoVik.Presentation.Dialogs.AdaptiveLearnData;
 using QuavoVik.Presentation.Dialogs.ChartAnalyzer;
+using QuavoVik.Presentation.Dialogs.ChartAnalyzerSettings;
 using QuavoVik.Presentation.Dialogs.ChartSettings;
 using QuavoVik.Presentation.Dialogs.CommunicationError;
 using QuavoVik.Presentation.Dialogs.Connect;
@@ -13,6 +15,9 @@ using QuavoVik.Presentation.Dialogs.Help;
 using QuavoVik.Presentation.Dialogs.HelpAbout;
 using QuavoVik.Presentation.Dialogs.Manual;
 using QuavoVik.Presentation.Dialogs.Record;
+using QuavoVik.Presentation.Dialogs.Sequencer;
+using QuavoVik.Presentation.Dialogs.Terminal;
+using QuavoVik.Presentation.Dialogs.TraceLog;
 using QuavoVik.Presentation.Dialogs.WriteLearnData;
 
 namespace QuavoVik.Presentation.Dialogs
@@ -53,6 +58,10 @@ namespace QuavoVik.Presentation.Dialogs
         {
             _viewModels = new Dictionary<DialogType, Func<IDevice, IDataManager, DialogViewModel>>
             {
+                { DialogType.Terminal, (device, dataManager) => new TerminalViewModel(device) },
+                { DialogType.Sequencer, (device, dataManager) => new SequencerViewModel(device, dataManager) },
+                { DialogType.AdaptiveLearnData, (device, dataManager) => new AdaptiveLearnDataViewModel(device) },
+                { DialogType.TraceLog, (device, dataManager) => new TraceLogViewModel(device, dataManager) },
                 { DialogType.Connect, (device, dataManager) => CreateConnectViewModel(device) },
                 { DialogType.HelpAbout, (device, dataManager) => new HelpAboutViewModel() },
                 { DialogType.HelpNotAvailable, (device, dataManager) => new HelpNotAvailableViewModel() },
@@ -60,6 +69,15 @@ namespace QuavoVik.Presentation.Dialogs
             };
             _views = new Dictionary<Type, Func<FrameworkElement>>
             {
+                { typeof(ChartAnalyzerViewModel), () => new ChartAnalyzerView() },
+                { typeof(ChartAnalyzerSettingsViewModel), () => new ChartAnalyzerSettingsView() },
+                { typeof(ChartSettingsViewModel), () => new ChartSettingsView() },
+                { typeof(RecordViewModel), () => new RecordView() },
+                { typeof(TerminalViewModel), () => new TerminalView() },
+                { typeof(SequencerViewModel), () => new SequencerView() },
+                { typeof(AdaptiveLearnDataViewModel), () => new AdaptiveLearnDataView() },
+                { typeof(WriteLearnDataViewModel), () => new WriteLearnDataView() },
+                { typeof(TraceLogViewModel), () => new TraceLogView() },
                 { typeof(ConnectViewModel), () => new ConnectView() },
                 { typeof(CommunicationErrorViewModel), () => new CommunicationErrorView() },
                 { typeof(HelpAboutViewModel), () => new HelpAboutView() },
@@ -110,6 +128,11 @@ namespace QuavoVik.Presentation.Dialogs
         }
 
         public bool ShowChartSettingsDialog(ChartSettingsViewModel viewModel)
+        {
+            return ShowModal(viewModel);
+        }
+
+        public bool ShowChartAnalyzerSettingsDialog(ChartAnalyzerSettingsViewModel viewModel)
         {
             return ShowModal(viewModel);
         }

@@ -91,6 +91,9 @@ namespace QuavoVik.Presentation.Helpers
                     _axisY1.MinScale = 0.001;
                     break;
 
+                // Without a zoom mode the action works as in XY; the view then auto-scales the Y
+                // axes to the visible time range.
+                case ZoomMode.None:
                 case ZoomMode.XY:
                     _axisX.MinScale = 0.001;
                     _axisY1.MinScale = 0.001;

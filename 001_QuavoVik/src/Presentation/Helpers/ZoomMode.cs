@@ -12,6 +12,7 @@ namespace QuavoVik.Presentation.Helpers
         Redo,
         Reset,
         Y1,
-        Y2
+        Y2,
+        None
     }
 }

@@ -27,6 +27,10 @@ namespace QuavoVik.Presentation.Controls.ChartAxis
 
         public ICommand SaveCommand { get; private set; }
 
+        public string Name => _settings.Name;
+
+        public bool AllowLog => _settings.AllowLog;
+
         public bool HasChanged { get; private set; }
 
         public bool AutoScale

@@ -56,7 +56,7 @@ namespace QuavoVik.Presentation.Controls.ChartColors
     }
 
     /// <summary>
-    /// Interaction logic for ChartColoursView.xaml
+    /// Interaction logic for ChartColorsView.xaml
     /// </summary>
     public partial class ChartColorsView
     {

@@ -16,7 +16,7 @@ namespace QuavoVik.Presentation.Dialogs.ChartAnalyzerSettings
     internal class ChartAnalyzerSettingsViewModel : DialogViewModel
     {
         private readonly Action _visibilitySettingsChanged;
-        private readonly ChartSettings _chartSettings;
+        private readonly Data.ChartSettings _chartSettings;
         private ICommand _okCommand;
         private ICommand _saveCommand;
 
