@@ -66,7 +66,8 @@ namespace QuavoVik
             IDevice device = DeviceFactory.CreateInstance(deviceInfo);
 
             _mainWindow.Closed -= MainWindow_OnClosed;
-            foreach (Window window in Windows.Cast<Window>().ToArray())
+            // Latest first, so dialogs close before the windows that own them.
+            foreach (Window window in Windows.Cast<Window>().Reverse().ToArray())
             {
                 window.Close();
             }
