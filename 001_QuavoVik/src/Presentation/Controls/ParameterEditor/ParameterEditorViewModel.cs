@@ -85,7 +85,7 @@ namespace QuavoVik.Presentation.Controls.ParameterEditor
                     // them needs the array itself to be selected.
                     viewModel = new TreeItemViewModel(treeItem, parameter.State, "<Array>");
                 }
-                else if (parameter.EnumValues != null || parameter.DataType == DataType.Boolean)
+                else if (parameter.EnumValues != null || parameter.DataType == DataType.Bool)
                 {
                     if (parameter.IsBitmap)
                     {
@@ -129,7 +129,7 @@ namespace QuavoVik.Presentation.Controls.ParameterEditor
             for (int index = 0; index < parameter.NumberOfElements; index++)
             {
                 EditorViewModel viewModel;
-                if (parameter.EnumValues != null || parameter.DataType == DataType.Boolean)
+                if (parameter.EnumValues != null || parameter.DataType == DataType.Bool)
                 {
                     viewModel = new EnumEditorViewModel(_device, parameter, _editorSettings, index);
                 }
