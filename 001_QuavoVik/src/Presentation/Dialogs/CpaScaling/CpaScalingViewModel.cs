@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Input;
 using QuavoVik.Communication.Interface;
 using QuavoVik.Communication.Parameters;
@@ -41,8 +42,7 @@ namespace QuavoVik.Presentation.Dialogs.CpaScaling
                 var scaleParameters = _device.GetScaleParameters(unit);
 
                 // Only active slots are added, so list positions can differ from slot numbers, and
-                // if fewer than five are active the later UnitN properties throw
-                // ArgumentOutOfRangeException.
+                // if fewer than five are active the later UnitN properties are null.
                 if (scaleParameters.IsActive)
                 {
                     _units.Add(new UnitViewModel(scaleParameters));
@@ -54,15 +54,15 @@ namespace QuavoVik.Presentation.Dialogs.CpaScaling
 
         #region Properties
 
-        public UnitViewModel Unit1ViewModel { get { return _units[0]; } }
+        public UnitViewModel Unit1ViewModel { get { return _units.ElementAtOrDefault(0); } }
 
-        public UnitViewModel Unit2ViewModel { get { return _units[1]; } }
+        public UnitViewModel Unit2ViewModel { get { return _units.ElementAtOrDefault(1); } }
 
-        public UnitViewModel Unit3ViewModel { get { return _units[2]; } }
+        public UnitViewModel Unit3ViewModel { get { return _units.ElementAtOrDefault(2); } }
 
-        public UnitViewModel Unit4ViewModel { get { return _units[3]; } }
+        public UnitViewModel Unit4ViewModel { get { return _units.ElementAtOrDefault(3); } }
 
-        public UnitViewModel Unit5ViewModel { get { return _units[4]; } }
+        public UnitViewModel Unit5ViewModel { get { return _units.ElementAtOrDefault(4); } }
 
         #endregion //Properties
 

@@ -37,7 +37,7 @@ namespace QuavoVik.Presentation.Dialogs.Information
 
         void GetParameters(IDevice device)
         {
-            foreach (var parameter in device.GetParameterList(ParameterListType.Basic))
+            foreach (var parameter in device.GetParameterList(ParameterListType.InformationList))
             {
                 _items.Add(new InformationItem(parameter.Name, parameter.DisplayValue));
             }

@@ -104,7 +104,7 @@ namespace QuavoVik.Presentation.Dialogs.ParameterFeatures
         {
             // The wait cursor is shown only while the export runs synchronously on this thread.
             RequestWaitCursor.Invoke(true);
-            ParameterInformationService.Export(_device, ParameterInformationType.AllParameters);
+            ParameterInformationService.Export(_device, ParameterInformationType.Full);
             // Not reached if the export throws, so the wait cursor would stay on.
             RequestWaitCursor.Invoke(false);
         }

@@ -318,7 +318,7 @@ namespace QuavoVik.Presentation.Dialogs.Parameters
                 // Strings and single values use DisplayValue as already held; array parameters are
                 // read from the device first and written one line per element, as "Name
                 // [i]<tab>value".
-                if (parameter.NumberOfElements == 1 || parameter.DataType == Communication.Parameters.DataType.mdt_CharaterString)
+                if (parameter.NumberOfElements == 1 || parameter.DataType == Communication.Parameters.DataType.String)
                 {
                     builder.Append(parameter.Name);
                     builder.Append("\t");

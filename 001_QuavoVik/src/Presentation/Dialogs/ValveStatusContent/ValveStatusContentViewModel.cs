@@ -32,7 +32,7 @@ namespace QuavoVik.Presentation.Dialogs.ValveStatusContent
       // display element holds now.
       _parameterTreeViewModel.CreateViewModels(_device.GetParameterTree(), null);
 
-      IDisplayElement displayElement = device.GetDisplayElement(DisplayElementType.StatusContent);
+      IDisplayElement displayElement = device.GetDisplayElement(DisplayElementType.ValveStatus);
       _parameterListViewModel = new ParameterListViewModel(device, displayElement.Parameters);
       _parameterListViewModel.ListChanged += OnParameterListChanged;
 
@@ -90,7 +90,7 @@ namespace QuavoVik.Presentation.Dialogs.ValveStatusContent
     private void OnParameterListChanged(object sender, EventArgs args)
     {
       // Sends the whole current list, not just the change, so the device always matches the list.
-      _device.WriteMemberIdValues(DisplayElementType.StatusContent, _parameterListViewModel.ParameterList);
+      _device.WriteMemberIdValues(DisplayElementType.ValveStatus, _parameterListViewModel.ParameterList);
     }
 
     public ICommand ShowAllCommand
