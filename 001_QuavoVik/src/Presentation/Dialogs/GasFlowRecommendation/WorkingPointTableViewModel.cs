@@ -4,7 +4,6 @@ using System.Linq;
 using QuavoVik.Business.AdaptiveLearn;
 using QuavoVik.Communication.Parameters;
 using QuavoVik.Data;
-using QuavoVik.Data.LogicalParameters;
 
 namespace QuavoVik.Presentation.Dialogs.GasFlowRecommendation
 {
