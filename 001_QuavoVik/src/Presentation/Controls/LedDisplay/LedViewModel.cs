@@ -3,7 +3,7 @@ using QuavoVik.Presentation.ViewModels;
 namespace QuavoVik.Presentation.Controls.LedDisplay
 {
     /// <summary>
-    /// One named LED.
+    /// One named LED. Calling BlinkLed at intervals makes it blink in the given colour.
     /// </summary>
     internal class LedViewModel : BaseViewModel
     {
@@ -24,6 +24,14 @@ namespace QuavoVik.Presentation.Controls.LedDisplay
                 _ledColor = value;
                 OnPropertyChanged(() => LedColor);
             }
+        }
+
+        /// <summary>
+        /// Switches between the colour and Off.
+        /// </summary>
+        public void BlinkLed(LedColor ledColor)
+        {
+            LedColor = LedColor == ledColor ? LedColor.Off : ledColor;
         }
     }
 }
