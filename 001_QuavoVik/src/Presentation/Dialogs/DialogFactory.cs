@@ -53,6 +53,16 @@ namespace QuavoVik.Presentation.Dialogs
         {
             _viewModels = new Dictionary<DialogType, Func<IDevice, IDataManager, DialogViewModel>>
             {
+                { DialogType.Parameters, (device, dataManager) => new Parameters.ParametersViewModel(device) },
+                { DialogType.ParameterFeatures, (device, dataManager) => new ParameterFeatures.ParameterFeaturesViewModel(device) },
+                { DialogType.Information, (device, dataManager) => new Information.InformationViewModel(device) },
+                { DialogType.CpaScaling, (device, dataManager) => new CpaScaling.CpaScalingViewModel(device) },
+                { DialogType.ValveStatusContent, (device, dataManager) => new ValveStatusContent.ValveStatusContentViewModel(device) },
+                { DialogType.PressureControl, (device, dataManager) => new PressureControl.PressureControlViewModel(device) },
+                { DialogType.PressureSensor, (device, dataManager) => new PressureSensor.PressureSensorViewModel(device) },
+                { DialogType.AdaptiveLearn, (device, dataManager) => new AdaptiveLearn.AdaptiveLearnViewModel(device) },
+                { DialogType.GasFlowRecommendation, (device, dataManager) => new GasFlowRecommendation.GasFlowRecommendationViewModel(device) },
+                { DialogType.GateAdjustment, (device, dataManager) => new GateAdjustment.GateAdjustmentViewModel(device) },
                 { DialogType.Connect, (device, dataManager) => CreateConnectViewModel(device) },
                 { DialogType.HelpAbout, (device, dataManager) => new HelpAboutViewModel() },
                 { DialogType.HelpNotAvailable, (device, dataManager) => new HelpNotAvailableViewModel() },
@@ -60,6 +70,16 @@ namespace QuavoVik.Presentation.Dialogs
             };
             _views = new Dictionary<Type, Func<FrameworkElement>>
             {
+                { typeof(Parameters.ParametersViewModel), () => new Parameters.ParametersView() },
+                { typeof(ParameterFeatures.ParameterFeaturesViewModel), () => new ParameterFeatures.ParameterFeaturesView() },
+                { typeof(Information.InformationViewModel), () => new Information.InformationView() },
+                { typeof(CpaScaling.CpaScalingViewModel), () => new CpaScaling.CpaScalingView() },
+                { typeof(ValveStatusContent.ValveStatusContentViewModel), () => new ValveStatusContent.ValveStatusContentView() },
+                { typeof(PressureControl.PressureControlViewModel), () => new PressureControl.PressureControlView() },
+                { typeof(PressureSensor.PressureSensorViewModel), () => new PressureSensor.PressureSensorView() },
+                { typeof(AdaptiveLearn.AdaptiveLearnViewModel), () => new AdaptiveLearn.AdaptiveLearnView() },
+                { typeof(GasFlowRecommendation.GasFlowRecommendationViewModel), () => new GasFlowRecommendation.GasFlowRecommendationView() },
+                { typeof(GateAdjustment.GateAdjustmentViewModel), () => new GateAdjustment.GateAdjustmentView() },
                 { typeof(ConnectViewModel), () => new ConnectView() },
                 { typeof(CommunicationErrorViewModel), () => new CommunicationErrorView() },
                 { typeof(HelpAboutViewModel), () => new HelpAboutView() },
