@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Input;
 using System.Windows.Media;
 using QuavoVik.Communication;
 using QuavoVik.Communication.Interface;
 using QuavoVik.Communication.Parameters;
+using QuavoVik.Presentation.Dialogs;
+using QuavoVik.Presentation.Helpers;
 using QuavoVik.Presentation.ViewModels;
 
 namespace QuavoVik.Presentation.Controls.ValveStatus
@@ -15,16 +18,43 @@ namespace QuavoVik.Presentation.Controls.ValveStatus
     /// </summary>
     internal class ValveStatusViewModel : BaseViewModel
     {
-        private readonly IList<IParameter> _parameters;
+        private readonly IDevice _device;
+        private IList<IParameter> _parameters;
         private Brush _background;
+        private ICommand _contentCommand;
 
         public ValveStatusViewModel(IDevice device)
         {
-            _parameters = device.GetDisplayElement(DisplayElementType.ValveStatus).Parameters.Where(item => item != null).ToList();
+            _device = device;
+            SetParameters();
+        }
+
+        private void SetParameters()
+        {
+            _parameters = _device.GetDisplayElement(DisplayElementType.ValveStatus).Parameters.Where(item => item != null).ToList();
             foreach (IParameter parameter in _parameters)
             {
                 parameter.ValueChanged += Parameter_OnValueChanged;
             }
+        }
+
+        /// <summary>
+        /// Opens the Status Content dialog; the lines then show the members chosen there.
+        /// </summary>
+        public ICommand ContentCommand
+        {
+            get { return _contentCommand ?? (_contentCommand = new BaseCommand(obj => EditContent())); }
+        }
+
+        private void EditContent()
+        {
+            DialogFactory.Instance.Show(DialogType.ValveStatusContent, _device, null);
+            foreach (IParameter parameter in _parameters)
+            {
+                parameter.ValueChanged -= Parameter_OnValueChanged;
+            }
+            SetParameters();
+            OnPropertyChanged(() => StatusLines);
         }
 
         public IEnumerable<string> StatusLines
