@@ -29,7 +29,7 @@ namespace QuavoVik.Data
                 string filePath = GetUserFilePath(fileName);
                 var service = new ParameterInformation(type);
                 service.Write(device, filePath);
-                System.Diagnostics.Process.Start(filePath);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filePath) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
