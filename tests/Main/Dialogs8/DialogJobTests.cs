@@ -1,0 +1,126 @@
+using System;
+using System.IO;
+using System.Linq;
+using QuavoVik.Communication;
+using QuavoVik.Communication.Diagnostic;
+using QuavoVik.Communication.Interface;
+using QuavoVik.Communication.Parameters;
+using QuavoVik.DeviceSimulator;
+using QuavoVik.Presentation.Controls.ParameterEditor;
+using QuavoVik.Presentation.Controls.ParameterList;
+using QuavoVik.Presentation.Controls.ParameterTree;
+using QuavoVik.Presentation.Controls.Wizards;
+using QuavoVik.Presentation.Dialogs;
+using Xunit;
+
+namespace QuavoVik.Tests.Main.Dialogs8
+{
+    /// <summary>
+    /// The parameter, status content and pressure dialogs' jobs through their tree, list and
+    /// editor view models, down to the device stand-in's table.
+    /// </summary>
+    [Collection(DeviceCollection.Name)]
+    public class DialogJobTests : IDisposable
+    {
+        private const uint TargetPosition = 0x11020000;
+        private const uint TargetPressure = 0x07020000;
+        private const uint StatusMembers = 0x1E010102;
+
+        private readonly SimulatedDevice _simulator;
+        private readonly IDevice _device;
+
+        public DialogJobTests(DeviceFixture fixture)
+        {
+            _simulator = fixture.Device;
+            _device = DeviceFactory.CreateInstance();
+            _device.Connect(true);
+        }
+
+        public void Dispose()
+        {
+            _device.Disconnect();
+        }
+
+        [Fact]
+        public void ParametersEditorSavesTheSelectedGroupsEdits()
+        {
+            var tree = new ParameterTreeViewModel();
+            int selections = 0;
+            tree.SelectedItemChanged += (sender, args) => selections++;
+            IParameterTree parameterTree = _device.GetParameterTree();
+            IParameterTreeItem group = parameterTree.GetChildren(null).Single(item => item.Name == "Position Control");
+            tree.CreateViewModels(parameterTree, group);
+            Assert.Equal(1, selections);
+            Assert.True(tree.SelectedItem.IsSelected);
+            Assert.False(tree.Items.SelectMany(item => item.Descendants).Single(item => item.Name == "Integer Format").IsVisible);
+
+            var editor = new ParameterEditorViewModel(_device, tree.SelectedItem.ParameterTreeItem, false, new EditorSettings(_device, false, false));
+            Assert.Equal(new[] { "Actual Position", "Target Position" }, editor.ParameterViewModels.Select(item => item.Name));
+            var target = (Presentation.Controls.ParameterEditor.FloatEditorViewModel)editor.ParameterViewModels.Last();
+            target.Value = 150;
+            Assert.True(editor.SaveCommand.CanExecute(null));
+            editor.SaveCommand.Execute(null);
+
+            Assert.Equal(100f, _simulator.GetValue(TargetPosition));
+            Assert.False(editor.HasChanged);
+
+            // A parameter for the main window only shows in the tree with show-all.
+            _simulator.SetState(TargetPosition, (int)ParameterState.VisibleMainWindowOnly);
+            _device.CheckForParameterStatusUpdates();
+            ParameterTreeItemViewModel node = tree.SelectedItem.Children.Last();
+            tree.UpdateStatus(false);
+            Assert.False(node.IsVisible);
+            tree.UpdateStatus(true);
+            Assert.True(node.IsVisible);
+            _simulator.SetState(TargetPosition, (int)ParameterState.VisibleAll);
+        }
+
+        [Fact]
+        public void StatusContentWritesTheMemberSlots()
+        {
+            IDisplayElement status = _device.GetDisplayElement(DisplayElementType.ValveStatus);
+            var list = new ParameterListViewModel(_device, status.Parameters);
+            // As the Status Content dialog does on every change of the list.
+            list.ListChanged += (sender, args) => _device.WriteMemberIdValues(DisplayElementType.ValveStatus, list.ParameterList);
+
+            list.AddParameter(_device.GetParameterFromId(TargetPosition));
+            Assert.Equal(TargetPosition, _simulator.GetValue(StatusMembers, 3));
+            Assert.Equal("Target Position", status.Parameters[3].Name);
+
+            list.RemoveCommand.Execute(null);
+            Assert.Equal(0u, _simulator.GetValue(StatusMembers, 3));
+            Assert.Equal(4, list.ParameterList.Count());
+        }
+
+        [Fact]
+        public void WizardEditorsWriteEachEditInTheDeviceUnit()
+        {
+            IParameter unit = _device.GetParameterFromId(0x1E040201);
+            _device.Read(unit);
+            var editor = (Presentation.Controls.Wizards.FloatEditorViewModel)WizardEditorViewModel.Create(_device.GetParameterFromId(TargetPressure), unit, 200, 150);
+            // As the pressure dialogs do for each of their editors.
+            editor.ValueChanged += (sender, args) => ((WizardEditorViewModel)sender).Write(_device);
+            Assert.Equal("mbar", editor.Unit);
+
+            editor.Text = "250";
+            Assert.Equal(250f, _simulator.GetValue(TargetPressure));
+            Assert.False(editor.HasChanged);
+            editor.Text = "no number";
+            Assert.Equal("250", editor.Text);
+        }
+
+        [Fact]
+        public void ExportNamesTheFileAfterTheSerialNumberAndListsEveryParameter()
+        {
+            string path = Path.Combine(Path.GetTempPath(), FileDialog.GetDefaultFileName("Parameters.csv", _device.GetSerialNumber()));
+            // The type the Parameter Features dialog exports with.
+            new ParameterInformation(ParameterInformationType.Full).Write(_device, path);
+            string[] lines = File.ReadAllLines(path);
+            File.Delete(path);
+
+            Assert.EndsWith("SIM-0001_Parameters.csv", path);
+            Assert.StartsWith("Name;Full Name;DataType;Value;Min;Max;", lines[1]);
+            Assert.Contains(lines, line => line.StartsWith("Target Position;Position Control.Target Position;"));
+        }
+    }
+}
