@@ -79,9 +79,13 @@ namespace QuavoVik.Presentation.Dialogs
             RequestClose(result);
         }
 
+        /// <summary>
+        /// Does nothing before the window is there: Parameters already selects the last tree item,
+        /// and builds its editor, in its constructor.
+        /// </summary>
         public void ShowWaitCursor(bool wait)
         {
-            RequestWaitCursor(wait);
+            RequestWaitCursor?.Invoke(wait);
         }
 
         public DialogWindowPosition GetWindowPosition()
