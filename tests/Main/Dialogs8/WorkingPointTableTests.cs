@@ -9,10 +9,19 @@ namespace QuavoVik.Tests.Main.Dialogs8
 {
     /// <summary>
     /// The gas flow recommendation's working-point table: display units, conductance, pressure
-    /// cap and the file it keeps in base units.
+    /// cap and the file it keeps in base units. The file goes to the application data folder,
+    /// which XDG_CONFIG_HOME points at a temporary folder while no other test runs.
     /// </summary>
+    [Collection(Name)]
     public class WorkingPointTableTests
     {
+        public const string Name = "Working point table file";
+
+        [CollectionDefinition(Name, DisableParallelization = true)]
+        public class FileCollection
+        {
+        }
+
         [Fact]
         public void TableConvertsUnitsAndKeepsBaseUnitsInItsFile()
         {
@@ -35,23 +44,20 @@ namespace QuavoVik.Tests.Main.Dialogs8
             Assert.Equal(13300, capped.Pressure, 9);
             Assert.Null(table.CalculateConductance(new WorkingPointViewModel()));
 
-            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DRASATIA", "CPA", "WorkingPointTable.txt");
-            string[] before = File.Exists(path) ? File.ReadAllLines(path) : null;
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
             try
             {
                 table.Save();
-                Assert.Equal(new[] { "#FlowUnit\tsccm", "2.5\t10.25", "13.3\t0" }, File.ReadAllLines(path));
+                string[] lines = File.ReadAllLines(Path.Combine(folder, "DRASATIA", "CPA", "WorkingPointTable.txt"));
+                Assert.Equal(new[] { "#FlowUnit\tsccm", "2.5\t10.25", "13.3\t0" }, lines);
             }
             finally
             {
-                if (before != null)
-                {
-                    File.WriteAllLines(path, before);
-                }
-                else
-                {
-                    File.Delete(path);
-                }
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
+                Directory.Delete(folder, true);
             }
         }
     }
