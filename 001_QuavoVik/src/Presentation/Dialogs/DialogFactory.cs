@@ -53,6 +53,10 @@ namespace QuavoVik.Presentation.Dialogs
         {
             _viewModels = new Dictionary<DialogType, Func<IDevice, IDataManager, DialogViewModel>>
             {
+                { DialogType.Connect, (device, dataManager) => CreateConnectViewModel(device) },
+                { DialogType.HelpAbout, (device, dataManager) => new HelpAboutViewModel() },
+                { DialogType.HelpNotAvailable, (device, dataManager) => new HelpNotAvailableViewModel() },
+                { DialogType.Manual, (device, dataManager) => new ManualViewModel() },
                 { DialogType.Parameters, (device, dataManager) => new Parameters.ParametersViewModel(device) },
                 { DialogType.ParameterFeatures, (device, dataManager) => new ParameterFeatures.ParameterFeaturesViewModel(device) },
                 { DialogType.Information, (device, dataManager) => new Information.InformationViewModel(device) },
@@ -63,13 +67,15 @@ namespace QuavoVik.Presentation.Dialogs
                 { DialogType.AdaptiveLearn, (device, dataManager) => new AdaptiveLearn.AdaptiveLearnViewModel(device) },
                 { DialogType.GasFlowRecommendation, (device, dataManager) => new GasFlowRecommendation.GasFlowRecommendationViewModel(device) },
                 { DialogType.GateAdjustment, (device, dataManager) => new GateAdjustment.GateAdjustmentViewModel(device) },
-                { DialogType.Connect, (device, dataManager) => CreateConnectViewModel(device) },
-                { DialogType.HelpAbout, (device, dataManager) => new HelpAboutViewModel() },
-                { DialogType.HelpNotAvailable, (device, dataManager) => new HelpNotAvailableViewModel() },
-                { DialogType.Manual, (device, dataManager) => new ManualViewModel() },
             };
             _views = new Dictionary<Type, Func<FrameworkElement>>
             {
+                { typeof(ConnectViewModel), () => new ConnectView() },
+                { typeof(CommunicationErrorViewModel), () => new CommunicationErrorView() },
+                { typeof(HelpAboutViewModel), () => new HelpAboutView() },
+                { typeof(HelpViewModel), () => new HelpView() },
+                { typeof(HelpNotAvailableViewModel), () => new HelpNotAvailableView() },
+                { typeof(ManualViewModel), () => new ManualView() },
                 { typeof(Parameters.ParametersViewModel), () => new Parameters.ParametersView() },
                 { typeof(ParameterFeatures.ParameterFeaturesViewModel), () => new ParameterFeatures.ParameterFeaturesView() },
                 { typeof(Information.InformationViewModel), () => new Information.InformationView() },
@@ -80,12 +86,6 @@ namespace QuavoVik.Presentation.Dialogs
                 { typeof(AdaptiveLearn.AdaptiveLearnViewModel), () => new AdaptiveLearn.AdaptiveLearnView() },
                 { typeof(GasFlowRecommendation.GasFlowRecommendationViewModel), () => new GasFlowRecommendation.GasFlowRecommendationView() },
                 { typeof(GateAdjustment.GateAdjustmentViewModel), () => new GateAdjustment.GateAdjustmentView() },
-                { typeof(ConnectViewModel), () => new ConnectView() },
-                { typeof(CommunicationErrorViewModel), () => new CommunicationErrorView() },
-                { typeof(HelpAboutViewModel), () => new HelpAboutView() },
-                { typeof(HelpViewModel), () => new HelpView() },
-                { typeof(HelpNotAvailableViewModel), () => new HelpNotAvailableView() },
-                { typeof(ManualViewModel), () => new ManualView() },
             };
             _openWindows = new Dictionary<DialogType, Window>();
         }
