@@ -66,6 +66,16 @@ namespace QuavoVik.Presentation.Dialogs
                 { DialogType.HelpAbout, (device, dataManager) => new HelpAboutViewModel() },
                 { DialogType.HelpNotAvailable, (device, dataManager) => new HelpNotAvailableViewModel() },
                 { DialogType.Manual, (device, dataManager) => new ManualViewModel() },
+                { DialogType.Parameters, (device, dataManager) => new Parameters.ParametersViewModel(device) },
+                { DialogType.ParameterFeatures, (device, dataManager) => new ParameterFeatures.ParameterFeaturesViewModel(device) },
+                { DialogType.Information, (device, dataManager) => new Information.InformationViewModel(device) },
+                { DialogType.CpaScaling, (device, dataManager) => new CpaScaling.CpaScalingViewModel(device) },
+                { DialogType.ValveStatusContent, (device, dataManager) => new ValveStatusContent.ValveStatusContentViewModel(device) },
+                { DialogType.PressureControl, (device, dataManager) => new PressureControl.PressureControlViewModel(device) },
+                { DialogType.PressureSensor, (device, dataManager) => new PressureSensor.PressureSensorViewModel(device) },
+                { DialogType.AdaptiveLearn, (device, dataManager) => new AdaptiveLearn.AdaptiveLearnViewModel(device) },
+                { DialogType.GasFlowRecommendation, (device, dataManager) => new GasFlowRecommendation.GasFlowRecommendationViewModel(device) },
+                { DialogType.GateAdjustment, (device, dataManager) => new GateAdjustment.GateAdjustmentViewModel(device) },
             };
             _views = new Dictionary<Type, Func<FrameworkElement>>
             {
@@ -84,6 +94,16 @@ namespace QuavoVik.Presentation.Dialogs
                 { typeof(HelpViewModel), () => new HelpView() },
                 { typeof(HelpNotAvailableViewModel), () => new HelpNotAvailableView() },
                 { typeof(ManualViewModel), () => new ManualView() },
+                { typeof(Parameters.ParametersViewModel), () => new Parameters.ParametersView() },
+                { typeof(ParameterFeatures.ParameterFeaturesViewModel), () => new ParameterFeatures.ParameterFeaturesView() },
+                { typeof(Information.InformationViewModel), () => new Information.InformationView() },
+                { typeof(CpaScaling.CpaScalingViewModel), () => new CpaScaling.CpaScalingView() },
+                { typeof(ValveStatusContent.ValveStatusContentViewModel), () => new ValveStatusContent.ValveStatusContentView() },
+                { typeof(PressureControl.PressureControlViewModel), () => new PressureControl.PressureControlView() },
+                { typeof(PressureSensor.PressureSensorViewModel), () => new PressureSensor.PressureSensorView() },
+                { typeof(AdaptiveLearn.AdaptiveLearnViewModel), () => new AdaptiveLearn.AdaptiveLearnView() },
+                { typeof(GasFlowRecommendation.GasFlowRecommendationViewModel), () => new GasFlowRecommendation.GasFlowRecommendationView() },
+                { typeof(GateAdjustment.GateAdjustmentViewModel), () => new GateAdjustment.GateAdjustmentView() },
             };
             _openWindows = new Dictionary<DialogType, Window>();
         }
