@@ -8,6 +8,7 @@ using QuavoVik.Communication.Interface;
 using QuavoVik.Presentation.Dialogs.AdaptiveLearnData;
 using QuavoVik.Presentation.Dialogs.ChartAnalyzer;
 using QuavoVik.Presentation.Dialogs.ChartAnalyzerSettings;
+using QuavoVik.Presentation.Dialogs.ChartContent;
 using QuavoVik.Presentation.Dialogs.ChartSettings;
 using QuavoVik.Presentation.Dialogs.CommunicationError;
 using QuavoVik.Presentation.Dialogs.Connect;
@@ -58,6 +59,7 @@ namespace QuavoVik.Presentation.Dialogs
         {
             _viewModels = new Dictionary<DialogType, Func<IDevice, IDataManager, DialogViewModel>>
             {
+                { DialogType.ChartContent, (device, dataManager) => new ChartContentViewModel(device) },
                 { DialogType.Terminal, (device, dataManager) => new TerminalViewModel(device) },
                 { DialogType.Sequencer, (device, dataManager) => new SequencerViewModel(device, dataManager) },
                 { DialogType.AdaptiveLearnData, (device, dataManager) => new AdaptiveLearnDataViewModel(device) },
@@ -82,6 +84,7 @@ namespace QuavoVik.Presentation.Dialogs
                 { typeof(ChartAnalyzerViewModel), () => new ChartAnalyzerView() },
                 { typeof(ChartAnalyzerSettingsViewModel), () => new ChartAnalyzerSettingsView() },
                 { typeof(ChartSettingsViewModel), () => new ChartSettingsView() },
+                { typeof(ChartContentViewModel), () => new ChartContentView() },
                 { typeof(RecordViewModel), () => new RecordView() },
                 { typeof(TerminalViewModel), () => new TerminalView() },
                 { typeof(SequencerViewModel), () => new SequencerView() },

@@ -5,8 +5,7 @@ using QuavoVik.Communication;
 using QuavoVik.Communication.Interface;
 using QuavoVik.Communication.Parameters;
 using QuavoVik.Data;
-using QuavoVik.Presentation.Controls.ParameterList;
-using QuavoVik.Presentation.Controls.ParameterTree;
+using QuavoVik.Presentation.Dialogs.ValveStatusContent;
 using QuavoVik.Presentation.Helpers;
 
 namespace QuavoVik.Presentation.Dialogs.ChartContent
@@ -16,54 +15,13 @@ namespace QuavoVik.Presentation.Dialogs.ChartContent
   /// the others on the right, and give them the name the chart shows. Any change to the slots is
   /// written to the device at once.
   /// </summary>
-  class ChartContentViewModel : DialogViewModel
+  class ChartContentViewModel : ValveStatusContentViewModel
   {
-    private readonly IDevice _device;
-    private readonly ParameterTreeViewModel _parameterTreeViewModel;
-    private readonly ParameterListViewModel _parameterListViewModel;
-    private ICommand _addCommand;
     private ICommand _renameCommand;
 
     public ChartContentViewModel(IDevice device)
-      : base("Chart Content")
+      : base(device, DisplayElementType.Chart, "Chart Content")
     {
-      _device = device;
-
-      _parameterTreeViewModel = new ParameterTreeViewModel();
-      _parameterTreeViewModel.CreateViewModels(_device.GetParameterTree(), null);
-
-      IDisplayElement displayElement = device.GetDisplayElement(DisplayElementType.Chart);
-      _parameterListViewModel = new ParameterListViewModel(device, displayElement.Parameters);
-      _parameterListViewModel.ListChanged += OnParameterListChanged;
-    }
-
-    public ParameterTreeViewModel TreeViewModel
-    {
-      get { return _parameterTreeViewModel; }
-    }
-
-    public ParameterListViewModel ParameterListViewModel
-    {
-      get { return _parameterListViewModel; }
-    }
-
-    public ICommand AddCommand
-    {
-      get
-      {
-        return _addCommand ?? (_addCommand = new BaseCommand(Add, CanAdd));
-      }
-    }
-
-    private void Add(object args)
-    {
-      _parameterListViewModel.AddParameter(_parameterTreeViewModel.SelectedItem.ParameterTreeItem.Parameter);
-    }
-
-    private bool CanAdd(object args)
-    {
-      ParameterTreeItemViewModel itemViewModel = _parameterTreeViewModel.SelectedItem;
-      return itemViewModel != null && itemViewModel.ParameterTreeItem.Parameter != null;
     }
 
     /// <summary>
@@ -98,14 +56,9 @@ namespace QuavoVik.Presentation.Dialogs.ChartContent
     {
       get
       {
-        int index = _parameterListViewModel.SelectedIndex;
-        return index >= 0 ? _parameterListViewModel.ParameterList.ElementAt(index) : null;
+        int index = ParameterListViewModel.SelectedIndex;
+        return index >= 0 ? ParameterListViewModel.ParameterList.ElementAt(index) : null;
       }
-    }
-
-    private void OnParameterListChanged(object sender, EventArgs args)
-    {
-      _device.WriteMemberIdValues(DisplayElementType.Chart, _parameterListViewModel.ParameterList);
     }
   }
 }

@@ -16,6 +16,7 @@ namespace QuavoVik.Presentation.Dialogs.ValveStatusContent
   class ValveStatusContentViewModel : DialogViewModel
   {
     private readonly IDevice _device;
+    private readonly DisplayElementType _displayElementType;
     private readonly ParameterTreeViewModel _parameterTreeViewModel;
     private readonly ParameterListViewModel _parameterListViewModel;
     private ICommand _addCommand;
@@ -23,16 +24,25 @@ namespace QuavoVik.Presentation.Dialogs.ValveStatusContent
     private ICommand _showAllCommand;
 
     public ValveStatusContentViewModel(IDevice device)
-      : base("Status Content")
+      : this(device, DisplayElementType.ValveStatus, "Status Content")
+    {
+    }
+
+    /// <summary>
+    /// The same for the members of another display element.
+    /// </summary>
+    protected ValveStatusContentViewModel(IDevice device, DisplayElementType displayElementType, string title)
+      : base(title)
     {
       _device = device;
+      _displayElementType = displayElementType;
 
       _parameterTreeViewModel = new ParameterTreeViewModel();
       // The tree offers every device parameter. The list starts from the parameters the status
       // display element holds now.
       _parameterTreeViewModel.CreateViewModels(_device.GetParameterTree(), null);
 
-      IDisplayElement displayElement = device.GetDisplayElement(DisplayElementType.ValveStatus);
+      IDisplayElement displayElement = device.GetDisplayElement(displayElementType);
       _parameterListViewModel = new ParameterListViewModel(device, displayElement.Parameters);
       _parameterListViewModel.ListChanged += OnParameterListChanged;
 
@@ -87,10 +97,10 @@ namespace QuavoVik.Presentation.Dialogs.ValveStatusContent
       }
     }
 
-    private void OnParameterListChanged(object sender, EventArgs args)
+    protected void OnParameterListChanged(object sender, EventArgs args)
     {
       // Sends the whole current list, not just the change, so the device always matches the list.
-      _device.WriteMemberIdValues(DisplayElementType.ValveStatus, _parameterListViewModel.ParameterList);
+      _device.WriteMemberIdValues(_displayElementType, _parameterListViewModel.ParameterList);
     }
 
     public ICommand ShowAllCommand
