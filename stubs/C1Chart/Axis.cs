@@ -16,8 +16,7 @@ namespace C1.WPF.C1Chart
 
     public enum AxisPosition
     {
-        Far,
-        Right
+        Far
     }
 
     /// <summary>
