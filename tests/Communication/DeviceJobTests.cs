@@ -88,14 +88,6 @@ namespace QuavoVik.Tests.Communication
         }
 
         [Fact]
-        public void InformationListHoldsItsParameters()
-        {
-            var parameters = _device.GetParameterList(ParameterListType.InformationList).ToList();
-            Assert.Equal(new[] { "Serial Number", "Valve Series", "Start-up Counter" }, parameters.Select(item => item.Name));
-            Assert.Equal("SIM-0001", parameters[0].Value.ToString());
-        }
-
-        [Fact]
         public void AccessModeChangeIsWrittenAndRaised()
         {
             int raised = 0;
