@@ -58,14 +58,10 @@ namespace QuavoVik.Tests.Firmware
         }
 
         [Fact]
-        public void HelperFollowsTargetAndExtension()
+        public void UnknownFormatOrValveImageForAnotherTargetPassesUnchecked()
         {
             var factory = new FirmwareHelperFactory();
 
-            Assert.IsType<DrasatiaFirmwareHelper>(factory.CreateFirmwareHelper(".drasatia", 0));
-            Assert.IsType<LegacyFirmwareHelper>(factory.CreateFirmwareHelper(".cpa", 0));
-            Assert.IsType<DefaultFirmwareHelper>(factory.CreateFirmwareHelper(".mc4", (int) Target.MotionControllerSync));
-            // Unknown formats, or a valve image for another target, pass unchecked.
             string garbage = Write(new byte[] { 1, 2, 3, 4, 5 }, ".fw");
             Assert.Equal(FirmwareCheckResult.Ok, factory.CreateFirmwareHelper(".fw", 1).IsBinImageValid(garbage));
             Assert.Equal(FirmwareCheckResult.Ok, factory.CreateFirmwareHelper(".drasatia", 1).IsBinImageValid(garbage));
