@@ -1,3 +1,5 @@
+// Stand-in for the zip entry of the ComponentOne zip library (C1.C1Zip), which no registry here
+// serves; handed on to System.IO.Compression.
 using System.IO.Compression;
 
 namespace C1.C1Zip
