@@ -16,7 +16,7 @@ namespace QuavoVik.Tests.Main.Dialogs8
         [Fact]
         public void NumbersAreClampedIntoTheLimits()
         {
-            var floatParameter = new TestParameter { Name = "Target", DataType = DataType.Float32, Value = new ParameterValue(5f), MinValue = new ParameterValue(0f), MaxValue = new ParameterValue(10f) };
+            var floatParameter = new ParameterTest { Name = "Target", DataType = DataType.Float32, Value = new ParameterValue(5f), MinValue = new ParameterValue(0f), MaxValue = new ParameterValue(10f) };
             var floatEditor = new FloatEditorViewModel(floatParameter, Settings);
             floatEditor.Value = 5 + 1e-12;
             Assert.False(floatEditor.HasChanged);
@@ -24,7 +24,7 @@ namespace QuavoVik.Tests.Main.Dialogs8
             Assert.True(floatEditor.HasChanged);
             Assert.Equal(10, floatEditor.ParameterValue.ToDouble());
 
-            var integerParameter = new TestParameter { Name = "Count", DataType = DataType.UInt16, Value = new ParameterValue((ushort)5), MinValue = new ParameterValue((ushort)1), MaxValue = new ParameterValue((ushort)100) };
+            var integerParameter = new ParameterTest { Name = "Count", DataType = DataType.UInt16, Value = new ParameterValue((ushort)5), MinValue = new ParameterValue((ushort)1), MaxValue = new ParameterValue((ushort)100) };
             var integerEditor = new IntegerEditorViewModel(integerParameter, Settings);
             integerEditor.Value = 0;
             Assert.Equal(1, integerEditor.ParameterValue.ToDecimal());
@@ -33,7 +33,7 @@ namespace QuavoVik.Tests.Main.Dialogs8
         [Fact]
         public void HexTextIsPaddedParsedAndClamped()
         {
-            var parameter = new TestParameter { Name = "Mask", DataType = DataType.UInt16, Value = new ParameterValue((ushort)0x12), MinValue = new ParameterValue((ushort)0), MaxValue = new ParameterValue((ushort)0xFF) };
+            var parameter = new ParameterTest { Name = "Mask", DataType = DataType.UInt16, Value = new ParameterValue((ushort)0x12), MinValue = new ParameterValue((ushort)0), MaxValue = new ParameterValue((ushort)0xFF) };
             var editor = new HexEditorViewModel(parameter, Settings, -1);
             Assert.Equal("0012", editor.Value);
 
@@ -52,14 +52,14 @@ namespace QuavoVik.Tests.Main.Dialogs8
             var enumValues = new EnumValues(false);
             enumValues.AddEnumValue(new ParameterEnumValue(2, "Position"));
             enumValues.AddEnumValue(new ParameterEnumValue(3, "Close"));
-            var parameter = new TestParameter { Name = "Mode", DataType = DataType.UInt8, Value = new ParameterValue((byte)2), EnumValues = enumValues };
+            var parameter = new ParameterTest { Name = "Mode", DataType = DataType.UInt8, Value = new ParameterValue((byte)2), EnumValues = enumValues };
             var editor = new EnumEditorViewModel(null, parameter, Settings, -1);
             Assert.Equal("Position", editor.SelectedItem.Name);
             editor.SelectedItem = editor.Items.Last();
             Assert.True(editor.HasChanged);
             Assert.Equal(3, editor.ParameterValue.ToSInt32());
 
-            var flag = new TestParameter { Name = "Enable", DataType = DataType.Bool, Value = new ParameterValue(false) };
+            var flag = new ParameterTest { Name = "Enable", DataType = DataType.Bool, Value = new ParameterValue(false) };
             var flagEditor = new EnumEditorViewModel(null, flag, Settings, -1);
             Assert.Equal(new[] { "False", "True" }, flagEditor.Items.Select(item => item.Name));
             flagEditor.SelectedItem = flagEditor.Items.Last();
@@ -73,7 +73,7 @@ namespace QuavoVik.Tests.Main.Dialogs8
             bits.AddEnumValue(new ParameterEnumValue(0, "Open"));
             bits.AddEnumValue(new ParameterEnumValue(1, "Closed"));
             bits.AddEnumValue(new ParameterEnumValue(2, "Error"));
-            var parameter = new TestParameter { Name = "Status", DataType = DataType.UInt32, Value = new ParameterValue(0u), MinValue = new ParameterValue(0u), MaxValue = new ParameterValue(7u), EnumValues = bits };
+            var parameter = new ParameterTest { Name = "Status", DataType = DataType.UInt32, Value = new ParameterValue(0u), MinValue = new ParameterValue(0u), MaxValue = new ParameterValue(7u), EnumValues = bits };
             var editor = new IntegerEditorViewModel(parameter, Settings);
             editor.BitmapStrings = new BitmapStringsViewModel(parameter, editor);
 

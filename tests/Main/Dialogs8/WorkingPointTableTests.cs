@@ -26,7 +26,7 @@ namespace QuavoVik.Tests.Main.Dialogs8
         public void TableConvertsUnitsAndKeepsBaseUnitsInItsFile()
         {
             // Pressures show in a unit 1000 times mbar, with a pressure limit of 10000 in that unit.
-            var limit = new TestParameter { Name = "Pressure Limit", DataType = DataType.Float32, Value = new ParameterValue(10000.0) };
+            var limit = new ParameterTest { Name = "Pressure Limit", DataType = DataType.Float32, Value = new ParameterValue(10000.0) };
             var table = new WorkingPointTableViewModel(1000, limit);
             table.InsertRow(0);
             WorkingPointViewModel point = table.WorkingPoints.Single();
