@@ -1,14 +1,16 @@
 using System;
 using System.IO;
 using QuavoVik.Data;
+using QuavoVik.Tests.Main.Dialogs8;
 using Xunit;
 
 namespace QuavoVik.Tests.Main
 {
     /// <summary>
     /// The user settings files go to the application data folder, which XDG_CONFIG_HOME points at a
-    /// temporary folder here.
+    /// temporary folder here while no other test runs.
     /// </summary>
+    [Collection(WorkingPointTableTests.Name)]
     public class SettingsFilesTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());

@@ -15,7 +15,7 @@ namespace QuavoVik.Tests.Main.Dialogs8
     [Collection(Name)]
     public class WorkingPointTableTests
     {
-        public const string Name = "Working point table file";
+        public const string Name = "Application data folder";
 
         [CollectionDefinition(Name, DisableParallelization = true)]
         public class FileCollection
