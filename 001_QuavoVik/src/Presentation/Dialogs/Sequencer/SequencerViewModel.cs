@@ -40,7 +40,7 @@ namespace QuavoVik.Presentation.Dialogs.Sequencer
 
         private static ValueFormat _valueFormat;
         /// <summary>
-        /// DuDl1 is the format only until a user or the worker changes it; after that the last
+        /// Hexadecimal is the format until a user or the worker changes it; after that the last
         /// format is kept for the rest of the process.
         /// </summary>
         static SequencerViewModel() { _data = new SequenceData(); _valueFormat = ValueFormat.Hexadecimal; }
