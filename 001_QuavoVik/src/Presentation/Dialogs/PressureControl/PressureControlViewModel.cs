@@ -48,11 +48,7 @@ namespace QuavoVik.Presentation.Dialogs.PressureControl
             _timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
             _timer.Tick += Timer_OnTick;
             _timer.Start();
-
-            SerialNumber = device.GetSerialNumber();
         }
-
-        public string SerialNumber { get; private set; }
 
         public EnumEditorViewModel ControllerSelector { get; private set; }
 
