@@ -14,6 +14,7 @@ namespace QuavoVik.Communication.Protocol
     internal class CommunicationProtocol : ICommunication
     {
         private readonly CommunicationStrategy _communication;
+        private int _index;
 
         public CommunicationProtocol(CommunicationStrategy communication)
         {
@@ -22,6 +23,7 @@ namespace QuavoVik.Communication.Protocol
 
         public void Connect(int index)
         {
+            _index = index;
             _communication.Connect(index);
         }
 
@@ -196,9 +198,8 @@ namespace QuavoVik.Communication.Protocol
 
         public void RestartDevice()
         {
-            // Connect is called again with index 0 before restarting, whatever device was opened
-            // before.
-            _communication.Connect(0);
+            // Connect again to the device that was opened before restarting it.
+            _communication.Connect(_index);
             _communication.RestartDevice();
         }
 

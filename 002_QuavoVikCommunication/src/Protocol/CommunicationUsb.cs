@@ -34,6 +34,7 @@ namespace QuavoVik.Communication.Protocol
                 throw new DeviceException("No USB Device found");
             }
 
+            Disconnect();
             _deviceHandle = ThidApi.OpenDeviceByIndex((uint)index);
             _packetOut = new UsbPacket();
             _packetIn = new UsbPacket();
