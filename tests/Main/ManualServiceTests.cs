@@ -1,4 +1,8 @@
 using System;
+using System.Configuration;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using QuavoVik.Presentation.Dialogs.Manual;
 using Xunit;
 
@@ -18,6 +22,29 @@ namespace QuavoVik.Tests.Main
             Assert.True(service.GetVersion("v4-20") > service.GetVersion("v419"));
             Assert.Null(service.GetVersion("vx"));
             Assert.Null(service.GetVersion("help"));
+        }
+
+        [Fact]
+        public void OnlineVersionIsReadFromTheFileNameAtTheConfiguredAddress()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string prefix = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+            free.Stop();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(prefix);
+                listener.Start();
+                listener.BeginGetContext(result => listener.EndGetContext(result).Response.Close(), null);
+                ConfigurationManager.AppSettings["ManualUrl"] = prefix + "CPA_Manual_v4-20.zip";
+                var service = new ManualService();
+
+                string fileName = service.GetFileNameFromWebServer();
+
+                Version online = service.GetVersion(Path.GetFileNameWithoutExtension(fileName));
+                Assert.Equal(new Version(4, 20), online);
+                Assert.True(online.CompareTo(service.GetInstalledVersion()) > 0);
+            }
         }
     }
 }

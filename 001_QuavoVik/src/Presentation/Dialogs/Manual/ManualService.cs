@@ -1,6 +1,7 @@
 namespace QuavoVik.Presentation.Dialogs.Manual
 {
     using System;
+    using System.Configuration;
     using System.Linq;
     using System.Net;
     using System.IO;
@@ -14,9 +15,12 @@ namespace QuavoVik.Presentation.Dialogs.Manual
     internal class ManualService
     {
         /// <summary>
-        /// URL to the manual download
+        /// URL to the manual download, the ManualUrl setting of the config file
         /// </summary>
-        private const string Url = "https://www.manuals.example/downloads/file/12983/44ea7e3818dc711ee2040c1d6a00ca274d7d1432";
+        private static string Url
+        {
+            get { return ConfigurationManager.AppSettings["ManualUrl"]; }
+        }
 
         /// <summary>
         /// Folder for the manual

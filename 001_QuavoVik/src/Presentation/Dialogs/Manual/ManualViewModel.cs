@@ -143,7 +143,7 @@ namespace QuavoVik.Presentation.Dialogs.Manual
                 {
                     _onlineUpdateCommand = new BaseCommand(
                         OnlineUpdate,
-                        canExecute => { return true; });
+                        canExecute => { return UpdateAvailableVisibility == Visibility.Visible; });
                 }
 
                 return _onlineUpdateCommand;
