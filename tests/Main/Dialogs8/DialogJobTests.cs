@@ -25,6 +25,8 @@ namespace QuavoVik.Tests.Main.Dialogs8
         private const uint TargetPosition = 0x11020000;
         private const uint TargetPressure = 0x07020000;
         private const uint StatusMembers = 0x1E010102;
+        private const uint PositionControlsVisible = 0x1E010401;
+        private const uint PreAction = 0x1E010404;
 
         private readonly SimulatedDevice _simulator;
         private readonly IDevice _device;
@@ -73,6 +75,31 @@ namespace QuavoVik.Tests.Main.Dialogs8
             tree.UpdateStatus(true);
             Assert.True(node.IsVisible);
             _simulator.SetState(TargetPosition, (int)ParameterState.VisibleAll);
+        }
+
+        [Fact]
+        public void ParametersEditorSavesAGroupStartingWithAnArrayAndNothingForAnEmptyOne()
+        {
+            IParameterTree parameterTree = _device.GetParameterTree();
+            Func<string[], IParameterTreeItem> group = names => names.Aggregate((IParameterTreeItem)null, (parent, name) => parameterTree.GetChildren(parent).Single(item => item.Name == name));
+            var settings = new EditorSettings(_device, false, false);
+            // With its Visible entry hidden, the Position Controls group starts with its two arrays.
+            _simulator.SetState(PositionControlsVisible, (int)ParameterState.NotVisible);
+            _device.CheckForParameterStatusUpdates();
+            var editor = new ParameterEditorViewModel(_device, group(new[] { "Display", "Elements", "Position Controls" }), false, settings);
+            _simulator.SetState(PositionControlsVisible, (int)ParameterState.VisibleAll);
+            Assert.Equal("<Array>", ((TreeItemViewModel)editor.ParameterViewModels.First()).Text);
+            var preAction = (Presentation.Controls.ParameterEditor.EnumEditorViewModel)editor.ParameterViewModels.Last();
+            preAction.SelectedItem = preAction.Items.Last();
+            // As the Return key does.
+            editor.SaveCommand.Execute(null);
+            Assert.Equal(true, _simulator.GetValue(PreAction));
+            _simulator.SetValue(PreAction, false);
+
+            // Both number formats are hidden, so the Number group has no editors.
+            var empty = new ParameterEditorViewModel(_device, group(new[] { "Parameter", "String Format", "Number" }), false, settings);
+            Assert.Empty(empty.ParameterViewModels);
+            empty.SaveCommand.Execute(null);
         }
 
         [Fact]

@@ -19,6 +19,7 @@ namespace QuavoVik.Presentation.Controls.ParameterEditor
         private readonly EditorSettings _editorSettings;
 
         private BaseCommand _saveCommand;
+        private bool _isArrayLayout;
 
         public ParameterEditorViewModel(IDevice device, IParameterTreeItem selectedTreeItem, bool showAll, EditorSettings editorSettings)
         {
@@ -32,18 +33,17 @@ namespace QuavoVik.Presentation.Controls.ParameterEditor
             // The per-element layout is used only when the one visible entry is the selected
             // parameter itself and is a non-string array; a string's element count is its length,
             // so it stays one text editor.
-            bool handled = false;
             if (parameters.Count == 1)
             {
                 IParameter parameter = parameters.First().Parameter;
                 if (parameter != null && parameter.NumberOfElements > 1 && parameter.DataType != DataType.String && parameter == selectedTreeItem.Parameter)
                 {
                     CreateArrayViewModels(parameter);
-                    handled = true;
+                    _isArrayLayout = true;
                 }
             }
 
-            if (! handled)
+            if (! _isArrayLayout)
             {
                 CreateViewModels(parameters);
             }
@@ -182,13 +182,12 @@ namespace QuavoVik.Presentation.Controls.ParameterEditor
         }
 
         /// <summary>
-        /// Reads the first editor's parameter, so it expects at least one editor; an array layout
-        /// is recognised by the same test the constructor uses.
+        /// Writes the array whole when the constructor built the array layout, otherwise the
+        /// changed editors; with no editors nothing is written.
         /// </summary>
         private void Save(object args)
         {
-            IParameter parameter = _viewModels.First().Parameter;
-            if (parameter != null && parameter.NumberOfElements > 1 && parameter.DataType != DataType.String)
+            if (_isArrayLayout)
             {
                 WriteArrayParameter();
             }
