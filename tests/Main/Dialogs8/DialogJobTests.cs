@@ -9,6 +9,7 @@ using QuavoVik.DeviceSimulator;
 using QuavoVik.Presentation.Controls.ParameterEditor;
 using QuavoVik.Presentation.Controls.ParameterList;
 using QuavoVik.Presentation.Controls.ParameterTree;
+using QuavoVik.Presentation.Controls.ValveButtons;
 using QuavoVik.Presentation.Controls.Wizards;
 using QuavoVik.Presentation.Dialogs;
 using Xunit;
@@ -17,7 +18,7 @@ namespace QuavoVik.Tests.Main.Dialogs8
 {
     /// <summary>
     /// The parameter, status content and pressure dialogs' jobs through their tree, list and
-    /// editor view models, down to the device stand-in's table.
+    /// editor view models, and the main window's valve buttons, down to the device stand-in's table.
     /// </summary>
     [Collection(DeviceCollection.Name)]
     public class DialogJobTests : IDisposable
@@ -25,6 +26,7 @@ namespace QuavoVik.Tests.Main.Dialogs8
         private const uint TargetPosition = 0x11020000;
         private const uint TargetPressure = 0x07020000;
         private const uint StatusMembers = 0x1E010102;
+        private const uint ControlMode = 0x0F020000;
         private const uint PositionControlsVisible = 0x1E010401;
         private const uint PreAction = 0x1E010404;
 
@@ -117,6 +119,16 @@ namespace QuavoVik.Tests.Main.Dialogs8
             list.RemoveCommand.Execute(null);
             Assert.Equal(0u, _simulator.GetValue(StatusMembers, 3));
             Assert.Equal(4, list.ParameterList.Count());
+        }
+
+        [Fact]
+        public void ValveButtonWritesItsControlModeValue()
+        {
+            var buttons = new ValveButtonsViewModel(_device);
+            // As the main window's Close button does.
+            buttons.ButtonCommand.Execute(buttons.Buttons.Single(button => button.Name == "Close"));
+            Assert.Equal((byte)3, _simulator.GetValue(ControlMode));
+            _simulator.SetValue(ControlMode, 2);
         }
 
         [Fact]

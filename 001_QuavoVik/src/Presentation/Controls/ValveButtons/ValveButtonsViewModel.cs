@@ -10,8 +10,9 @@ using QuavoVik.Presentation.ViewModels;
 namespace QuavoVik.Presentation.Controls.ValveButtons
 {
     /// <summary>
-    /// One button per member of the buttons display element, such as open, close and hold; a
-    /// press writes 1 to the member.
+    /// One button per enum value of each member of the buttons display element, such as Homing,
+    /// Position and Close, writing that value; a member without enum values has one button that
+    /// writes 1.
     /// </summary>
     internal class ValveButtonsViewModel : BaseViewModel
     {
@@ -22,17 +23,21 @@ namespace QuavoVik.Presentation.Controls.ValveButtons
         public ValveButtonsViewModel(IDevice device)
         {
             _device = device;
-            Buttons = device.GetDisplayElement(DisplayElementType.Buttons).Parameters.Where(item => item != null).ToList();
+            Buttons = device.GetDisplayElement(DisplayElementType.Buttons).Parameters.Where(item => item != null)
+                .SelectMany(item => item.EnumValues != null
+                    ? item.EnumValues.Select(value => new ValveButtonViewModel(item, value.Name, value.Value))
+                    : new[] { new ValveButtonViewModel(item, item.Name, 1) })
+                .ToList();
         }
 
-        public IEnumerable<IParameter> Buttons { get; private set; }
+        public IEnumerable<ValveButtonViewModel> Buttons { get; private set; }
 
         /// <summary>
-        /// The command parameter is the member to write.
+        /// The command parameter is the button pressed.
         /// </summary>
         public ICommand ButtonCommand
         {
-            get { return _buttonCommand = _buttonCommand ?? new BaseCommand(obj => _device.Write((IParameter)obj, new ParameterValue(1))); }
+            get { return _buttonCommand = _buttonCommand ?? new BaseCommand(obj => _device.Write(((ValveButtonViewModel)obj).Parameter, new ParameterValue(((ValveButtonViewModel)obj).Value))); }
         }
 
         /// <summary>
