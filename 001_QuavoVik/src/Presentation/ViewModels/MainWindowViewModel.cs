@@ -86,8 +86,6 @@ namespace QuavoVik.Presentation.ViewModels
                 // device state before any change event arrives.
                 UpdateAccessMode();
                 _device.ControlModeChanged += Device_OnControlModeChanged;
-                // UpdateControlMode calls the status view model without a null check, so the
-                // Status element has to be visible when connected.
                 UpdateControlMode();
                 _device.ParameterChanged += Device_OnParameterChanged;
             }
@@ -380,7 +378,10 @@ namespace QuavoVik.Presentation.ViewModels
             // A null brush clears the error highlight, so leaving error mode restores the default
             // backgrounds.
             controlErrorBrush = _device.IsErrorControlMode() ? (Brush)Application.Current.Resources["ErrorControlMode"] : null;
-            _valveStatusViewModel.SetErrorBackground(controlErrorBrush);
+            if (_valveStatusViewModel != null)
+            {
+                _valveStatusViewModel.SetErrorBackground(controlErrorBrush);
+            }
             _navigationViewModel.ErrorBackground = controlErrorBrush;
             _toolbarButtonHelp.Background = controlErrorBrush;
         }
