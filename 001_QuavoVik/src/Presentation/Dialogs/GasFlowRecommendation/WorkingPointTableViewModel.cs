@@ -193,7 +193,7 @@ namespace QuavoVik.Presentation.Dialogs.GasFlowRecommendation
 
         public void InsertRow(int index)
         {
-            _workingPoints.Insert(index, new WorkingPointViewModel());
+            _workingPoints.Insert(index < 0 ? _workingPoints.Count : index, new WorkingPointViewModel());
         }
     }
 }
