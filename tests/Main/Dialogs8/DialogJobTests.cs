@@ -9,6 +9,7 @@ using QuavoVik.DeviceSimulator;
 using QuavoVik.Presentation.Controls.ParameterEditor;
 using QuavoVik.Presentation.Controls.ParameterList;
 using QuavoVik.Presentation.Controls.ParameterTree;
+using QuavoVik.Presentation.Controls.ValveButtons;
 using QuavoVik.Presentation.Controls.Wizards;
 using QuavoVik.Presentation.Dialogs;
 using Xunit;
@@ -17,7 +18,7 @@ namespace QuavoVik.Tests.Main.Dialogs8
 {
     /// <summary>
     /// The parameter, status content and pressure dialogs' jobs through their tree, list and
-    /// editor view models, down to the device stand-in's table.
+    /// editor view models, and the main window's valve buttons, down to the device stand-in's table.
     /// </summary>
     [Collection(DeviceCollection.Name)]
     public class DialogJobTests : IDisposable
@@ -25,6 +26,9 @@ namespace QuavoVik.Tests.Main.Dialogs8
         private const uint TargetPosition = 0x11020000;
         private const uint TargetPressure = 0x07020000;
         private const uint StatusMembers = 0x1E010102;
+        private const uint ControlMode = 0x0F020000;
+        private const uint PositionControlsVisible = 0x1E010401;
+        private const uint PreAction = 0x1E010404;
 
         private readonly SimulatedDevice _simulator;
         private readonly IDevice _device;
@@ -76,6 +80,31 @@ namespace QuavoVik.Tests.Main.Dialogs8
         }
 
         [Fact]
+        public void ParametersEditorSavesAGroupStartingWithAnArrayAndNothingForAnEmptyOne()
+        {
+            IParameterTree parameterTree = _device.GetParameterTree();
+            Func<string[], IParameterTreeItem> group = names => names.Aggregate((IParameterTreeItem)null, (parent, name) => parameterTree.GetChildren(parent).Single(item => item.Name == name));
+            var settings = new EditorSettings(_device, false, false);
+            // With its Visible entry hidden, the Position Controls group starts with its two arrays.
+            _simulator.SetState(PositionControlsVisible, (int)ParameterState.NotVisible);
+            _device.CheckForParameterStatusUpdates();
+            var editor = new ParameterEditorViewModel(_device, group(new[] { "Display", "Elements", "Position Controls" }), false, settings);
+            _simulator.SetState(PositionControlsVisible, (int)ParameterState.VisibleAll);
+            Assert.Equal("<Array>", ((TreeItemViewModel)editor.ParameterViewModels.First()).Text);
+            var preAction = (Presentation.Controls.ParameterEditor.EnumEditorViewModel)editor.ParameterViewModels.Last();
+            preAction.SelectedItem = preAction.Items.Last();
+            // As the Return key does.
+            editor.SaveCommand.Execute(null);
+            Assert.Equal(true, _simulator.GetValue(PreAction));
+            _simulator.SetValue(PreAction, false);
+
+            // Both number formats are hidden, so the Number group has no editors.
+            var empty = new ParameterEditorViewModel(_device, group(new[] { "Parameter", "String Format", "Number" }), false, settings);
+            Assert.Empty(empty.ParameterViewModels);
+            empty.SaveCommand.Execute(null);
+        }
+
+        [Fact]
         public void StatusContentWritesTheMemberSlots()
         {
             IDisplayElement status = _device.GetDisplayElement(DisplayElementType.ValveStatus);
@@ -90,6 +119,16 @@ namespace QuavoVik.Tests.Main.Dialogs8
             list.RemoveCommand.Execute(null);
             Assert.Equal(0u, _simulator.GetValue(StatusMembers, 3));
             Assert.Equal(4, list.ParameterList.Count());
+        }
+
+        [Fact]
+        public void ValveButtonWritesItsControlModeValue()
+        {
+            var buttons = new ValveButtonsViewModel(_device);
+            // As the main window's Close button does.
+            buttons.ButtonCommand.Execute(buttons.Buttons.Single(button => button.Name == "Close"));
+            Assert.Equal((byte)3, _simulator.GetValue(ControlMode));
+            _simulator.SetValue(ControlMode, 2);
         }
 
         [Fact]
