@@ -70,6 +70,10 @@ namespace QuavoVik.Presentation.Dialogs
                     return "CSV files (*.csv)|*.csv";
                 case FileDialogType.Manual:
                     return "Zip files (*.zip)|*.zip";
+                case FileDialogType.ChartAnalyzer:
+                    return "Text files (*.txt)|*.txt|PNG files (*.png)|*.png|JPEG files (*.jpg)|*.jpg|Bitmap files (*.bmp)|*.bmp";
+                case FileDialogType.Sequencer:
+                    return "Sequencer files (*.seq)|*.seq|Text files (*.txt)|*.txt";
                 default:
                     return "Text files (*.txt)|*.txt";
             }
