@@ -21,9 +21,9 @@ namespace C1.WPF.C1Chart
     }
 
     /// <summary>
-    /// Chart control. A drag with the left mouse button is a chart action: pressing raises
-    /// ActionEnter, releasing lets each action of Actions work on the dragged rectangle and then
-    /// raises ActionLeave.
+    /// Chart control. A drag with the left mouse button is a chart action: moving the pressed mouse
+    /// beyond the system's drag distance raises ActionEnter, releasing lets each action of Actions
+    /// work on the dragged rectangle and then raises ActionLeave. A click without a drag is none.
     /// </summary>
     public class C1Chart : Control, INotifyPropertyChanged
     {
@@ -36,6 +36,7 @@ namespace C1.WPF.C1Chart
         private readonly ActionCollection _actions = new ActionCollection();
         private ChartView _view;
         private Point? _actionStart;
+        private bool _dragging;
         private int _updateCount;
 
         public event EventHandler ActionEnter;
@@ -120,7 +121,21 @@ namespace C1.WPF.C1Chart
             if (_actions.Count > 0 && CaptureMouse())
             {
                 _actionStart = e.GetPosition(this);
-                ActionEnter?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            if (_actionStart != null && !_dragging)
+            {
+                Vector moved = e.GetPosition(this) - _actionStart.Value;
+                if (Math.Abs(moved.X) > SystemParameters.MinimumHorizontalDragDistance
+                    || Math.Abs(moved.Y) > SystemParameters.MinimumVerticalDragDistance)
+                {
+                    _dragging = true;
+                    ActionEnter?.Invoke(this, EventArgs.Empty);
+                }
             }
         }
 
@@ -132,11 +147,15 @@ namespace C1.WPF.C1Chart
                 Point start = _actionStart.Value;
                 _actionStart = null;
                 ReleaseMouseCapture();
-                foreach (ZoomAction action in _actions)
+                if (_dragging)
                 {
-                    action.Zoom(this, start, e.GetPosition(this));
+                    _dragging = false;
+                    foreach (ZoomAction action in _actions)
+                    {
+                        action.Zoom(this, start, e.GetPosition(this));
+                    }
+                    ActionLeave?.Invoke(this, EventArgs.Empty);
                 }
-                ActionLeave?.Invoke(this, EventArgs.Empty);
             }
         }
     }
@@ -146,7 +165,8 @@ namespace C1.WPF.C1Chart
     }
 
     /// <summary>
-    /// Zooms every axis to the dragged rectangle.
+    /// Zooms the view's X axis and main Y axis to the dragged rectangle; any further axis is left
+    /// to the program.
     /// </summary>
     public class ZoomAction
     {
@@ -154,17 +174,8 @@ namespace C1.WPF.C1Chart
         {
             double width = chart.ActualWidth;
             double height = chart.ActualHeight;
-            foreach (Axis axis in chart.View.Axes)
-            {
-                if (axis.AxisType == AxisType.X)
-                {
-                    axis.Zoom(Math.Min(start.X, end.X) / width, Math.Max(start.X, end.X) / width);
-                }
-                else
-                {
-                    axis.Zoom(1 - Math.Max(start.Y, end.Y) / height, 1 - Math.Min(start.Y, end.Y) / height);
-                }
-            }
+            chart.View.AxisX.Zoom(Math.Min(start.X, end.X) / width, Math.Max(start.X, end.X) / width);
+            chart.View.AxisY.Zoom(1 - Math.Max(start.Y, end.Y) / height, 1 - Math.Min(start.Y, end.Y) / height);
         }
     }
 
