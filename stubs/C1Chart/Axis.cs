@@ -1,7 +1,10 @@
 // Stand-in for the chart axis of the ComponentOne WPF chart library (C1.WPF.C1Chart), which no
-// registry serves. It scales nothing by itself: the actual limits are those set in Min and Max.
+// registry serves. Its actual limits are those set in Min and Max; a limit not set is taken from
+// the data the chart draws against the axis. It is linear whatever LogBase says.
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
@@ -21,15 +24,16 @@ namespace C1.WPF.C1Chart
 
     /// <summary>
     /// Chart axis. Of the full span from ActualMin to ActualMax, Scale is the visible part (1 shows
-    /// all) and Value places that part from the start (0) to the end (1) of the span.
+    /// all) and Value places that part from the start (0) to the end (1) of the span. A change of
+    /// Min, Max, Scale or Value redraws the chart.
     /// </summary>
     public class Axis : FrameworkElement
     {
         public static readonly DependencyProperty MinProperty = DependencyProperty.Register(
-            "Min", typeof(double), typeof(Axis), new PropertyMetadata(double.NaN));
+            "Min", typeof(double), typeof(Axis), new PropertyMetadata(double.NaN, OnLimitChanged));
 
         public static readonly DependencyProperty MaxProperty = DependencyProperty.Register(
-            "Max", typeof(double), typeof(Axis), new PropertyMetadata(double.NaN));
+            "Max", typeof(double), typeof(Axis), new PropertyMetadata(double.NaN, OnLimitChanged));
 
         /// <summary>
         /// NaN gives a linear axis.
@@ -42,6 +46,11 @@ namespace C1.WPF.C1Chart
 
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             "ItemsSource", typeof(IEnumerable), typeof(Axis));
+
+        private double _scale = 1;
+        private double _value;
+        private double _dataMin = double.NaN;
+        private double _dataMax = double.NaN;
 
         public double Min
         {
@@ -88,13 +97,29 @@ namespace C1.WPF.C1Chart
 
         public AxisPosition Position { get; set; }
 
-        public double ActualMin => Min;
+        public double ActualMin => double.IsNaN(Min) ? _dataMin : Min;
 
-        public double ActualMax => Max;
+        public double ActualMax => double.IsNaN(Max) ? _dataMax : Max;
 
-        public double Scale { get; set; } = 1;
+        public double Scale
+        {
+            get { return _scale; }
+            set
+            {
+                _scale = value;
+                Redraw();
+            }
+        }
 
-        public double Value { get; set; }
+        public double Value
+        {
+            get { return _value; }
+            set
+            {
+                _value = value;
+                Redraw();
+            }
+        }
 
         /// <summary>
         /// The smallest Scale that a zoom action may give.
@@ -104,6 +129,38 @@ namespace C1.WPF.C1Chart
         private double VisibleRange => (ActualMax - ActualMin) * Scale;
 
         private double VisibleMin => ActualMin + Value * (ActualMax - ActualMin - VisibleRange);
+
+        /// <summary>
+        /// Where a value lies in the visible part: 0 at its start, 1 at its end.
+        /// </summary>
+        internal double ToVisibleFraction(double value)
+        {
+            return (value - VisibleMin) / VisibleRange;
+        }
+
+        /// <summary>
+        /// Keeps the smallest and largest finite value drawn against the axis, for a Min or Max
+        /// that is not set; the values are read only then.
+        /// </summary>
+        internal void SetDataRange(IEnumerable<double> values)
+        {
+            if (double.IsNaN(Min) || double.IsNaN(Max))
+            {
+                List<double> finite = values.Where(double.IsFinite).ToList();
+                _dataMin = finite.Count > 0 ? finite.Min() : double.NaN;
+                _dataMax = finite.Count > 0 ? finite.Max() : double.NaN;
+            }
+        }
+
+        private static void OnLimitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((Axis)d).Redraw();
+        }
+
+        private void Redraw()
+        {
+            ((Parent as ChartView)?.Parent as C1Chart)?.Redraw();
+        }
 
         /// <summary>
         /// Maps a point of the chart to data: X on the view's X axis, Y on this axis.

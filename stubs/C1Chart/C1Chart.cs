@@ -1,10 +1,12 @@
 // Stand-in for the chart control of the ComponentOne WPF chart library (C1.WPF.C1Chart), which no
-// registry serves. It keeps what is set on it and raises the events that the program handles, but
-// draws no series.
+// registry serves. It keeps what is set on it, raises the events that the program handles and
+// draws each series as a line; it draws no markers, labels, grid or legend.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -101,18 +103,132 @@ namespace C1.WPF.C1Chart
             }
         }
 
+        /// <summary>
+        /// Draws again, unless an update holds drawing back.
+        /// </summary>
+        internal void Redraw()
+        {
+            if (_updateCount == 0)
+            {
+                InvalidateVisual();
+            }
+        }
+
         private static void OnChartPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var chart = (C1Chart)d;
+            if (e.OldValue is ChartData oldData)
+            {
+                oldData.DataChanged -= chart.Data_DataChanged;
+            }
+            if (e.NewValue is ChartData newData)
+            {
+                newData.DataChanged += chart.Data_DataChanged;
+            }
+            chart.Redraw();
             chart.PropertyChanged?.Invoke(chart, new PropertyChangedEventArgs(e.Property.Name));
         }
 
+        private void Data_DataChanged(object sender, EventArgs e)
+        {
+            Redraw();
+        }
+
         /// <summary>
-        /// Fills the plot area, so that the mouse finds the chart.
+        /// Fills the plot area, so that the mouse finds the chart, and draws each series of Data as
+        /// a line against the X axis and its Y axis: the view's Y axis, or the axis its AxisY names.
+        /// WPF draws again when the size changes.
         /// </summary>
         protected override void OnRender(DrawingContext drawingContext)
         {
-            drawingContext.DrawRectangle(Background ?? Brushes.Transparent, null, new Rect(RenderSize));
+            var area = new Rect(RenderSize);
+            drawingContext.DrawRectangle(Background ?? Brushes.Transparent, null, area);
+            if (Data == null || _view == null)
+            {
+                return;
+            }
+
+            var lines = Data.Children.OfType<XYDataSeries>()
+                .Select(series => new
+                {
+                    Series = series,
+                    AxisY = string.IsNullOrEmpty(series.AxisY)
+                        ? _view.AxisY
+                        : _view.Axes.FirstOrDefault(axis => axis.Name == series.AxisY),
+                    Points = ReadPoints(series)
+                })
+                .Where(line => line.AxisY != null)
+                .ToList();
+            _view.AxisX.SetDataRange(lines.SelectMany(line => line.Points).Select(point => point.X));
+            foreach (Axis axis in _view.Axes.Where(axis => axis != _view.AxisX))
+            {
+                axis.SetDataRange(lines.Where(line => line.AxisY == axis).SelectMany(line => line.Points).Select(point => point.Y));
+            }
+
+            drawingContext.PushClip(new RectangleGeometry(area));
+            foreach (var line in lines)
+            {
+                DrawLine(drawingContext, line.Series, line.Points, line.AxisY);
+            }
+            drawingContext.Pop();
+        }
+
+        /// <summary>
+        /// Pairs the X and Y values of a series in order; dates are taken as OLE Automation dates.
+        /// </summary>
+        private static List<Point> ReadPoints(XYDataSeries series)
+        {
+            var points = new List<Point>();
+            if (series.XValuesSource != null && series.ValuesSource != null)
+            {
+                IEnumerator x = series.XValuesSource.GetEnumerator();
+                IEnumerator y = series.ValuesSource.GetEnumerator();
+                while (x.MoveNext() && y.MoveNext())
+                {
+                    points.Add(new Point(ToDouble(x.Current), ToDouble(y.Current)));
+                }
+            }
+            return points;
+        }
+
+        private static double ToDouble(object value)
+        {
+            return value is DateTime time ? time.ToOADate() : Convert.ToDouble(value);
+        }
+
+        /// <summary>
+        /// A point that is not a finite number on the chart, such as a missing (NaN) sample, breaks
+        /// the line.
+        /// </summary>
+        private void DrawLine(DrawingContext drawingContext, XYDataSeries series, List<Point> points, Axis axisY)
+        {
+            var geometry = new StreamGeometry();
+            using (StreamGeometryContext context = geometry.Open())
+            {
+                bool broken = true;
+                foreach (Point point in points)
+                {
+                    var shown = new Point(
+                        _view.AxisX.ToVisibleFraction(point.X) * ActualWidth,
+                        (1 - axisY.ToVisibleFraction(point.Y)) * ActualHeight);
+                    if (!double.IsFinite(shown.X) || !double.IsFinite(shown.Y))
+                    {
+                        broken = true;
+                    }
+                    else if (broken)
+                    {
+                        context.BeginFigure(shown, false, false);
+                        broken = false;
+                    }
+                    else
+                    {
+                        context.LineTo(shown, true, false);
+                    }
+                }
+            }
+            geometry.Freeze();
+            var pen = new Pen(series.ConnectionStroke, series.ConnectionStrokeThickness) { LineJoin = PenLineJoin.Round };
+            drawingContext.DrawGeometry(null, pen, geometry);
         }
 
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
@@ -185,7 +301,7 @@ namespace C1.WPF.C1Chart
             "OptimizationRadius", typeof(double), typeof(LineAreaOptions));
 
         /// <summary>
-        /// Kept only: the stand-in draws no lines to optimize.
+        /// Kept only: the stand-in draws every point of a line.
         /// </summary>
         public static void SetOptimizationRadius(DependencyObject element, double value)
         {

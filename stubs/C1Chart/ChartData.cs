@@ -16,7 +16,7 @@ namespace C1.WPF.C1Chart
 
     /// <summary>
     /// The series of a chart. DataChanged is raised when a series is added or removed and when
-    /// the values of a series are replaced.
+    /// the values or the line brush of a series are replaced.
     /// </summary>
     public class ChartData
     {
@@ -55,6 +55,8 @@ namespace C1.WPF.C1Chart
 
     public class DataSeries
     {
+        private Brush _connectionStroke;
+
         /// <summary>
         /// Name of the Y axis the series belongs to; empty for the view's Y axis.
         /// </summary>
@@ -62,7 +64,15 @@ namespace C1.WPF.C1Chart
 
         public string Label { get; set; }
 
-        public Brush ConnectionStroke { get; set; }
+        public Brush ConnectionStroke
+        {
+            get { return _connectionStroke; }
+            set
+            {
+                _connectionStroke = value;
+                OnDataChanged();
+            }
+        }
 
         public Brush SymbolStroke { get; set; }
 
