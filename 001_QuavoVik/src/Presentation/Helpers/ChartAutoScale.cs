@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using C1.WPF.C1Chart;
 using QuavoVik.Business.ValveData;
+using QuavoVik.Data;
 using QuavoVik.Presentation.Controls.Chart;
 
 namespace QuavoVik.Presentation.Helpers
@@ -14,6 +16,19 @@ namespace QuavoVik.Presentation.Helpers
     /// </remarks>
     internal class ChartAutoScale
     {
+        /// <summary>
+        /// Copies the range the chart actually drew into the settings, so the settings dialog opens
+        /// with the current limits. The settings of an auto-scaled axis, or of one a zoom marked as
+        /// fixed, hold older limits; those of a fixed axis hold the same.
+        /// </summary>
+        /// <param name="settings">Axis settings</param>
+        /// <param name="axis">Chart axis</param>
+        public static void StoreDrawnLimits(AxisSettings settings, Axis axis)
+        {
+            settings.Min = axis.ActualMin;
+            settings.Max = axis.ActualMax;
+        }
+
         /// <summary>
         /// Sets the axis limits based on the specified axis data series
         /// </summary>

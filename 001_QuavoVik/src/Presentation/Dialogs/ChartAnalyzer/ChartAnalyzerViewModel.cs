@@ -339,8 +339,15 @@ namespace QuavoVik.Presentation.Dialogs.ChartAnalyzer
 
         #region Settings
 
+        /// <summary>
+        /// The dialog opens with the limits the axes are drawn with, so OK without changes leaves
+        /// the view as it is.
+        /// </summary>
         private void ShowSettings()
         {
+            ChartAutoScale.StoreDrawnLimits(AxisX.AxisSettings, C1AxisX);
+            ChartAutoScale.StoreDrawnLimits(Axis1.AxisSettings, C1Axis1);
+            ChartAutoScale.StoreDrawnLimits(Axis2.AxisSettings, C1Axis2);
             var colors = _recordData.DataSeries.Select((series, index) => new ChartColorItemViewModel(
                 series.Name, series.Color, color => UpdateChartColor(index, color))).ToArray();
             var viewModel = new ChartAnalyzerSettingsViewModel(
