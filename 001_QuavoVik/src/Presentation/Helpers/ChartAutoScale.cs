@@ -18,8 +18,8 @@ namespace QuavoVik.Presentation.Helpers
     {
         /// <summary>
         /// Copies the range the chart actually drew into the settings, so the settings dialog opens
-        /// with the current limits. The settings of an auto-scaled axis, or of one a zoom marked as
-        /// fixed, hold older limits; those of a fixed axis hold the same.
+        /// with the current limits: those of an auto-scaled axis, or of one a zoom marked as fixed,
+        /// hold older ones.
         /// </summary>
         /// <param name="settings">Axis settings</param>
         /// <param name="axis">Chart axis</param>

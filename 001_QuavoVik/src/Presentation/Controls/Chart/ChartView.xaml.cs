@@ -1,6 +1,5 @@
 using C1.WPF.C1Chart;
 using QuavoVik.Data;
-using QuavoVik.Presentation.Helpers;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -32,13 +31,24 @@ namespace QuavoVik.Presentation.Controls.Chart
         }
 
         /// <summary>
-        /// Copies the range the chart actually drew into the settings, so the settings dialog opens
-        /// with the current limits. It expects index 0 for the left axis and index 1 for the right.
+        /// Copies the range the chart actually drew into auto-scaled settings, so the settings
+        /// dialog opens with the current limits. It expects index 0 for the left axis and index 1
+        /// for the right.
         /// </summary>
         private void RequestAxisSettings(AxisSettings[] settings)
         {
-            ChartAutoScale.StoreDrawnLimits(settings[0], AxisLeft);
-            ChartAutoScale.StoreDrawnLimits(settings[1], AxisRight);
+            // Store last used auto scale values
+            if (settings[0].AutoScale)
+            {
+                settings[0].Min = AxisLeft.ActualMin;
+                settings[0].Max = AxisLeft.ActualMax;
+            }
+
+            if (settings[1].AutoScale)
+            {
+                settings[1].Min = AxisRight.ActualMin;
+                settings[1].Max = AxisRight.ActualMax;
+            }
         }
 
         /// <summary>
