@@ -135,9 +135,9 @@ namespace QuavoVik.Tests.Communication
         [Fact]
         public void LearnDataWrittenFromFileIsReadBack()
         {
-            var values = Enumerable.Range(1, 8).Select(item => new ParameterValue((uint)item * 100)).ToArray();
+            var values = Enumerable.Range(1, 124).Select(item => new ParameterValue((uint)item * 100)).ToArray();
             _device.WriteLearnData(2, new ParameterValue(values));
-            Assert.Equal(800u, _simulator.GetValue(0x07501202, 7));
+            Assert.Equal(12400u, _simulator.GetValue(0x07501202, 123));
 
             LearnData learnData = _device.ReadLearnData();
             Assert.Equal(values.Select(item => item.ToUInt32()), learnData.LearnBanks[1].Data.Value.ToList().Select(item => item.ToUInt32()));

@@ -48,7 +48,7 @@ namespace QuavoVik.Tests.Update
             report.CreateReport(path);
 
             string[] lines = File.ReadAllLines(path);
-            Assert.Equal(new[] { "Device Information:", "Serial Number = SIM-0001", "Valve Series = 61", "Start-up Counter = " + _fixture.Device.GetValue(0x0F200100), "" }, lines[2..]);
+            Assert.Equal(new[] { "Device Information:", "Serial Number = SIM-0001", "Valve Series = Series 653", "Start-up Counter = " + _fixture.Device.GetValue(0x0F200100), "" }, lines[2..]);
             File.Delete(path);
         }
     }
