@@ -80,14 +80,15 @@ namespace QuavoVik.DeviceSimulator
 
         /// <summary>
         /// The id without its trailing zero bytes, as the tree and g: requests use it: 0x0F0B0000
-        /// gives 0x0F0B.
+        /// gives 0x0F0B. A zero byte right after a group's id stays, as the parameter's place in
+        /// that group: 0x06100000 gives 0x061000, beside the counters 0x061001..0x061003.
         /// </summary>
         public uint ShortId
         {
             get
             {
                 uint id = Id;
-                while ((id & 0xFF) == 0)
+                while ((id & 0xFF) == 0 && !ParameterTable.Groups.ContainsKey(id >> 8))
                 {
                     id >>= 8;
                 }

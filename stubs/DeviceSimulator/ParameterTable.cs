@@ -36,7 +36,7 @@ namespace QuavoVik.DeviceSimulator
 
         public static readonly Dictionary<uint, string> Groups = new Dictionary<uint, string>
         {
-            { 0x06, "Parameter" }, { 0x0602, "String Format" }, { 0x060201, "Number" }, { 0x0611, "Error Codes" },
+            { 0x06, "Parameter" }, { 0x0602, "String Format" }, { 0x060201, "Number" }, { 0x0610, "Update Mechanism" }, { 0x0611, "Error Codes" },
             { 0x07, "Pressure Control" }, { 0x0750, "Adaptive Learn" },
             { 0x075011, "Learn Bank 1" }, { 0x075012, "Learn Bank 2" }, { 0x075013, "Learn Bank 3" }, { 0x075014, "Learn Bank 4" },
             { 0x0F, "System" }, { 0x0F10, "Identification" }, { 0x0F1002, "Valve" }, { 0x0F20, "Statistics" }, { 0x0F50, "Service" },
@@ -82,7 +82,7 @@ namespace QuavoVik.DeviceSimulator
             {
                 new DeviceParameter(IntegerFormat, "Integer Format", UInt8, 0) { Enums = "0=Decimal,3=Hexadecimal", State = 0 },
                 new DeviceParameter(FloatFormat, "Float Format", UInt8, 0) { Enums = "0=Decimal,2=Hexadecimal", State = 0 },
-                new DeviceParameter(UpdateBitmap, "Update Mechanism", UInt32, 0) { Access = DeviceParameter.ReadOnly, Enums = "Bitmap0=State,1=Limits,2=Attributes" },
+                new DeviceParameter(UpdateBitmap, "Bitmap", UInt32, 0) { Access = DeviceParameter.ReadOnly, Enums = "Bitmap0=State,1=Limits,2=Attributes" },
                 new DeviceParameter(StateCounter, "State Counter", UInt32, 0),
                 new DeviceParameter(0x06100200, "Limit Counter", UInt32, 0),
                 new DeviceParameter(0x06100300, "Attribute Counter", UInt32, 0),

@@ -157,6 +157,7 @@ namespace QuavoVik.Tests.Communication
             Assert.Equal("Name;Value;", lines[1]);
             Assert.Contains("Position Control.Target Position;55.5;", lines);
             Assert.Contains("System.Access Mode;=\"Local\";", lines);
+            Assert.Contains(lines, line => line.StartsWith("Parameter.Update Mechanism.State Counter;"));
             Assert.Contains("Display.Elements.Position Controls.Button Values;[0]=0  [1]=50  [2]=100  ;", lines);
             Assert.DoesNotContain(lines, line => line.Contains("Integer Format"));
         }
