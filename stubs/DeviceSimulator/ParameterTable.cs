@@ -20,6 +20,7 @@ namespace QuavoVik.DeviceSimulator
         public const uint FloatFormat = 0x06020102;
         public const uint UpdateBitmap = 0x06100000;
         public const uint StateCounter = 0x06100100;
+        public const uint AccessMode = 0x0F0B0000;
         public const uint StartUpCounter = 0x0F200100;
         public const uint TaskCycleTime = 0x0F100220;
         public const uint ActualPosition = 0x11010000;
@@ -30,9 +31,11 @@ namespace QuavoVik.DeviceSimulator
         public const uint Timetick = 0x99010500;
 
         /// <summary>
-        /// Error codes of p: replies; their texts are the error strings 0x061101xx below.
+        /// Error codes of p: replies; their texts are the error strings 0x061101xx, 0x061102xx...
+        /// below, in this order. A write in Remote gets 0x50, the code 80 that 001 asks to change
+        /// to Local for.
         /// </summary>
-        public const int ErrorService = 1, ErrorParameter = 2, ErrorIndex = 3, ErrorReadOnly = 4, ErrorValue = 5, ErrorRange = 6;
+        public const int ErrorService = 1, ErrorParameter = 2, ErrorIndex = 3, ErrorReadOnly = 4, ErrorValue = 5, ErrorRange = 6, ErrorAccessMode = 0x50;
 
         public static readonly Dictionary<uint, string> Groups = new Dictionary<uint, string>
         {
@@ -96,7 +99,7 @@ namespace QuavoVik.DeviceSimulator
                 new DeviceParameter(0x07500800, "Pressure Limit", Float32, 500) { Options = DeviceParameter.ScaleGroupB, Min = 0, Max = 1000 },
                 new DeviceParameter(0x07501000, "Start Learn", Bool, false),
                 new DeviceParameter(0x07508000, "Delete All Learn Bank Data", Bool, false),
-                new DeviceParameter(0x0F0B0000, "Access Mode", UInt8, 0) { Enums = "0=Local,1=Remote,2=Locked" },
+                new DeviceParameter(AccessMode, "Access Mode", UInt8, 0) { Enums = "0=Local,1=Remote,2=Locked" },
                 new DeviceParameter(0x0F100100, "Serial Number", String, "SIM-0001") { Access = DeviceParameter.ReadOnly },
                 new DeviceParameter(0x0F100201, "Valve Series", UInt16, 653) { Access = DeviceParameter.ReadOnly, Enums = "28D=Series 653" },
                 new DeviceParameter(0x0F100202, "Valve Variant", UInt16, 0) { Access = DeviceParameter.ReadOnly, Enums = "0=Standard,1=Heated" },
@@ -149,11 +152,12 @@ namespace QuavoVik.DeviceSimulator
                 new DeviceParameter(0x99010200, "Task Is Running", Bool, true) { Access = DeviceParameter.ReadOnly },
                 new DeviceParameter(Timetick, "Timetick", UInt32, 0) { Access = DeviceParameter.ReadOnly }
             };
-            string[] errors = { "Unknown service", "Unknown parameter", "Index out of range", "Parameter is read-only", "Invalid value", "Value out of range" };
-            for (int code = 1; code <= errors.Length; code++)
+            int[] codes = { ErrorService, ErrorParameter, ErrorIndex, ErrorReadOnly, ErrorValue, ErrorRange, ErrorAccessMode };
+            string[] errors = { "Unknown service", "Unknown parameter", "Index out of range", "Parameter is read-only", "Invalid value", "Value out of range", "Wrong access mode" };
+            for (int index = 1; index <= errors.Length; index++)
             {
-                string text = code.ToString("X2") + " " + errors[code - 1];
-                table.Add(new DeviceParameter(0x06110000 + (uint)(code << 8), "Error " + code, String, text) { Access = DeviceParameter.ReadOnly, State = 0 });
+                string text = codes[index - 1].ToString("X2") + " " + errors[index - 1];
+                table.Add(new DeviceParameter(0x06110000 + (uint)(index << 8), "Error " + index, String, text) { Access = DeviceParameter.ReadOnly, State = 0 });
             }
             for (uint controller = 1; controller <= 4; controller++)
             {

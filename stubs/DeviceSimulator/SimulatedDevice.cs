@@ -317,6 +317,12 @@ namespace QuavoVik.DeviceSimulator
             {
                 return ParameterTable.ErrorReadOnly;
             }
+            // In Remote only the access mode itself and the connection's own parameters (group
+            // 0x06: string format, update counters) take a write.
+            if ((byte)Find(ParameterTable.AccessMode).Values[0] == 1 && parameter.Id != ParameterTable.AccessMode && Prefix(parameter.Id, 1) != 0x06)
+            {
+                return ParameterTable.ErrorAccessMode;
+            }
             try
             {
                 value = parameter.Parse(text, HexIntegers, HexFloats);

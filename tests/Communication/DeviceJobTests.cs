@@ -170,6 +170,18 @@ namespace QuavoVik.Tests.Communication
         }
 
         [Fact]
+        public void WriteInRemoteIsRefusedWithTheWrongAccessModeError()
+        {
+            _device.SetAccessMode(AccessMode.Remote);
+            var exception = Assert.Throws<CommunicationException>(() => _device.Write(_device.GetParameterFromId(TargetPosition), new ParameterValue(10f)));
+            _device.SetAccessMode(AccessMode.Local);
+
+            // The code that 001's error handling asks to change to Local for.
+            Assert.Equal(80, exception.ErrorCode);
+            Assert.Equal("[50] Wrong access mode", exception.Message);
+        }
+
+        [Fact]
         public void SilentDeviceGivesDeviceException()
         {
             uint startUpCounter = _device.GetStartUpCounter();
