@@ -135,9 +135,9 @@ namespace QuavoVik.Tests.Communication
         [Fact]
         public void LearnDataWrittenFromFileIsReadBack()
         {
-            var values = Enumerable.Range(1, 8).Select(item => new ParameterValue((uint)item * 100)).ToArray();
+            var values = Enumerable.Range(1, 124).Select(item => new ParameterValue((uint)item * 100)).ToArray();
             _device.WriteLearnData(2, new ParameterValue(values));
-            Assert.Equal(800u, _simulator.GetValue(0x07501202, 7));
+            Assert.Equal(12400u, _simulator.GetValue(0x07501202, 123));
 
             LearnData learnData = _device.ReadLearnData();
             Assert.Equal(values.Select(item => item.ToUInt32()), learnData.LearnBanks[1].Data.Value.ToList().Select(item => item.ToUInt32()));
@@ -157,6 +157,7 @@ namespace QuavoVik.Tests.Communication
             Assert.Equal("Name;Value;", lines[1]);
             Assert.Contains("Position Control.Target Position;55.5;", lines);
             Assert.Contains("System.Access Mode;=\"Local\";", lines);
+            Assert.Contains(lines, line => line.StartsWith("Parameter.Update Mechanism.State Counter;"));
             Assert.Contains("Display.Elements.Position Controls.Button Values;[0]=0  [1]=50  [2]=100  ;", lines);
             Assert.DoesNotContain(lines, line => line.Contains("Integer Format"));
         }
@@ -166,6 +167,18 @@ namespace QuavoVik.Tests.Communication
         {
             var exception = Assert.Throws<CommunicationException>(() => _device.Write(_device.GetParameterFromId(TargetPosition), new ParameterValue(150f)));
             Assert.Equal("[06] Value out of range", exception.Message);
+        }
+
+        [Fact]
+        public void WriteInRemoteIsRefusedWithTheWrongAccessModeError()
+        {
+            _device.SetAccessMode(AccessMode.Remote);
+            var exception = Assert.Throws<CommunicationException>(() => _device.Write(_device.GetParameterFromId(TargetPosition), new ParameterValue(10f)));
+            _device.SetAccessMode(AccessMode.Local);
+
+            // The code that 001's error handling asks to change to Local for.
+            Assert.Equal(80, exception.ErrorCode);
+            Assert.Equal("[50] Wrong access mode", exception.Message);
         }
 
         [Fact]
