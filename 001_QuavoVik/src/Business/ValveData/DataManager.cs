@@ -223,7 +223,8 @@ namespace QuavoVik.Business.ValveData
                 {
                     _isRecording = value;
                     // Recording implies running: a stopped chart is started (and cleared) first.
-                    if (_isRunning == false)
+                    // Stopping a recording leaves the chart as it is.
+                    if (_isRecording && _isRunning == false)
                     {
                         Start(); // start if not yet started
                     }
