@@ -46,6 +46,7 @@ namespace QuavoVik.Business.ValveData
 		/// </summary>
 		public RecordData(IDevice device, IValveData valveData)
 		{
+			_timeSeconds = new List<double>();
 			_dataSeries = valveData.DataSeries.ToList();
 
 			_parameterData = new List<ParameterData>();
