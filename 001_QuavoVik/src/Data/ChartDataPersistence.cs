@@ -550,6 +550,10 @@ namespace QuavoVik.Data
                 // read a line
                 int lineIndex = 1;
                 string line = sr.ReadLine();
+                // Each appended recording brings its own series and rows with values for those
+                // alone, so a series gets NaN at the times of the other recordings.
+                int earlierSeriesCount = 0;
+                bool hasValues = false;
                 while (line != null)
                 {
                     try
@@ -559,13 +563,24 @@ namespace QuavoVik.Data
                         switch (items[0])
                         {
                             case TagOverlayData:
+                                if (hasValues)
+                                {
+                                    earlierSeriesCount = _recordData.DataSeries.Count;
+                                    hasValues = false;
+                                }
                                 LoadDataSeries(items);
+                                foreach (var time in _recordData.TimeSeconds)
+                                {
+                                    _recordData.DataSeries.Last().Values.Add(double.NaN);
+                                }
                                 break;
 
                             case TagOverlayValue:
                                 // The tag column is dropped so the row has the same shape as a
-                                // chart value row.
-                                LoadValues(items.Skip(1).ToArray());
+                                // chart value row; the earlier recordings' series follow the time.
+                                hasValues = true;
+                                var values = Enumerable.Repeat("NaN", earlierSeriesCount).Concat(items.Skip(2));
+                                LoadValues(items.Skip(1).Take(1).Concat(values).ToArray());
                                 break;
                         }
                     }
