@@ -31,6 +31,8 @@ namespace QuavoVik.Data
                 Delete();
             }
             string filePath = GetTempFilePath(name);
+            // The open file is closed, and so written out, before the next one starts.
+            Close();
             _streamWriter = new StreamWriter(filePath, false);
             _files.Add(filePath);
             return _streamWriter;
