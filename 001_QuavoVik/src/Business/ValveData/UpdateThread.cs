@@ -121,8 +121,8 @@ namespace QuavoVik.Business.ValveData
                     CheckForParameterStatusUpdates();
                     UpdateTraceLog();
 
-                    // Not reached when an exception is thrown, so the next cycle then starts
-                    // without waiting.
+                    // Not reached when an exception is thrown; after a device error the reconnect
+                    // waits, after any other error the handler below.
                     updateTimer.WaitForNextCycle();
                 }
                 catch (DeviceException)
@@ -131,6 +131,7 @@ namespace QuavoVik.Business.ValveData
                 }
                 catch (Exception)
                 {
+                    updateTimer.WaitForNextCycle();
                 }
             }
         }
