@@ -48,9 +48,9 @@ namespace QuavoVik.Business.ValveData
             _lockObject = new object();
             _lastUpdateTime = new UpdateTime(DateTime.MinValue, -1);
 
-            // With no visible display element the thread is never created or started, because
-            // GetNextDisplayElement would index an empty list.
-            if (_updateSequence.Count > 0)
+            // With no visible display element and no visible chart the thread is never created or
+            // started; a chart alone is polled without a display element update.
+            if (_updateSequence.Count > 0 || IsElementVisible(DisplayElementType.Chart))
             {
                 _updateThread = new Thread(ThreadProc);
                 InitializeThread();
@@ -145,6 +145,10 @@ namespace QuavoVik.Business.ValveData
         {
             // Refreshes one element per cycle, round robin, so each element is updated once every
             // _updateSequence.Count cycles.
+            if (_updateSequence.Count == 0)
+            {
+                return;
+            }
             DisplayElementType elementToUpdate = GetNextDisplayElement();
             _device.UpdateDisplayElement(elementToUpdate);
         }
