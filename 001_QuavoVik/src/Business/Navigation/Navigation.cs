@@ -164,10 +164,11 @@ namespace QuavoVik.Business.Navigation
             {
                 var deviceInfos = deviceService.GetDevices();
                 // After an update the valve may come back under another serial number; then the
-                // first device found is used, which throws if none are found.
+                // first device found is used, or, while none is found yet, the default device as at
+                // program start, which waits for a valve to connect.
                 if (deviceInfos.FirstOrDefault(item => item.SerialNumber == deviceInfo.SerialNumber) == null)
                 {
-                    deviceInfo = deviceInfos[0];
+                    deviceInfo = deviceInfos.FirstOrDefault() ?? Communication.DeviceInfo.Default;
                 }
                 ((App)Application.Current).Restart(deviceInfo);
             }
