@@ -37,6 +37,10 @@ namespace QuavoVik.Data
 
         public void SetFileName(FileDialogType dialogType, string fileName)
         {
+            if (dialogType == FileDialogType.RecordSave)
+            {
+                dialogType = FileDialogType.ChartAnalyzer;
+            }
             // Only the folder of the chosen file is kept, not its name.
             string path = Path.GetDirectoryName(fileName);
             SetPath(dialogType.ToString(), path);
