@@ -232,8 +232,8 @@ namespace QuavoVik.Business.ValveData
         /// <summary>
         /// Any open analyzer is closed and reopened on the current data. The timestamp goes before
         /// the last dot, so a name without a dot makes Insert throw and the reply becomes the
-        /// file-write-failed reply. Extensions other than .txt, .bmp, .jpg and .png save nothing
-        /// but still reply "ok", and the extension match is case-sensitive.
+        /// file-write-failed reply. The extension is matched in any letter case; one other than
+        /// .txt, .bmp, .jpg and .png saves nothing and gives the same reply.
         /// </summary>
         private string ShowChartAnalyzerAndSaveFile(string fileName)
         {
@@ -245,7 +245,7 @@ namespace QuavoVik.Business.ValveData
 
                 if (fileName != null)
                 {
-                    var extension = Path.GetExtension(fileName);
+                    var extension = Path.GetExtension(fileName).ToLowerInvariant();
 
                     var index = fileName.LastIndexOf(@".", System.StringComparison.Ordinal);
                     var dateTime = DateTime.Now.ToString("_yyyyMMdd_HHmmss");
@@ -266,6 +266,10 @@ namespace QuavoVik.Business.ValveData
                     else if (extension == ".png")
                     {
                         viewModel.SavePicture(fileNameWithTimeStamp, new PngBitmapEncoder());
+                    }
+                    else
+                    {
+                        return ReplyFileWriteFailed;
                     }
                 }
 
