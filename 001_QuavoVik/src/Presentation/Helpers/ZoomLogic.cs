@@ -237,10 +237,14 @@ namespace QuavoVik.Presentation.Helpers
                     // Re-calculate Y2 scale and value
                     double axisY2Scale = _axisY2.Scale * (axisY1New.Range / axisY1Original.Range);
                     // This inverts AxisValues.Calculate to find the Value that puts Y2's window at
-                    // axisY2Min. When the new scale is 1, the divisor is zero.
+                    // axisY2Min. When the new scale is 1, the divisor is zero and the whole axis
+                    // shows whatever the Value, so the Value is kept.
                     double axisY2Value = (axisY2Min - _axisY2.Min) / ((_axisY2.Max - _axisY2.Min) * (1 - axisY2Scale));
                     _axisY2.Scale = axisY2Scale;
-                    _axisY2.Value = axisY2Value;
+                    if (!IsEqual(axisY2Scale, 1))
+                    {
+                        _axisY2.Value = axisY2Value;
+                    }
 
                     if (_zoomMode == ZoomMode.Y2)
                     {
