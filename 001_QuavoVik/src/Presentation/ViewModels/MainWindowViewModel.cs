@@ -61,8 +61,8 @@ namespace QuavoVik.Presentation.ViewModels
         {
             _device = device;
             _dataManager = dataManager;
-            // The data manager is optional. Scan rate text, scan rate changes and closing all
-            // check for null, but SetScanRate does not.
+            // The data manager is optional. Scan rate text, scan rate changes, SetScanRate and
+            // closing all check for null.
             if (_dataManager != null)
             {
                 _dataManager.ScanRateChanged += DataManager_OnScanRateChanged;
@@ -423,7 +423,10 @@ namespace QuavoVik.Presentation.ViewModels
             // The command parameter is converted to an int, so a non-numeric parameter throws
             // here.
             int scanRate = Convert.ToInt32(args);
-            _dataManager.ScanRate = scanRate;
+            if (_dataManager != null)
+            {
+                _dataManager.ScanRate = scanRate;
+            }
             // The change is raised here as well as from the ScanRateChanged handler, so the text
             // updates even if the data manager does not raise the event.
             OnPropertyChanged(() => ScanRateText);
