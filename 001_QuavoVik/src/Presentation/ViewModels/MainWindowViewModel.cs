@@ -97,10 +97,19 @@ namespace QuavoVik.Presentation.ViewModels
 
         /// <summary>
         /// Only the LED display and combo box view models are disposed. Event handlers attached to
-        /// the device and data manager stay attached.
+        /// the device and data manager are detached.
         /// </summary>
         protected override void OnDispose()
         {
+            if (_dataManager != null)
+            {
+                _dataManager.ScanRateChanged -= DataManager_OnScanRateChanged;
+            }
+
+            _device.AccessModeChanged -= Device_OnAccessModeChanged;
+            _device.ControlModeChanged -= Device_OnControlModeChanged;
+            _device.ParameterChanged -= Device_OnParameterChanged;
+
             if (_ledDisplayViewModel != null)
             {
                 _ledDisplayViewModel.Dispose();
