@@ -31,7 +31,7 @@ namespace QuavoVik.Presentation.Controls
             // Increment follows the last nonzero digit, up to four decimals. Adding 0.00005 rounds
             // to the nearest ten-thousandth first. For example 2.5 gives 25000, so 0.1; 2.05 gives
             // 0.01; 3 or null gives 1.0.
-            var decimalPoints = (int)((System.Math.Abs(Value??0) + 0.00005) * 10000);
+            var decimalPoints = (long)((System.Math.Abs(Value??0) + 0.00005) * 10000);
             if (decimalPoints % 10000 == 0)
             {
                 newIncrement = 1.0;
