@@ -26,9 +26,10 @@ namespace QuavoVik.Presentation.Helpers
         public static int CalculateFilterStep(int numDataPoints, int maxDataPoints)
         {
             int filterStep = 1;
-            // The step doubles until the count fits. For example, 23568 points with a maximum of
-            // 1000 give a step of 32, which leaves 736 points.
-            while (numDataPoints / filterStep > maxDataPoints)
+            // The step doubles until the count fits, counted as FilterArray keeps them: every
+            // step-th point before the last, and the last. For example, 23568 points with a
+            // maximum of 1000 give a step of 32, which leaves 738 points.
+            while ((numDataPoints - 2) / filterStep + 2 > maxDataPoints)
             {
                 filterStep *= 2;
             }
