@@ -61,8 +61,8 @@ namespace QuavoVik.Presentation.ViewModels
         {
             _device = device;
             _dataManager = dataManager;
-            // The data manager is optional. Scan rate text, scan rate changes and closing all
-            // check for null, but SetScanRate does not.
+            // The data manager is optional. Scan rate text, scan rate changes, SetScanRate and
+            // closing all check for null.
             if (_dataManager != null)
             {
                 _dataManager.ScanRateChanged += DataManager_OnScanRateChanged;
@@ -97,10 +97,19 @@ namespace QuavoVik.Presentation.ViewModels
 
         /// <summary>
         /// Only the LED display and combo box view models are disposed. Event handlers attached to
-        /// the device and data manager stay attached.
+        /// the device and data manager are detached.
         /// </summary>
         protected override void OnDispose()
         {
+            if (_dataManager != null)
+            {
+                _dataManager.ScanRateChanged -= DataManager_OnScanRateChanged;
+            }
+
+            _device.AccessModeChanged -= Device_OnAccessModeChanged;
+            _device.ControlModeChanged -= Device_OnControlModeChanged;
+            _device.ParameterChanged -= Device_OnParameterChanged;
+
             if (_ledDisplayViewModel != null)
             {
                 _ledDisplayViewModel.Dispose();
@@ -423,7 +432,10 @@ namespace QuavoVik.Presentation.ViewModels
             // The command parameter is converted to an int, so a non-numeric parameter throws
             // here.
             int scanRate = Convert.ToInt32(args);
-            _dataManager.ScanRate = scanRate;
+            if (_dataManager != null)
+            {
+                _dataManager.ScanRate = scanRate;
+            }
             // The change is raised here as well as from the ScanRateChanged handler, so the text
             // updates even if the data manager does not raise the event.
             OnPropertyChanged(() => ScanRateText);
