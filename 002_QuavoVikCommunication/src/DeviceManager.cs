@@ -47,8 +47,8 @@ namespace QuavoVik.Communication
         // Blocks with no timeout; if another process holds the mutex forever this call never
         // returns.
         mutex.WaitOne();
-        // Devices are appended without clearing the list, so a second call adds every device again
-        // as a duplicate.
+        // The list is built anew on each call, so a refresh holds every device once.
+        _devices.Clear();
         EnumerateDevices(Settings.Default.ApplicationVid, Settings.Default.ApplicationPid);
         mutex.ReleaseMutex();
       }
