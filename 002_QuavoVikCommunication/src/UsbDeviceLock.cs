@@ -39,13 +39,20 @@ namespace QuavoVik.Communication
             // If the mutex is not obtained within one second, the change is silently skipped.
             if (AcquireLock())
             {
-                List<string> devices = ReadSerialNumbers();
-                // Duplicates are not checked; adding the same serial twice leaves two lines, and
-                // one Remove takes away only one of them.
-                devices.Add(serialNumber);
-                WriteSerialNumbers(devices);
-
-                ReleaseLock();
+                try
+                {
+                    List<string> devices = ReadSerialNumbers();
+                    // Duplicates are not checked; adding the same serial twice leaves two lines, and
+                    // one Remove takes away only one of them.
+                    devices.Add(serialNumber);
+                    WriteSerialNumbers(devices);
+                }
+                finally
+                {
+                    // Released even when the file cannot be read or written, so other programs
+                    // still get the lock.
+                    ReleaseLock();
+                }
             }
         }
 
@@ -53,11 +60,16 @@ namespace QuavoVik.Communication
         {
             if (AcquireLock())
             {
-                List<string> devices = ReadSerialNumbers();
-                devices.Remove(serialNumber);
-                WriteSerialNumbers(devices);
-
-                ReleaseLock();
+                try
+                {
+                    List<string> devices = ReadSerialNumbers();
+                    devices.Remove(serialNumber);
+                    WriteSerialNumbers(devices);
+                }
+                finally
+                {
+                    ReleaseLock();
+                }
             }
         }
 
@@ -66,8 +78,14 @@ namespace QuavoVik.Communication
             IList<string> lockedDevices;
             if (AcquireLock())
             {
-                lockedDevices = ReadSerialNumbers();
-                ReleaseLock();
+                try
+                {
+                    lockedDevices = ReadSerialNumbers();
+                }
+                finally
+                {
+                    ReleaseLock();
+                }
             }
             else
             {
