@@ -68,6 +68,8 @@ namespace QuavoVik.Communication
                         item => item.SerialNumber == updatedDeviceInfo.SerialNumber);
                 if (current != null)
                 {
+                    // A device that is not locked is already in the result; it moves to the front.
+                    result.Remove(current);
                     result.Insert(0, current);
                 }
             }
@@ -80,6 +82,7 @@ namespace QuavoVik.Communication
                         item => item.SerialNumber == lockedDeviceInfo.SerialNumber);
                 if (current != null)
                 {
+                    result.Remove(current);
                     result.Insert(0, current);
                 }
             }
