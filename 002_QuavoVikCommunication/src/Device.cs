@@ -302,17 +302,23 @@ namespace QuavoVik.Communication
         public string ExecuteCommand(string command, ValueFormat valueFormat)
         {
             // Decimal output is switched on only around this single command. Afterwards the device
-            // is put back to the hexadecimal format that the rest of this class assumes. If
-            // ExecuteCommand throws, the decimal format stays set.
-            if (valueFormat == ValueFormat.Decimal)
+            // is put back to the hexadecimal format that the rest of this class assumes, also when
+            // the command fails.
+            string result;
+            try
             {
-                SetStringFormatParameters(ValueFormat.Decimal);
+                if (valueFormat == ValueFormat.Decimal)
+                {
+                    SetStringFormatParameters(ValueFormat.Decimal);
+                }
+                result = _communication.ExecuteCommand(command);
             }
-            string result = _communication.ExecuteCommand(command);
-              
-            if (valueFormat == ValueFormat.Decimal)
+            finally
             {
-                SetStringFormatParameters(ValueFormat.Hexadecimal);
+                if (valueFormat == ValueFormat.Decimal)
+                {
+                    SetStringFormatParameters(ValueFormat.Hexadecimal);
+                }
             }
             return result;
         }
