@@ -105,13 +105,19 @@ namespace QuavoVik.Communication.Protocol
                 SendPCommand(message);               
             }
 
-            string read = SendGCommand("g:1E21", id);
-
-            // restore real value
-            if (_supportsBitmapStrings)
+            string read;
+            try
             {
-                var message = new Message(Service.SetValue, 101720064, 0, DataType.Bool, new ParameterValue(false));
-                SendPCommand(message);
+                read = SendGCommand("g:1E21", id);
+            }
+            finally
+            {
+                // restore real value
+                if (_supportsBitmapStrings)
+                {
+                    var message = new Message(Service.SetValue, 101720064, 0, DataType.Bool, new ParameterValue(false));
+                    SendPCommand(message);
+                }
             }
             Message.ParseStaticValues(read, parameters);
         }
