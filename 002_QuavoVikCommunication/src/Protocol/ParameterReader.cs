@@ -75,9 +75,9 @@ namespace QuavoVik.Communication.Protocol
             }
             catch (Exception ex)
             {
-                // Reports the token at the current index; if the failure came from running past
-                // the end, this indexing itself throws.
-                throw new ArgumentException("Error reading parameter tree: " + parameters[i], ex);
+                // Reports the token last taken, which is the last one when the failure came from
+                // running past the end.
+                throw new ArgumentException("Error reading parameter tree: " + parameters[Math.Min(i, parameters.Length) - 1], ex);
             }
         }
 
