@@ -388,8 +388,9 @@ namespace QuavoVik.Communication.Diagnostic
                     break;
 
                 case ColumnType.Description:
-                    // Quoted so that separators inside the description do not split the field.
-                    result = DoubleQuote + ParameterDescriptionService.Instance.GetLongDescription(parameter.Id) + DoubleQuote;
+                    // Quoted so that separators and line breaks inside the description do not split
+                    // the field; quotes inside it are doubled.
+                    result = DoubleQuote + ParameterDescriptionService.Instance.GetLongDescription(parameter.Id).Replace("\"", "\"\"") + DoubleQuote;
                     break;
 
                 default:
