@@ -67,8 +67,9 @@ namespace QuavoVik.Communication.Protocol
             if (Command.StartsWith("p:")) 
             {
                 // Parameter request: p:XXYYYYYYYYZZDDDDDDD..
-                // Parameter reply:   p:00YYYYYYYYZZDDDDDDD..
-                // XX: Service, YYYYYYYY: Parameter, ZZ: Index, DDDD...: Data
+                // Parameter reply:   p:00XXYYYYYYYYZZDDDDDDD..
+                // XX: Service, YYYYYYYY: Parameter, ZZ: Index, DDDD...: Data; the reply puts the
+                // result code 00 before the echoed service.
                 int result = int.Parse(text.Substring(2, 2), System.Globalization.NumberStyles.AllowHexSpecifier);
                 if (result != 0)
                 {
