@@ -12,7 +12,7 @@ namespace QuavoVik.Update.Business
         public void Completed(FileType lastFileType)
         {
             IsCompleted = true;
-            IsSuccess = lastFileType.UpdateState == UpdateState.Success;
+            IsSuccess = lastFileType?.UpdateState == UpdateState.Success;
         }
 
         public void SetProgress(int progressPercent)
