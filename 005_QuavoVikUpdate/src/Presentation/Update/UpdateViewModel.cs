@@ -365,6 +365,13 @@ namespace QuavoVik.Update.Presentation.Update
             }
             catch (Exception)
             {
+                // The run did not start, so the commands, closing, the device list refresh and the
+                // device are released again.
+                ProgressVisible = Visibility.Hidden;
+                _updateService = null;
+                _usbDeviceService.Enabled = true;
+                _usbDeviceService.UnlockDevice(_device.GetDeviceInfo());
+
                 // Unattended runs exit with a fixed code instead of showing an exception.
                 if (_commandLineMode)
                 {
