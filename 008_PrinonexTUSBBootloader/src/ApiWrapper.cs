@@ -120,13 +120,13 @@ namespace Prinonex.TUSBBootloader
 
         public static ApiWrapper GetInstance()
         {
-            // The version check runs once here when the instance is created. If it throws, the
-            // field is already assigned, so later calls return the instance without checking
-            // again.
+            // The version check runs here when the instance is created. The field is assigned only
+            // once the check passes, so after a failed check the next call checks again.
             if (mApiWrapper == null)
             {
-                mApiWrapper = new ApiWrapper();
-                mApiWrapper.CheckDllApiVersion();
+                ApiWrapper apiWrapper = new ApiWrapper();
+                apiWrapper.CheckDllApiVersion();
+                mApiWrapper = apiWrapper;
             }
 
             return mApiWrapper;

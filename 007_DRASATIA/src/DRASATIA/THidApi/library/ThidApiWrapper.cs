@@ -381,10 +381,11 @@ namespace DRASATIA.THidApi.library
           {
             // Constructing the instance loads every DLL function through the field initialisers; a
             // missing DLL or export makes this throw before the version check runs.
-            mApiWrapper = new ThidApiWrapper();
-            // If the check throws, mApiWrapper is already assigned, so the next GetInstance call
-            // returns the unchecked instance without checking again.
-            mApiWrapper.CheckDllApiVersion();
+            ThidApiWrapper apiWrapper = new ThidApiWrapper();
+            // Stored only once the check passes, so after a failed check the next GetInstance call
+            // checks again.
+            apiWrapper.CheckDllApiVersion();
+            mApiWrapper = apiWrapper;
          }
          return mApiWrapper;
       }
