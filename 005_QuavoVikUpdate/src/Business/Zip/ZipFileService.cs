@@ -27,7 +27,7 @@ namespace QuavoVik.Update.Business.Zip
             // ".ZIP" also counts.
             if (extension != null)
             {
-                extension = extension.ToLower();
+                extension = extension.ToLowerInvariant();
                 isZipFile = extension == ZipFileExtension;
             }
 

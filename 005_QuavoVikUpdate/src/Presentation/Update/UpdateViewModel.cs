@@ -257,7 +257,7 @@ namespace QuavoVik.Update.Presentation.Update
 
             if (!string.IsNullOrEmpty(extension))
             {
-                extension = extension.ToLower();
+                extension = extension.ToLowerInvariant();
                 if (extension == ".mc")
                 {
                     fileTypes = ShowAxisSelectionDialog();
