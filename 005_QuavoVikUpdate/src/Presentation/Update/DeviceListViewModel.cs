@@ -71,6 +71,7 @@ namespace QuavoVik.Update.Presentation.Update
         public void UpdateDeviceList(IDevice attachedDevice, IList<DeviceInfo> devices)
         {
             _devices = new List<DeviceInfo>();
+            SerialNumber = null;
             if (attachedDevice != null && attachedDevice.IsConnected())
             {
                 SerialNumber = attachedDevice.GetSerialNumber();
@@ -78,8 +79,7 @@ namespace QuavoVik.Update.Presentation.Update
             }
             _devices.AddRange(devices);
 
-            // SerialNumber keeps its earlier value between calls; the first listed device supplies
-            // it only when it is still empty.
+            // The first listed device supplies SerialNumber when the attached device did not.
             if ((string.IsNullOrEmpty(SerialNumber)) && devices.Count > 0)
                 SerialNumber = devices[0].SerialNumber;
 
