@@ -94,7 +94,7 @@ namespace QuavoVik.Update
         }
 
         /// <summary>
-        /// Failures are swallowed; they leave a trace only when ReportFilePath is set.
+        /// Failures are written to the report when ReportFilePath is set; otherwise they are thrown.
         /// </summary>
         public void CreateDiagnosticFile(string filePath)
         {
@@ -112,6 +112,10 @@ namespace QuavoVik.Update
                     var reportService = new ReportService();
                     reportService.AddReportLine(ex.Message);
                     reportService.CreateReport(ReportFilePath);
+                }
+                else
+                {
+                    throw;
                 }
             }
         }
