@@ -197,7 +197,7 @@ namespace QuavoVik.Firmware.Business
 				timeout = timer.ElapsedMilliseconds >= MaxEnumerationTime;
 			}
 
-			if (timeout)
+			if (!count1DeviceOpen)
 			{
 				throw new FirmwareLoaderException("Could not find any device to update. Please connect a device and try again.");
 			}
@@ -317,6 +317,7 @@ namespace QuavoVik.Firmware.Business
 
 						if (disconnectOccurred && updateFirmwareState.Value == 0)
 						{
+							device.Disconnect();
 							throw new FirmwareLoaderException("Updating firmware failed - unexpected restart.");
 						}
 
@@ -327,6 +328,7 @@ namespace QuavoVik.Firmware.Business
 
 				if (DateTime.Now > timeout)
 				{
+					device.Disconnect();
 					throw new FirmwareLoaderException("Timeout while updating firmware.");
 				}
 			} while (updateFirmwareState.Value < 2 && doCheck);
@@ -335,6 +337,7 @@ namespace QuavoVik.Firmware.Business
 			{
 				if (updateFirmwareState.Value > 2)
 				{
+					device.Disconnect();
 					throw new FirmwareLoaderException(string.Format("Updating firmware failed - Error '{0}'.", updateFirmwareState.Value), (int) updateFirmwareState.Value);
 				}
 
@@ -380,6 +383,7 @@ namespace QuavoVik.Firmware.Business
 
 				if (hasTimeout && DateTime.Now > timeout)
 				{
+					device.Disconnect();
 					throw new FirmwareLoaderException("Timeout while restarting.");
 				}
 			} while (!disconnectOccurred);
