@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using QuavoVik.Presentation.Dialogs.Help;
 using Xunit;
@@ -42,6 +44,34 @@ namespace QuavoVik.Tests.Main
                 Assert.Equal(HttpStatusCode.NotFound, client.GetAsync("..%2fsecret.txt").Result.StatusCode);
                 Assert.Equal(HttpStatusCode.NotFound, client.GetAsync("%2e%2e/secret.txt").Result.StatusCode);
                 Assert.Equal(HttpStatusCode.NotFound, client.GetAsync("missing.htm").Result.StatusCode);
+            }
+            server.Stop();
+        }
+
+        [Fact]
+        public void HelpIsStillServedAfterTheBrowserAbortsAPageLoad()
+        {
+            Directory.CreateDirectory(_helpFolder);
+            File.WriteAllBytes(Path.Combine(_helpFolder, "manual.png"), new byte[64 * 1024 * 1024]);
+            File.WriteAllText(Path.Combine(_helpFolder, "index.htm"), "<html>help</html>");
+            var server = new HttpServer();
+            server.Init();
+            new Thread(server.Listen) { IsBackground = true }.Start();
+            var uri = new Uri(server.BaseUrl);
+
+            // The browser navigates away while the large picture is still being sent.
+            using (var browser = new TcpClient(uri.Host, uri.Port))
+            {
+                NetworkStream stream = browser.GetStream();
+                byte[] request = Encoding.ASCII.GetBytes("GET /manual.png HTTP/1.1\r\nHost: " + uri.Authority + "\r\n\r\n");
+                stream.Write(request, 0, request.Length);
+                stream.ReadExactly(new byte[1024]);
+                browser.LingerState = new LingerOption(true, 0);
+            }
+
+            using (var client = new HttpClient { BaseAddress = uri, Timeout = TimeSpan.FromSeconds(10) })
+            {
+                Assert.Equal("<html>help</html>", client.GetStringAsync("index.htm").Result);
             }
             server.Stop();
         }

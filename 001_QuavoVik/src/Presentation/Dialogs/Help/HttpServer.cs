@@ -84,10 +84,17 @@ namespace QuavoVik.Presentation.Dialogs.Help
                         response.ContentType = GetContentType(filePath);
 
                         Stream stream = response.OutputStream;
-                        stream.Write(data, 0, data.Length);
+                        try
+                        {
+                            stream.Write(data, 0, data.Length);
 
-                        // Closing the stream flushes the body before the response is closed.
-                        stream.Close();
+                            // Closing the stream flushes the body before the response is closed.
+                            stream.Close();
+                        }
+                        catch (HttpListenerException)
+                        {
+                            // the browser aborted the request, e.g. by navigating away; serve the next one
+                        }
                     }
                     else
                     {
