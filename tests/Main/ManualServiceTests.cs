@@ -1,8 +1,10 @@
 using System;
+using System.ComponentModel;
 using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using QuavoVik.Presentation.Dialogs.Manual;
 using Xunit;
 
@@ -45,6 +47,44 @@ namespace QuavoVik.Tests.Main
                 Assert.Equal(new Version(4, 20), online);
                 Assert.True(online.CompareTo(service.GetInstalledVersion()) > 0);
             }
+        }
+
+        [Fact]
+        public void FailedDownloadReachesTheHandlersWithItsError()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string prefix = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+            free.Stop();
+            string archive = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CPA_Manual_v4-21.zip");
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(prefix);
+                listener.Start();
+                // The name is found, then the server fails the download itself.
+                new Thread(() =>
+                {
+                    listener.GetContext().Response.Close();
+                    HttpListenerResponse download = listener.GetContext().Response;
+                    download.StatusCode = (int)HttpStatusCode.InternalServerError;
+                    download.Close();
+                }) { IsBackground = true }.Start();
+                ConfigurationManager.AppSettings["ManualUrl"] = prefix + "CPA_Manual_v4-21.zip";
+                var service = new ManualService();
+                var completed = new ManualResetEventSlim();
+                AsyncCompletedEventArgs result = null;
+                service.DownloadCompleted += (sender, args) =>
+                {
+                    result = (AsyncCompletedEventArgs)args;
+                    completed.Set();
+                };
+
+                service.DownloadLatestManualAsync();
+
+                Assert.True(completed.Wait(TimeSpan.FromSeconds(10)));
+                Assert.IsType<WebException>(result.Error);
+            }
+            File.Delete(archive);
         }
     }
 }

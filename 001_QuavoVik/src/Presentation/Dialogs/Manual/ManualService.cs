@@ -43,7 +43,8 @@ namespace QuavoVik.Presentation.Dialogs.Manual
         public event EventHandler<DownloadProgressChangedEventArgs> DownloadProgressChanged;
 
         /// <summary>
-        /// the manual has been downloaded successfully
+        /// the manual download has ended and the manual is installed, or the download failed and the
+        /// arguments (AsyncCompletedEventArgs) hold its Error
         /// </summary>
         public event EventHandler<EventArgs> DownloadCompleted;
 
@@ -98,13 +99,16 @@ namespace QuavoVik.Presentation.Dialogs.Manual
         private void OnCompleted(object sender, AsyncCompletedEventArgs args)
         {
             // A cancelled download is neither extracted nor reported as completed. A failed
-            // download is not checked here and is still extracted.
+            // download is not extracted; the handlers find its error in the arguments.
             if (!args.Cancelled)
             {
                 string path = (string)args.UserState;
                 // Extraction runs before the completion event, so the handlers see the new manual
                 // already installed.
-                Extract(path);
+                if (args.Error == null)
+                {
+                    Extract(path);
+                }
 
                 EventHandler<EventArgs> handler = DownloadCompleted;
 

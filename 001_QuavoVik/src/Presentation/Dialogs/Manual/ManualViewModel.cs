@@ -156,7 +156,14 @@ namespace QuavoVik.Presentation.Dialogs.Manual
         /// <param name="args">The arguments.</param>
         private void OnlineUpdate(object args)
         {
-            _manualService.DownloadLatestManualAsync();
+            try
+            {
+                _manualService.DownloadLatestManualAsync();
+            }
+            catch (WebException exception)
+            {
+                MessageBox.Show(exception.Message, "CPA", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+            }
         }
 
         /// <summary>
@@ -203,8 +210,17 @@ namespace QuavoVik.Presentation.Dialogs.Manual
         /// <param name="args">The <see cref="EventArgs"/> instance containing the event data.</param>
         private void OnDownlaodCompleted(object sender, EventArgs args)
         {
-            // Raised only after extraction succeeded.
-            Close(true);
+            // Raised after extraction succeeded, or with the error of a failed download, which
+            // leaves the dialog open.
+            Exception error = ((AsyncCompletedEventArgs)args).Error;
+            if (error != null)
+            {
+                MessageBox.Show(error.Message, "CPA", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+            }
+            else
+            {
+                Close(true);
+            }
         }
 
         /// <summary>
