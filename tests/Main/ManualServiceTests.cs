@@ -50,7 +50,7 @@ namespace QuavoVik.Tests.Main
         }
 
         [Fact]
-        public void FailedDownloadReachesTheHandlersWithItsError()
+        public void FailedDownloadOrCorruptArchiveReachesTheHandlersWithItsError()
         {
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
@@ -61,17 +61,27 @@ namespace QuavoVik.Tests.Main
             {
                 listener.Prefixes.Add(prefix);
                 listener.Start();
-                // The name is found, then the server fails the download itself.
+                // Each time the name is found; then the server fails the download, and next it sends
+                // a page that is no zip archive.
                 new Thread(() =>
                 {
-                    listener.GetContext().Response.Close();
-                    HttpListenerResponse download = listener.GetContext().Response;
-                    download.StatusCode = (int)HttpStatusCode.InternalServerError;
-                    download.Close();
+                    try
+                    {
+                        listener.GetContext().Response.Close();
+                        HttpListenerResponse download = listener.GetContext().Response;
+                        download.StatusCode = (int)HttpStatusCode.InternalServerError;
+                        download.Close();
+                        listener.GetContext().Response.Close();
+                        listener.GetContext().Response.Close(new byte[] { 60, 104, 116, 109, 108, 62 }, false);
+                    }
+                    catch (HttpListenerException)
+                    {
+                        // the test ended before every request came
+                    }
                 }) { IsBackground = true }.Start();
                 ConfigurationManager.AppSettings["ManualUrl"] = prefix + "CPA_Manual_v4-21.zip";
                 var service = new ManualService();
-                var completed = new ManualResetEventSlim();
+                var completed = new AutoResetEvent(false);
                 AsyncCompletedEventArgs result = null;
                 service.DownloadCompleted += (sender, args) =>
                 {
@@ -80,9 +90,12 @@ namespace QuavoVik.Tests.Main
                 };
 
                 service.DownloadLatestManualAsync();
-
-                Assert.True(completed.Wait(TimeSpan.FromSeconds(10)));
+                Assert.True(completed.WaitOne(TimeSpan.FromSeconds(10)));
                 Assert.IsType<WebException>(result.Error);
+
+                service.DownloadLatestManualAsync();
+                Assert.True(completed.WaitOne(TimeSpan.FromSeconds(10)));
+                Assert.IsType<InvalidDataException>(result.Error);
             }
             File.Delete(archive);
         }

@@ -43,8 +43,8 @@ namespace QuavoVik.Presentation.Dialogs.Manual
         public event EventHandler<DownloadProgressChangedEventArgs> DownloadProgressChanged;
 
         /// <summary>
-        /// the manual download has ended and the manual is installed, or the download failed and the
-        /// arguments (AsyncCompletedEventArgs) hold its Error
+        /// the manual download has ended and the manual is installed, or the download or the
+        /// extraction failed and the arguments (AsyncCompletedEventArgs) hold its Error
         /// </summary>
         public event EventHandler<EventArgs> DownloadCompleted;
 
@@ -99,22 +99,31 @@ namespace QuavoVik.Presentation.Dialogs.Manual
         private void OnCompleted(object sender, AsyncCompletedEventArgs args)
         {
             // A cancelled download is neither extracted nor reported as completed. A failed
-            // download is not extracted; the handlers find its error in the arguments.
+            // download is not extracted; the handlers find its error, or that of a corrupt
+            // archive, in the arguments.
             if (!args.Cancelled)
             {
                 string path = (string)args.UserState;
+                Exception error = args.Error;
                 // Extraction runs before the completion event, so the handlers see the new manual
                 // already installed.
-                if (args.Error == null)
+                if (error == null)
                 {
-                    Extract(path);
+                    try
+                    {
+                        Extract(path);
+                    }
+                    catch (Exception exception)
+                    {
+                        error = exception;
+                    }
                 }
 
                 EventHandler<EventArgs> handler = DownloadCompleted;
 
                 if (handler != null)
                 {
-                    handler.Invoke(this, args);
+                    handler.Invoke(this, new AsyncCompletedEventArgs(error, false, path));
                 }
             }
         }

@@ -194,12 +194,19 @@ namespace QuavoVik.Presentation.Dialogs.Manual
 
             if (filePath != null)
             {
-                // Runs synchronously on the UI thread; an archive containing an entry outside the
-                // help folder throws here.
-                _manualService.Extract(filePath);
+                // Runs synchronously on the UI thread; a corrupt archive or one containing an entry
+                // outside the help folder is reported and leaves the dialog open.
+                try
+                {
+                    _manualService.Extract(filePath);
 
-                // close the dialog
-                Close(true);
+                    // close the dialog
+                    Close(true);
+                }
+                catch (Exception exception)
+                {
+                    MessageBox.Show("Error loading the manual: " + exception.Message, "CPA", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }
             }
         }
 
