@@ -185,12 +185,12 @@ namespace QuavoVik.Presentation.Dialogs.TraceLog
     }
 
     /// <summary>
-    /// False without a connection, so Start and Stop stay disabled offline. The state comes from
-    /// the device Enable value, not from IsRunning.
+    /// False without a connection, so Start and Stop stay disabled offline, and without a selected
+    /// mode. The state comes from the device Enable value, not from IsRunning.
     /// </summary>
     private bool CanStart(object args)
     {
-      return _traceLogParameters != null && !_traceLogParameters.Enable.Value.ToBool();
+      return _traceLogParameters != null && _selectedModeItem != null && !_traceLogParameters.Enable.Value.ToBool();
     }
 
     public ICommand StopCommand
