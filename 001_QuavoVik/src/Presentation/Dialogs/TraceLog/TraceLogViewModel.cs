@@ -206,6 +206,11 @@ namespace QuavoVik.Presentation.Dialogs.TraceLog
       var parameterValue = new ParameterValue(false);
       _device.Write(_traceLogParameters.Enable, parameterValue);
       ModeEnabled = true;
+      // Lines still buffered go to the view and the file before both stop.
+      if (_timer.IsEnabled)
+      {
+        Timer_OnTick(this, EventArgs.Empty);
+      }
       _timer.Stop();
       _persistence.Stop();
 
