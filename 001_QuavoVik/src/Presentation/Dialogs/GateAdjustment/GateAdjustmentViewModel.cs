@@ -47,7 +47,7 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
 
             _backgroundWorker = new BackgroundWorker();
             _backgroundWorker.WorkerSupportsCancellation = true;
-            _backgroundWorker.RunWorkerCompleted += (sender, args) => CommandManager.InvalidateRequerySuggested();
+            _backgroundWorker.RunWorkerCompleted += BackgroundWorker_OnRunWorkerCompleted;
 
             AddHelpToolBarButton(HelpTopic.GateAdjustment);
 
@@ -117,6 +117,30 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
                     ShowRemoteCloseMessage();
                 }
             }
+        }
+
+        /// <summary>
+        /// A device error ends a sequence before it shows its result and detaches itself, so both
+        /// are done here: every LED not yet green turns red and the error is shown.
+        /// </summary>
+        private void BackgroundWorker_OnRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs args)
+        {
+            if (args.Error != null)
+            {
+                _backgroundWorker.DoWork -= CloseValveAsync;
+                _backgroundWorker.DoWork -= AdjustAsync;
+                foreach (LedViewModel led in new[] { LedHomingDone, LedValveClosed, LedReadyForMeasurement })
+                {
+                    if (led.LedColor != LedColor.Green)
+                    {
+                        led.LedColor = LedColor.Red;
+                    }
+                }
+
+                MessageBox.Show(args.Error.Message, "Gate Adjustment", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+
+            CommandManager.InvalidateRequerySuggested();
         }
 
         public double MeasuredDistance
