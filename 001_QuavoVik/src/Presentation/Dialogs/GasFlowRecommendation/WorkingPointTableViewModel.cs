@@ -72,11 +72,13 @@ namespace QuavoVik.Presentation.Dialogs.GasFlowRecommendation
         /// </summary>
         private void FromModel(WorkingPointTable workingPointTable)
         {
-            SelectedFlowUnit = _flowUnits.Units.FirstOrDefault(item => item.Name == workingPointTable.FlowUnit);
-            if (SelectedFlowUnit == null)
+            // The unit is found before it is set, so rows present are never converted to no unit.
+            FlowUnit flowUnit = _flowUnits.Units.FirstOrDefault(item => item.Name == workingPointTable.FlowUnit);
+            if (flowUnit == null)
             {
-                SelectedFlowUnit = _flowUnits.Default;
+                flowUnit = _flowUnits.Default;
             }
+            SelectedFlowUnit = flowUnit;
 
             foreach (var workingPoint in workingPointTable.WorkingPoints)
             {
