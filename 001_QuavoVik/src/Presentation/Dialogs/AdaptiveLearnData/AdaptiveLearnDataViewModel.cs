@@ -85,7 +85,7 @@ namespace QuavoVik.Presentation.Dialogs.AdaptiveLearnData
             if (_device.IsConnected())
             {
                 AddToolBarButton(new ToolBarButtonViewModel("Load from Valve", new BaseCommand(action => LoadFromValve(), canExecute => true), ToolbarButtonImage.Upload));
-                AddToolBarButton(new ToolBarButtonViewModel("Save to Valve", new BaseCommand(action => SaveToValve(), canExecute => true), ToolbarButtonImage.Download));
+                AddToolBarButton(new ToolBarButtonViewModel("Save to Valve", new BaseCommand(action => SaveToValve(), CanSaveToFile), ToolbarButtonImage.Download));
             }
             AddHelpToolBarButton(HelpTopic.AdaptiveLearnData);
         }
@@ -254,7 +254,7 @@ namespace QuavoVik.Presentation.Dialogs.AdaptiveLearnData
 
         /// <summary>
         /// A null result also clears _learnDataModel. The previous chart stays on screen, but
-        /// CanSaveToFile becomes false.
+        /// CanSaveToFile becomes false, for Save to Valve and Copy too.
         /// </summary>
         private void Load(string filePath)
         {
@@ -289,7 +289,7 @@ namespace QuavoVik.Presentation.Dialogs.AdaptiveLearnData
         private ICommand _saveToClipboardCommand;
         public ICommand SaveToClipboardCommand =>
             _saveToClipboardCommand ??
-            (_saveToClipboardCommand = new BaseCommand(SaveToClipboard, canExecute => true));
+            (_saveToClipboardCommand = new BaseCommand(SaveToClipboard, CanSaveToFile));
 
         private void SaveToClipboard(object args)
         {
