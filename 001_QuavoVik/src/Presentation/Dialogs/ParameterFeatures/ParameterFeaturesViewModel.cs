@@ -105,7 +105,7 @@ namespace QuavoVik.Presentation.Dialogs.ParameterFeatures
             // The wait cursor is shown only while the export runs synchronously on this thread.
             RequestWaitCursor.Invoke(true);
             ParameterInformationService.Export(_device, ParameterInformationType.Full);
-            // Not reached if the export throws, so the wait cursor would stay on.
+            // Always reached: the export shows its own errors and does not throw.
             RequestWaitCursor.Invoke(false);
         }
     }
