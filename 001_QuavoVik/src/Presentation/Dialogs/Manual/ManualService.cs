@@ -43,7 +43,8 @@ namespace QuavoVik.Presentation.Dialogs.Manual
         public event EventHandler<DownloadProgressChangedEventArgs> DownloadProgressChanged;
 
         /// <summary>
-        /// the manual has been downloaded successfully
+        /// the manual download has ended and the manual is installed, or the download or the
+        /// extraction failed and the arguments (AsyncCompletedEventArgs) hold its Error
         /// </summary>
         public event EventHandler<EventArgs> DownloadCompleted;
 
@@ -98,19 +99,31 @@ namespace QuavoVik.Presentation.Dialogs.Manual
         private void OnCompleted(object sender, AsyncCompletedEventArgs args)
         {
             // A cancelled download is neither extracted nor reported as completed. A failed
-            // download is not checked here and is still extracted.
+            // download is not extracted; the handlers find its error, or that of a corrupt
+            // archive, in the arguments.
             if (!args.Cancelled)
             {
                 string path = (string)args.UserState;
+                Exception error = args.Error;
                 // Extraction runs before the completion event, so the handlers see the new manual
                 // already installed.
-                Extract(path);
+                if (error == null)
+                {
+                    try
+                    {
+                        Extract(path);
+                    }
+                    catch (Exception exception)
+                    {
+                        error = exception;
+                    }
+                }
 
                 EventHandler<EventArgs> handler = DownloadCompleted;
 
                 if (handler != null)
                 {
-                    handler.Invoke(this, args);
+                    handler.Invoke(this, new AsyncCompletedEventArgs(error, false, path));
                 }
             }
         }

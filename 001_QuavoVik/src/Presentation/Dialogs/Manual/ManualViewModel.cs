@@ -156,7 +156,14 @@ namespace QuavoVik.Presentation.Dialogs.Manual
         /// <param name="args">The arguments.</param>
         private void OnlineUpdate(object args)
         {
-            _manualService.DownloadLatestManualAsync();
+            try
+            {
+                _manualService.DownloadLatestManualAsync();
+            }
+            catch (WebException exception)
+            {
+                MessageBox.Show(exception.Message, "CPA", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+            }
         }
 
         /// <summary>
@@ -187,12 +194,19 @@ namespace QuavoVik.Presentation.Dialogs.Manual
 
             if (filePath != null)
             {
-                // Runs synchronously on the UI thread; an archive containing an entry outside the
-                // help folder throws here.
-                _manualService.Extract(filePath);
+                // Runs synchronously on the UI thread; a corrupt archive or one containing an entry
+                // outside the help folder is reported and leaves the dialog open.
+                try
+                {
+                    _manualService.Extract(filePath);
 
-                // close the dialog
-                Close(true);
+                    // close the dialog
+                    Close(true);
+                }
+                catch (Exception exception)
+                {
+                    MessageBox.Show("Error loading the manual: " + exception.Message, "CPA", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }
             }
         }
 
@@ -203,8 +217,17 @@ namespace QuavoVik.Presentation.Dialogs.Manual
         /// <param name="args">The <see cref="EventArgs"/> instance containing the event data.</param>
         private void OnDownlaodCompleted(object sender, EventArgs args)
         {
-            // Raised only after extraction succeeded.
-            Close(true);
+            // Raised after extraction succeeded, or with the error of a failed download, which
+            // leaves the dialog open.
+            Exception error = ((AsyncCompletedEventArgs)args).Error;
+            if (error != null)
+            {
+                MessageBox.Show(error.Message, "CPA", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+            }
+            else
+            {
+                Close(true);
+            }
         }
 
         /// <summary>

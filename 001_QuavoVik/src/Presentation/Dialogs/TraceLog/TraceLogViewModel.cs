@@ -185,12 +185,12 @@ namespace QuavoVik.Presentation.Dialogs.TraceLog
     }
 
     /// <summary>
-    /// False without a connection, so Start and Stop stay disabled offline. The state comes from
-    /// the device Enable value, not from IsRunning.
+    /// False without a connection, so Start and Stop stay disabled offline, and without a selected
+    /// mode. The state comes from the device Enable value, not from IsRunning.
     /// </summary>
     private bool CanStart(object args)
     {
-      return _traceLogParameters != null && !_traceLogParameters.Enable.Value.ToBool();
+      return _traceLogParameters != null && _selectedModeItem != null && !_traceLogParameters.Enable.Value.ToBool();
     }
 
     public ICommand StopCommand
@@ -206,6 +206,11 @@ namespace QuavoVik.Presentation.Dialogs.TraceLog
       var parameterValue = new ParameterValue(false);
       _device.Write(_traceLogParameters.Enable, parameterValue);
       ModeEnabled = true;
+      // Lines still buffered go to the view and the file before both stop.
+      if (_timer.IsEnabled)
+      {
+        Timer_OnTick(this, EventArgs.Empty);
+      }
       _timer.Stop();
       _persistence.Stop();
 
