@@ -49,10 +49,10 @@ namespace QuavoVik.Presentation.Dialogs.ChartAnalyzer
 
         private void OnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
         {
-            // The handler is attached to each new Data object. One replaced and set again gets a
-            // second subscription.
+            // The handler is attached to each new Data object, once, also when it is set again.
             if (args.PropertyName == PropertyData)
             {
+                _chart.Data.DataChanged -= OnDataChanged;
                 _chart.Data.DataChanged += OnDataChanged;
             }
         }
