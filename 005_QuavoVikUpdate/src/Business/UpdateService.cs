@@ -318,8 +318,7 @@ namespace QuavoVik.Update.Business
 
         private bool ValidateFirmware(string filePath, int target)
         {
-            // Exceptions from the checks are swallowed, and execution falls through to return
-            // true.
+            // An exception from the checks is reported and fails the item like a failed check.
             try
             {
                 // Older firmware does not support multivalve mode
@@ -355,8 +354,11 @@ namespace QuavoVik.Update.Business
 
                 _device.GetUpdateFirmwareState();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _reportService.AddReportLine("Error: " + ex.Message);
+                OnItemCompleted(false);
+                return false;
             }
             // The device is disconnected again so the firmware loader can take over the
             // connection.
