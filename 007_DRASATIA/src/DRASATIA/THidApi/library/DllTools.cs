@@ -158,9 +158,9 @@ namespace DRASATIA.THidApi.library
       private void LoadFunction(string dllPathAndName, string functionName)
       {
          // load function
-         System.Delegate d = DllFunctionLoader.LoadFunction<T>(dllPathAndName, functionName);
+         System.Delegate dynamicDelegate = DllFunctionLoader.LoadFunction<T>(dllPathAndName, functionName);
          // convert to delegate
-         mFunctionDelegate = d as T;
+         mFunctionDelegate = dynamicDelegate as T;
 
          // A null here means T is not the delegate type that was created;
          // mFunctionDelegate.GetType() below is then called on null and throws
@@ -168,8 +168,8 @@ namespace DRASATIA.THidApi.library
          if (mFunctionDelegate == null)
          {
             // throw exception
-            Trace.TraceError("Can not convert {0} to {1}", d.GetType(), mFunctionDelegate.GetType());
-            throw new InvalidCastException(string.Format("Can not convert {0} to {1}.", d.GetType(), mFunctionDelegate.GetType()));
+            Trace.TraceError("Can not convert {0} to {1}", dynamicDelegate.GetType(), mFunctionDelegate.GetType());
+            throw new InvalidCastException(string.Format("Can not convert {0} to {1}.", dynamicDelegate.GetType(), mFunctionDelegate.GetType()));
          }
       }
 
