@@ -53,7 +53,7 @@ namespace Prinonex.TUSBBootloader
 
             // T must be a non-generic delegate type, otherwise GetDelegateForFunctionPointer
             // throws.
-            return Marshal.GetDelegateForFunctionPointer(hEntryPoint, typeof(T)); ;
+            return Marshal.GetDelegateForFunctionPointer(hEntryPoint, typeof(T));
         }
 
 
