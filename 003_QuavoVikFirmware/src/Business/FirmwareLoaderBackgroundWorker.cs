@@ -76,9 +76,9 @@ namespace QuavoVik.Firmware.Business
 			{
 				throw new FirmwareLoaderException("Version mismatch", versionMismatchException);
 			}
-			catch (DllFunctionDelegateException loadLabraryException)
+			catch (DllFunctionDelegateException loadLibraryException)
 			{
-				throw new FirmwareLoaderException("DLL loading failure", loadLabraryException);
+				throw new FirmwareLoaderException("DLL loading failure", loadLibraryException);
 			}
 			finally
 			{
