@@ -14,8 +14,8 @@ namespace QuavoVik.Firmware.Business
 		/// </summary>
 		protected override void RemovePadding(ref byte[] buffer)
 		{
-			int offset = Convert.ToInt32(buffer[buffer.Length - VerifyLength]);
-			Array.Resize(ref buffer, buffer.Length - (OffsetPadding + offset + VerifyLength));
+			int paddingLength = Convert.ToInt32(buffer[buffer.Length - VerifyLength]);
+			Array.Resize(ref buffer, buffer.Length - (OffsetPadding + paddingLength + VerifyLength));
 		}
 
 		public override bool IsControllerTypeValid(byte[] data, ushort controllerType)

@@ -60,18 +60,18 @@ namespace QuavoVik.Firmware.Business
         /// </summary>
         protected byte[] ExtractByteArray(byte[] orig, int from, int to)
         {
-            var checkSum = new byte[to - from];
+            var extractedBytes = new byte[to - from];
             int i = from;
             int j = 0;
 
             while (i < to)
             {
-                checkSum[j] = orig[i];
+                extractedBytes[j] = orig[i];
                 i++;
                 j++;
             }
 
-            return checkSum;
+            return extractedBytes;
         }
     }
 }

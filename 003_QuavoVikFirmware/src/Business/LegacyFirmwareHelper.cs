@@ -26,10 +26,10 @@ namespace QuavoVik.Firmware.Business
 
 			for (count = 0; count < data.Length - 4; count += 4)
 			{
-				var t = BitConverter.ToUInt32(data, count);
+				var word = BitConverter.ToUInt32(data, count);
 				// The sum is unchecked and wraps at 2^32, so the stored value is the sum modulo
 				// 2^32.
-				calculatedCrs += t;
+				calculatedCrs += word;
 			}
 
 			// Get the saved CRC or SUM from the file
