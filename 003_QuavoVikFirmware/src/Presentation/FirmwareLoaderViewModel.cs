@@ -175,9 +175,9 @@ namespace QuavoVik.Firmware.Presentation
         /// <summary>
         /// Does nothing when the flag is true; only clearing it resets the selection.
         /// </summary>
-        private void ResetSelectedTarget(bool reset)
+        private void ResetSelectedTarget(bool isOtherTargetChecked)
         {
-            if (reset)
+            if (isOtherTargetChecked)
                 return;
 
             if (_targetItems == null || _targetItems.Count <= 1)
