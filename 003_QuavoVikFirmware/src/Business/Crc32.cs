@@ -20,8 +20,8 @@ namespace QuavoVik.Firmware.Business
 
             for (int i = 0; i < (bytes.Length - offset); ++i)
             {
-                byte index = (byte)(((crc) & 0xff) ^ bytes[i]);
-                crc = (uint)((crc >> 8) ^ table[index]);
+                byte index = (byte)((crc & 0xff) ^ bytes[i]);
+                crc = (crc >> 8) ^ table[index];
             }
 
             return ~crc;
@@ -45,12 +45,12 @@ namespace QuavoVik.Firmware.Business
             uint temp;
             for (uint i = 0; i < table.Length; ++i)
             {
-                temp = (uint)i;
+                temp = i;
                 for (int j = 8; j > 0; --j)
                 {
                     if ((temp & 1) == 1)
                     {
-                        temp = (uint)((temp >> 1) ^ poly);
+                        temp = (temp >> 1) ^ poly;
                     }
                     else
                     {
