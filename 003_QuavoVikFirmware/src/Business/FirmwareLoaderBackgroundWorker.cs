@@ -47,7 +47,7 @@ namespace QuavoVik.Firmware.Business
 
 				// Only target 0 is reset into the bootloader; other targets are found under the
 				// application VID and PID.
-				if (settings.Target == 0)
+				if (settings.Target == (int)Target.ValvePic)
 				{
 					SendResetCommand(settings.SerialNumber);
 				}
@@ -60,14 +60,14 @@ namespace QuavoVik.Firmware.Business
 				DisplayDownloadProgress();
 
 				RestartDevice(settings.Target);
-				if (settings.Target != 0)
+				if (settings.Target != (int)Target.ValvePic)
 				{
 					CheckUpdateFirmwareState();
 				}
 
 				// Target 2 waits for the device without a time limit; every other target gives up
 				// after 20 seconds.
-				bool hasTimeout = settings.Target != 2;
+				bool hasTimeout = settings.Target != (int)Target.Interface;
 				WaitForDeviceReady(hasTimeout);
 
 				ReportProgress(0, "Firmware update successfully finished.");
@@ -139,7 +139,7 @@ namespace QuavoVik.Firmware.Business
 			bool count1DeviceOpen = false;
 			bool timeout = false;
 
-			if (target == 0)
+			if (target == (int)Target.ValvePic)
 			{
 				vid = Properties.Settings.Default.BootloaderVid;
 				pid = Properties.Settings.Default.BootloaderPid;
@@ -266,7 +266,7 @@ namespace QuavoVik.Firmware.Business
 			// The image is unloaded here and again in the finally block of DoWork.
 			TBL_FirmwareUpdate.UnloadFirmwareImage();
 
-			if (target == 0)
+			if (target == (int)Target.ValvePic)
 			{
 				TBL_Device.RebootDevice(TBL_Runmode.TBL_RUNMODE_APP, 0);
 

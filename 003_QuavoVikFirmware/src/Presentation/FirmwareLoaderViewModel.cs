@@ -54,20 +54,20 @@ namespace QuavoVik.Firmware.Presentation
            
 
             _targetItems = new List<TargetItem>();
-            _targetItems.Add(new TargetItem(0, "Valve Firmware"));
-            _targetItems.Add(new TargetItem(1, "CPA"));
-            _targetItems.Add(new TargetItem(2, "Interface"));
-            _targetItems.Add(new TargetItem(3, "Motion Controller Axis 1"));
-            _targetItems.Add(new TargetItem(4, "Motion Controller Axis 2"));
-            _targetItems.Add(new TargetItem(5, "Motion Controller Axis 3"));
-            _targetItems.Add(new TargetItem(6, "Motion Controller Sync"));
+            _targetItems.Add(new TargetItem((int)Target.ValvePic, "Valve Firmware"));
+            _targetItems.Add(new TargetItem((int)Target.Cpa, "CPA"));
+            _targetItems.Add(new TargetItem((int)Target.Interface, "Interface"));
+            _targetItems.Add(new TargetItem((int)Target.MotionControllerAxis1, "Motion Controller Axis 1"));
+            _targetItems.Add(new TargetItem((int)Target.MotionControllerAxis2, "Motion Controller Axis 2"));
+            _targetItems.Add(new TargetItem((int)Target.MotionControllerAxis3, "Motion Controller Axis 3"));
+            _targetItems.Add(new TargetItem((int)Target.MotionControllerSync, "Motion Controller Sync"));
             // Starts on the valve firmware so SelectedTarget is never null.
             _selectedTargetItem = _targetItems[0];
 
             _firmwareLoaderConfig = firmwareLoaderConfig;
 
             // Loads the remembered path for target 0 to match the initial selection.
-            ImageFilePath = _firmwareLoaderConfig.GetImageFilePath(0);
+            ImageFilePath = _firmwareLoaderConfig.GetImageFilePath((int)Target.ValvePic);
             // Stays 1 until a download succeeds or a loader exception supplies its own code.
             ExitCode = 1;
         }
