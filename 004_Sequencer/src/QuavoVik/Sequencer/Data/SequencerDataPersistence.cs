@@ -54,22 +54,22 @@ namespace QuavoVik.Sequencer.Data
 		private void Load(TextReader reader)
 		{
 			// One-based line number, passed on with every line.
-			int lineCount = 1;
+			int lineNumber = 1;
 			string line = reader.ReadLine();
 			// An empty input adds nothing, and a blank line adds a step whose fields are all
 			// empty.
 			while (line != null)
 			{
 				// parse line and add item to sequencer data list
-				SequenceItem item = ReadSequencerItem(line, lineCount);
+				SequenceItem item = ReadSequencerItem(line, lineNumber);
 				_data.AddItem(item);
 
 				line = reader.ReadLine();
-				lineCount++;
+				lineNumber++;
 			}
 		}
 
-		private SequenceItem ReadSequencerItem(string line, int lineCount)
+		private SequenceItem ReadSequencerItem(string line, int lineNumber)
 		{
 			// Fields are tab-separated as Command, Duration, Description; missing fields keep
 			// their empty defaults and any extra fields are ignored.
