@@ -51,11 +51,11 @@ namespace QuavoVik.Update
         public bool Update(string filePath)
         {
             var communicationDevice = DeviceFactory.CreateInstance();
-            var productType = string.Empty;
+            var serialNumber = string.Empty;
             var reportService = new ReportService();
             var zipFileService = new ZipFileService();
             var progressService = new MockProgressService();
-            var updateService = new UpdateService(communicationDevice, productType, reportService, zipFileService, progressService);
+            var updateService = new UpdateService(communicationDevice, serialNumber, reportService, zipFileService, progressService);
 
             var extension = System.IO.Path.GetExtension(filePath);
             // Extension lists may hold several patterns split on ';' with a leading '*' trimmed,
