@@ -471,9 +471,7 @@ namespace QuavoVik.Update.Presentation.Update
 
         public void OnClosing(CancelEventArgs args)
         {
-            var updating = _updateService != null;
-
-            if (updating)
+            if (_updateService != null)
             {
                 // Closing is refused for the whole run, including after Stop until Completed
                 // arrives.
