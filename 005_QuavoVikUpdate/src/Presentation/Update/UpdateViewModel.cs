@@ -135,7 +135,7 @@ namespace QuavoVik.Update.Presentation.Update
 
         public string Version
         {
-            get { return "Version 1.0.4"; }
+            get { return "Version " + VersionStrings.UpdateToolVersion; }
         }
         
 
