@@ -76,7 +76,7 @@ namespace QuavoVik.Update.Presentation.Update
         public void ResizeFileNameColumn()
         {
             // Index 2 is the FilePath column.
-            var column = ((System.Windows.Controls.GridView)(ListView.View)).Columns[2];
+            var column = ((System.Windows.Controls.GridView)ListView.View).Columns[2];
             // Pinning the column to its current width and then setting NaN makes WPF auto-size the
             // column to the new content; setting NaN alone would not trigger a resize.
             column.Width = column.ActualWidth;

@@ -296,15 +296,15 @@ namespace QuavoVik.Update.Presentation.Update
 
             if (viewModel.Axis1Selected)
             {
-                result.Add(_files.First((item => item.Extension.Contains("mc1"))));
+                result.Add(_files.First(item => item.Extension.Contains("mc1")));
             }
             if (viewModel.Axis2Selected)
             {
-                result.Add(_files.First((item => item.Extension.Contains("mc2"))));
+                result.Add(_files.First(item => item.Extension.Contains("mc2")));
             }
             if (viewModel.Axis3Selected)
             {
-                result.Add(_files.First((item => item.Extension.Contains("mc3"))));
+                result.Add(_files.First(item => item.Extension.Contains("mc3")));
             }
             return result.ToArray();
         }
@@ -354,7 +354,7 @@ namespace QuavoVik.Update.Presentation.Update
                 file.UpdateState = UpdateState.None;
             }
 
-            var files = _files.Where((file => !string.IsNullOrEmpty(file.FilePath)));
+            var files = _files.Where(file => !string.IsNullOrEmpty(file.FilePath));
 
             try
             {
