@@ -103,19 +103,19 @@ namespace Launcher.Loading
         private void SetHelpFileAttributes(string directory, string wildcard)
         {
             // Quotes are stripped because the path is wrapped in quotes for icacls.
-            string _param = Path.Combine(directory, wildcard);
-            string _s = string.Format("\"{0}\" /setintegritylevel Low", _param.Replace("\"", string.Empty));
+            string filePattern = Path.Combine(directory, wildcard);
+            string arguments = string.Format("\"{0}\" /setintegritylevel Low", filePattern.Replace("\"", string.Empty));
 
-            ProcessStartInfo _psi = new ProcessStartInfo
+            ProcessStartInfo startInfo = new ProcessStartInfo
             {
                 FileName = "icacls.exe",
-                Arguments = _s,
+                Arguments = arguments,
                 UseShellExecute = false,
                 CreateNoWindow = true
             };
 
             // Not awaited, so the application may start before the integrity level is set.
-            Process.Start(_psi);
+            Process.Start(startInfo);
         }
     }
 }
