@@ -21,14 +21,14 @@ namespace Launcher.Zip
         /// Checks only existence and uncompressed size, not content; the first mismatch throws and
         /// stops the launch.
         /// </summary>
-        private void VerifyFiles(C1ZipEntryCollection zipFiles, string directory)
+        private void VerifyFiles(C1ZipEntryCollection zipEntries, string directory)
         {
-            foreach (C1ZipEntry zipFile in zipFiles)
+            foreach (C1ZipEntry zipEntry in zipEntries)
             {
-                var extractedFile = new FileInfo(Path.Combine(directory, zipFile.FileName));
-                if (!extractedFile.Exists || extractedFile.Length != zipFile.SizeUncompressed)
+                var extractedFile = new FileInfo(Path.Combine(directory, zipEntry.FileName));
+                if (!extractedFile.Exists || extractedFile.Length != zipEntry.SizeUncompressed)
                 {
-                    throw new Exception($"Error extracting file: {zipFile.FileName}");
+                    throw new Exception($"Error extracting file: {zipEntry.FileName}");
                 }
 
             }
