@@ -91,7 +91,7 @@ namespace QuavoVik.Communication.Modules
         /// <summary>
         /// Returns null when the ID is unknown instead of throwing, unlike the indexer.
         /// </summary>
-        public Parameter TryGetVaue(uint id)
+        public Parameter TryGetValue(uint id)
         {
             Parameter result;
             _parameters.TryGetValue(id, out result);

@@ -53,7 +53,7 @@ namespace QuavoVik.Communication.Modules
             FilterTime = parameterDictionary[ParameterId.PressureSensor.FilterTime(sensor)];
             // FilterType uses a tolerant lookup, so it may be missing on some devices while every
             // other id must exist.
-            FilterType = parameterDictionary.TryGetVaue(ParameterId.PressureSensor.FilterType(sensor));
+            FilterType = parameterDictionary.TryGetValue(ParameterId.PressureSensor.FilterType(sensor));
         }
     }
 }
