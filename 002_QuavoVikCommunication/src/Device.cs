@@ -767,7 +767,7 @@ namespace QuavoVik.Communication
             return controlModeParameter.Value.ToSInt32() == 14;
         }
 
-        public IEnumerable<uint> GetErrroModeParameterIds()
+        public IEnumerable<uint> GetErrorModeParameterIds()
         {
             return new uint[] { 
                     251789312u, 

@@ -436,11 +436,11 @@ namespace QuavoVik.Communication
     }
 
     // Error control mode
-    public IEnumerable<uint> GetErrroModeParameterIds()
+    public IEnumerable<uint> GetErrorModeParameterIds()
     {
       try
       {
-        return _device.GetErrroModeParameterIds();
+        return _device.GetErrorModeParameterIds();
       }
       catch (Exception ex)
       {

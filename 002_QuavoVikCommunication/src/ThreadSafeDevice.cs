@@ -547,13 +547,13 @@ namespace QuavoVik.Communication
         /// Gets the parameter id's that are written to the nv-memory when restart is sent during control mode.
         /// </summary>
         /// <returns></returns>
-        public IEnumerable<uint> GetErrroModeParameterIds()
+        public IEnumerable<uint> GetErrorModeParameterIds()
         {
             lock (_lockObject)
             {
                 // The returned ids are read by the caller outside the lock; only the call that
                 // produces the sequence is serialized.
-                return _device.GetErrroModeParameterIds();
+                return _device.GetErrorModeParameterIds();
             }
         }
 

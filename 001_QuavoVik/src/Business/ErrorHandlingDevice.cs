@@ -515,9 +515,9 @@ namespace QuavoVik.Business
             return _device.IsErrorControlMode();
         }
 
-        public IEnumerable<uint> GetErrroModeParameterIds()
+        public IEnumerable<uint> GetErrorModeParameterIds()
         {
-            return _device.GetErrroModeParameterIds();
+            return _device.GetErrorModeParameterIds();
         }
 
         public DeviceInfo GetDeviceInfo()

@@ -89,7 +89,7 @@ namespace QuavoVik.Communication.Interface
         DeviceFunctions GetDeviceFunctions();
         bool IsInternalServiceActive();
         bool IsErrorControlMode();
-        IEnumerable<uint> GetErrroModeParameterIds();
+        IEnumerable<uint> GetErrorModeParameterIds();
         DeviceInfo GetDeviceInfo();
         // ReSharper restore InconsistentNaming
 
