@@ -22,7 +22,7 @@ namespace QuavoVik.Communication.Interface
         IParameter Freeze { get; }
         IParameter HomingStartCondition { get; }
 
-        bool IsHomingStatusCompletedSuccesfully();
+        bool IsHomingStatusCompletedSuccessfully();
         bool IsIsolationStateIsolated();
     }
 }

@@ -87,7 +87,7 @@ namespace QuavoVik.Communication.Modules
         /// <summary>
         /// The status counts as complete only at value 2; all other values count as not complete.
         /// </summary>
-        public bool IsHomingStatusCompletedSuccesfully()
+        public bool IsHomingStatusCompletedSuccessfully()
         {
             return (HomingStatus.Value.ToSInt16() == HomingStatus_CompletedSuccessfully);
         }

@@ -224,7 +224,7 @@ namespace QuavoVik.Tests.Main.Dialogs8
             Assert.Contains("Gate Adjustment", menu);
 
             IGateAdjustmentParameters gate = _device.GetGateAdjustmentParameters();
-            Assert.True(gate.IsHomingStatusCompletedSuccesfully());
+            Assert.True(gate.IsHomingStatusCompletedSuccessfully());
             Assert.False(gate.IsIsolationStateIsolated());
             // As the dialog reads the diameter from its display text.
             var calculation = new GateAdjustmentCalculation(int.Parse(gate.NominalDiameter.DisplayValue.Substring(2)));

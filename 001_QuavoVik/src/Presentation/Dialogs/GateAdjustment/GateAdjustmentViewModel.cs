@@ -77,7 +77,7 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
 
             // If the valve is already homed and isolated, the start sequence is skipped and
             // measurement is offered at once.
-            if (_gateAdjustment.IsHomingStatusCompletedSuccesfully())
+            if (_gateAdjustment.IsHomingStatusCompletedSuccessfully())
             {
                 LedHomingDone.LedColor = LedColor.Green;
                 if (_gateAdjustment.IsIsolationStateIsolated())
@@ -232,7 +232,7 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
         {
             var ok = true;
 
-            if (!_gateAdjustment.IsHomingStatusCompletedSuccesfully())
+            if (!_gateAdjustment.IsHomingStatusCompletedSuccessfully())
             {
                 // Non-cluster devices home through control mode 1; cluster devices use a homing
                 // start condition plus a target of 0 in control mode 2.
@@ -251,7 +251,7 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
 
                 ok = WaitForParameterValue(
                         _gateAdjustment.HomingStatus,
-                        p => _gateAdjustment.IsHomingStatusCompletedSuccesfully(),
+                        p => _gateAdjustment.IsHomingStatusCompletedSuccessfully(),
                         TimeSpan.FromSeconds(50),
                         LedHomingDone);
 
