@@ -104,12 +104,12 @@ namespace QuavoVik.Communication
             // The filter keeps the non-null entries, so this array holds the parameters actually
             // present in the tree. Only the check below uses it. The null-containing array is what
             // gets passed to the communication calls.
-            var missingParameters = parameters.Where(item => item != null).ToArray();
-            if (missingParameters.Length > 0)
+            var presentParameters = parameters.Where(item => item != null).ToArray();
+            if (presentParameters.Length > 0)
             {
                 // Static values are fetched only while some parameter is still uninitialized.
                 // Dynamic values are fetched on every call.
-                if (missingParameters.Any(item => !item.IsInitialized))
+                if (presentParameters.Any(item => !item.IsInitialized))
                 {
                     _communication.GetParameterTreeStaticValues(treeItem.Id, parameters);
                 }
@@ -126,7 +126,7 @@ namespace QuavoVik.Communication
         private void SetStringFormatParameters(ValueFormat valueFormat)
         {
             AddLogEntry("Setting Number String Format");
-            Parameter stringFormat1 = new Parameter(100794625u)
+            Parameter stringFormatInteger = new Parameter(100794625u)
             {
                 DataType = DataType.UInt8,
                 NumberOfElements = 1
@@ -134,16 +134,16 @@ namespace QuavoVik.Communication
             // Hexadecimal writes 3 and 2 to the two format parameters; decimal writes 0 to both.
             // These are sent directly without a tree lookup, so they work before the parameter
             // tree is read.
-            ParameterValue value1 = new ParameterValue((valueFormat == ValueFormat.Hexadecimal) ? 3 : 0);
-            _communication.SetValue(stringFormat1, value1);
+            ParameterValue integerFormatValue = new ParameterValue((valueFormat == ValueFormat.Hexadecimal) ? 3 : 0);
+            _communication.SetValue(stringFormatInteger, integerFormatValue);
 
-            Parameter stringFormat2 = new Parameter(100794626u)
+            Parameter stringFormatFloatingPoint = new Parameter(100794626u)
             {
                 DataType = DataType.UInt8,
                 NumberOfElements = 1
             };
-            ParameterValue value2 = new ParameterValue((valueFormat == ValueFormat.Hexadecimal) ? 2 : 0);
-            _communication.SetValue(stringFormat2, value2);
+            ParameterValue floatingPointFormatValue = new ParameterValue((valueFormat == ValueFormat.Hexadecimal) ? 2 : 0);
+            _communication.SetValue(stringFormatFloatingPoint, floatingPointFormatValue);
         }
 
         #endregion
@@ -467,12 +467,12 @@ namespace QuavoVik.Communication
                 parameter.Read(_communication);
                 string value = parameter.Value.ToString();
                 // The value must start with two hex digits, then one separator character, then the
-                // text. For example "0A Overpressure" yields count 10 and message "Overpressure".
+                // text. For example "0A Overpressure" yields error code 10 and message "Overpressure".
                 // A value shorter than three characters, or one without hex digits in front,
                 // throws here and aborts the connect.
-                int count = Int32.Parse(value.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
+                int errorCode = Int32.Parse(value.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
                 string message = value.Substring(3);
-                ErrorCodes.Instance.AddErrorCode(count, message);
+                ErrorCodes.Instance.AddErrorCode(errorCode, message);
                 index++;
             }
         }
@@ -551,7 +551,7 @@ namespace QuavoVik.Communication
         public LearnData ReadLearnData()
         {
             List<ILearnBankData> banks = new List<ILearnBankData>();
-            // Learn data uses banks 1 to 4. The unit and time stamp parameters are read along with
+            // Learn data uses banks 1 to 4. The unit and full scale parameters are read along with
             // them so that LearnData gets current values.
             for (int bank = 1; bank <= 4; bank++)
             {
@@ -563,10 +563,10 @@ namespace QuavoVik.Communication
             IParameter unitParameter = _parameters[503579137u];
             Read(unitParameter);
 
-            IParameter timeStampParameter = _parameters[312476672u];
-            Read(timeStampParameter);
+            IParameter pressureFullScaleParameter = _parameters[312476672u];
+            Read(pressureFullScaleParameter);
 
-            return new LearnData(banks.ToArray(), unitParameter, timeStampParameter);
+            return new LearnData(banks.ToArray(), unitParameter, pressureFullScaleParameter);
         }
 
         public void WriteLearnData(int bank, ParameterValue value)
@@ -577,13 +577,13 @@ namespace QuavoVik.Communication
 
         public IDeviceTime GetDeviceTime()
         {
-            IParameter parameterTimeStamp = _parameters[252707360u];
-            Read(parameterTimeStamp);
-            IParameter parameterTimeStampBase = _parameters[2566980864u];
-            Read(parameterTimeStampBase);
+            IParameter taskCycleTimeParameter = _parameters[252707360u];
+            Read(taskCycleTimeParameter);
+            IParameter timetickParameter = _parameters[2566980864u];
+            Read(timetickParameter);
             // The host time is taken together with the two device readings so that DeviceTime can
             // relate device time stamps to local time.
-            return new DeviceTime(DateTime.Now, parameterTimeStampBase.Value.ToUInt32(), parameterTimeStamp.Value.ToDouble());
+            return new DeviceTime(DateTime.Now, timetickParameter.Value.ToUInt32(), taskCycleTimeParameter.Value.ToDouble());
         }
         
         public IPressureSensorParameters GetPressureSensorParameters()
