@@ -29,9 +29,9 @@ namespace QuavoVik.Communication.Parameters
         }
 
         /// <summary>
-        /// Returns UInt16 even though it reads as a byte; values above 255 throw OverflowException.
+        /// Values above 255 throw OverflowException.
         /// </summary>
-        public UInt16 ToUInt8()
+        public Byte ToUInt8()
         {
             return Convert.ToByte(_value);
         }
