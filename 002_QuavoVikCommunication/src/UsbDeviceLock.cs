@@ -22,11 +22,11 @@ namespace QuavoVik.Communication
             _filePath = Path.Combine(basePath, "DeviceLock.txt");
 
             // Open or create mutex
-            bool state;
+            bool createdNew;
             // The mutex is created unowned; the out flag is true only when no other process holds
             // a handle to this name yet.
-            _mutex = new Mutex(false, MutexName, out state);
-            if (state) // first time
+            _mutex = new Mutex(false, MutexName, out createdNew);
+            if (createdNew) // first time
             {
                 // The first process to open the mutex drops the file, so entries left by programs
                 // that have all exited are not carried over.

@@ -27,8 +27,8 @@ namespace QuavoVik.Communication.Interface
             switch (settings.Type)
             {
                 case CommunicationType.Rs232:
-                    var communication = new CommunicationSerial(settings);
-                    result = new CommunicationProtocol(communication);
+                    var communicationSerial = new CommunicationSerial(settings);
+                    result = new CommunicationProtocol(communicationSerial);
                     break;
 
                 case CommunicationType.Usb:

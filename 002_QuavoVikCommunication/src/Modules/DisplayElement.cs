@@ -96,8 +96,8 @@ namespace QuavoVik.Communication.Modules
             Parameters = newParameters.ToArray();
 
             // Null slots are written as id 0, matching how ReadParameters treats empty slots.
-            var pvs = Parameters.Cast<Parameter>().Select(item => new ParameterValue(item != null ? (uint)item.Id : 0)).ToArray();
-            parameter.Write(communication, new ParameterValue(pvs));
+            var memberIds = Parameters.Cast<Parameter>().Select(item => new ParameterValue(item != null ? (uint)item.Id : 0)).ToArray();
+            parameter.Write(communication, new ParameterValue(memberIds));
             InitializeParameters(communication);
             // Subscribers are told only after the new members have been written and read.
             OnParametersChanged(EventArgs.Empty);
@@ -127,8 +127,8 @@ namespace QuavoVik.Communication.Modules
         public void WriteButtonValues(IEnumerable<float> newButtonValues, Parameter parameter, ICommunication communication)
         {
             ButtonValues = newButtonValues.ToArray();
-            var pvs = ButtonValues.Select(item => new ParameterValue(item)).ToArray();
-            parameter.Write(communication, new ParameterValue(pvs));
+            var values = ButtonValues.Select(item => new ParameterValue(item)).ToArray();
+            parameter.Write(communication, new ParameterValue(values));
         }
 
         /// <summary>

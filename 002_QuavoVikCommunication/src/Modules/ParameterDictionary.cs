@@ -71,7 +71,7 @@ namespace QuavoVik.Communication.Modules
         
         // Parameter Retrieval
 
-        public Parameter this[uint index]
+        public Parameter this[uint id]
         {
             get
             {
@@ -79,11 +79,11 @@ namespace QuavoVik.Communication.Modules
                 {
                     // The exception is rethrown with the ID in hex so the failing parameter can be
                     // identified; the original is kept as the inner exception.
-                    return _parameters[index];
+                    return _parameters[id];
                 }
                 catch (KeyNotFoundException e)
                 {
-                    throw new KeyNotFoundException(string.Format("Parameter with ID '{0:X8}' not found.", index), e);
+                    throw new KeyNotFoundException(string.Format("Parameter with ID '{0:X8}' not found.", id), e);
                 }
             }
         }
@@ -98,9 +98,9 @@ namespace QuavoVik.Communication.Modules
             return result;
         }
 
-        public bool Contains(uint index)
+        public bool Contains(uint id)
         {
-            return _parameters.ContainsKey(index);
+            return _parameters.ContainsKey(id);
         }
 
         /// <summary>

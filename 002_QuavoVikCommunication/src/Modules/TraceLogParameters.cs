@@ -21,10 +21,10 @@ namespace QuavoVik.Communication.Modules
 
         public TraceLogParameters(ParameterDictionary parameterDictionary, uint groupId)
         {
-            uint available = GetId(groupId, AvailableIndex);
-            if (parameterDictionary.Contains(available))
+            uint availableId = GetId(groupId, AvailableIndex);
+            if (parameterDictionary.Contains(availableId))
             {
-                Available = parameterDictionary[available].Value.ToBool();
+                Available = parameterDictionary[availableId].Value.ToBool();
                 Mode = parameterDictionary[GetId(groupId, ModeIndex)];
                 Enable = parameterDictionary[GetId(groupId, EnableIndex)];
                 DataString = parameterDictionary[GetId(groupId, DataStringIndex)];

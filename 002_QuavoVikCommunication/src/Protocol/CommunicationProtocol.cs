@@ -105,10 +105,10 @@ namespace QuavoVik.Communication.Protocol
                 SendPCommand(message);               
             }
 
-            string read;
+            string responseText;
             try
             {
-                read = SendGCommand("g:1E21", id);
+                responseText = SendGCommand("g:1E21", id);
             }
             finally
             {
@@ -119,7 +119,7 @@ namespace QuavoVik.Communication.Protocol
                     SendPCommand(message);
                 }
             }
-            Message.ParseStaticValues(read, parameters);
+            Message.ParseStaticValues(responseText, parameters);
         }
 
         public void GetParameterTreeDynamicValues(uint id, IEnumerable<Parameter> parameters)

@@ -88,8 +88,8 @@ namespace QuavoVik.Communication.Protocol
 
         internal static string FormatService(Service service)
         {
-            int reply = (int) service;
-            return string.Format("p:{0}", reply.ToString("X2"));
+            int serviceCode = (int) service;
+            return string.Format("p:{0}", serviceCode.ToString("X2"));
         }
 
         internal static string FormatParameter(uint parameter)
@@ -228,8 +228,8 @@ namespace QuavoVik.Communication.Protocol
             byte[] bytes = new byte[text.Length / 2];
             for (int i = 0; i < bytes.Length; i++)
             {
-                String temp = text.Substring(i * 2, 2);
-                bytes[i] = byte.Parse(temp, System.Globalization.NumberStyles.AllowHexSpecifier);
+                String byteText = text.Substring(i * 2, 2);
+                bytes[i] = byte.Parse(byteText, System.Globalization.NumberStyles.AllowHexSpecifier);
             }
             // Hex text is most-significant first, while BitConverter wants the bytes in the order
             // the CPU uses, taken here to be little-endian.
@@ -451,13 +451,13 @@ namespace QuavoVik.Communication.Protocol
                 throw new ArgumentException("Unexpected number of items in reply");
             }
 
-            var parameters = new ParameterValue[count];
+            var values = new ParameterValue[count];
             for (int idx = 0; idx < count; idx++)
             {
-                parameters[idx] = ParseValue(parameter.DataType, items[idx]);
+                values[idx] = ParseValue(parameter.DataType, items[idx]);
             }
 
-            parameter.Value = new ParameterValue(parameters);
+            parameter.Value = new ParameterValue(values);
         }
     }
 }

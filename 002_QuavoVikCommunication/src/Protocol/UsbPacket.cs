@@ -129,19 +129,19 @@ namespace QuavoVik.Communication.Protocol
 
         public String GetPayload()
         {
-            String str;
+            String payload;
 
             // The buffer byte at offset MessageLength decides whether one more byte is trimmed
             // from the text. With MessageLength 20, the text is 9 or 10 characters long.
             if (Buffer[MessageLength] == 0)
             {
-                str = new System.Text.ASCIIEncoding().GetString(Buffer,PayloadStart,MessageLength - HeaderSize - 3);
+                payload = new System.Text.ASCIIEncoding().GetString(Buffer,PayloadStart,MessageLength - HeaderSize - 3);
             }
             else
             {
-                str = new System.Text.ASCIIEncoding().GetString(Buffer, PayloadStart, MessageLength - HeaderSize - 2);
+                payload = new System.Text.ASCIIEncoding().GetString(Buffer, PayloadStart, MessageLength - HeaderSize - 2);
             }
-            return str;
+            return payload;
         }
 
         public UInt16 Timestamp
