@@ -105,7 +105,7 @@ namespace QuavoVik.Communication
     {
       // Accepts only characters below 0xFF; an empty string passes because All is true on an empty
       // sequence.
-      return serialNumber.All(c => (int) c < 0xff);// Serial numbers valid for software version < V4.1 were 8 digits (ASCII numbers).
+      return serialNumber.All(c => c < 0xff);// Serial numbers valid for software version < V4.1 were 8 digits (ASCII numbers).
                                                    // Starting with software version >= V4.1, the serial numbers can also contain letters.
                                                    // We only have to check for (invalid) Unicode characters in order to find devices with invalid serial numbers, which are present if serial number has to be written
     }

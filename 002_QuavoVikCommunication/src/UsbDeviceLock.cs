@@ -101,8 +101,7 @@ namespace QuavoVik.Communication
             List<string> result = new List<string>();
             if (File.Exists(_filePath))
             {
-                string[] readAllLines = File.ReadAllLines(_filePath);
-                result.AddRange(readAllLines);
+                result.AddRange(File.ReadAllLines(_filePath));
             }
 
             return result;

@@ -457,7 +457,7 @@ namespace QuavoVik.Communication.Diagnostic
                 case ParameterInformationType.Diagnostic:
                     // Keeps inactive and main-window-only parameters too; only NotVisible ones are
                     // dropped.
-                    result = parameter.State !=ParameterState.NotVisible ? true : false;
+                    result = parameter.State != ParameterState.NotVisible;
                     break;
 
                 case ParameterInformationType.Manual:

@@ -96,7 +96,7 @@ namespace QuavoVik.Communication.Modules
             Parameters = newParameters.ToArray();
 
             // Null slots are written as id 0, matching how ReadParameters treats empty slots.
-            var memberIds = Parameters.Cast<Parameter>().Select(item => new ParameterValue(item != null ? (uint)item.Id : 0)).ToArray();
+            var memberIds = Parameters.Cast<Parameter>().Select(item => new ParameterValue(item != null ? item.Id : 0)).ToArray();
             parameter.Write(communication, new ParameterValue(memberIds));
             InitializeParameters(communication);
             // Subscribers are told only after the new members have been written and read.

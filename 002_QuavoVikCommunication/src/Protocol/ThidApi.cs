@@ -87,7 +87,7 @@ namespace QuavoVik.Communication.Protocol
         {
             uint hidReportSize;
             THidApiStatus status = ThidApiWrapper.Instance.THID_API_ReadHidReport.Call(deviceHandle, hidReport,
-                (uint)hidReportBufferSize, out hidReportSize,
+                hidReportBufferSize, out hidReportSize,
                 readTimeoutMilliseconds);
             if (status != THidApiStatus.SUCCESS)
             {
