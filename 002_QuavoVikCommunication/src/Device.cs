@@ -17,13 +17,13 @@ namespace QuavoVik.Communication
     /// </summary>
     internal class Device : IDevice
     {
-        private const uint _TraceLogId = 504365056u;
-        private const uint _IdValveStatus = 503382272u;
-        private const uint _IdButtons = 503382528u;
-        private const uint _IdLedDisplay = 503382784u;
-        private const uint _IdPositionControls = 503383040u;
-        private const uint _IdPressureControls = 503383296u;
-        private const uint _IdChart = 503383552u;
+        private const uint _TraceLogId = ParameterId.Cpa.TraceLogId;
+        private const uint _IdValveStatus = ParameterId.Cpa.ValveStatus;
+        private const uint _IdButtons = ParameterId.Cpa.Buttons;
+        private const uint _IdLedDisplay = ParameterId.Cpa.LedDisplay;
+        private const uint _IdPositionControls = ParameterId.Cpa.PositionControls;
+        private const uint _IdPressureControls = ParameterId.Cpa.PressureControls;
+        private const uint _IdChart = ParameterId.Cpa.Chart;
 
         private ICommunication _communication;
 
@@ -126,7 +126,7 @@ namespace QuavoVik.Communication
         private void SetStringFormatParameters(ValueFormat valueFormat)
         {
             AddLogEntry("Setting Number String Format");
-            Parameter stringFormatInteger = new Parameter(100794625u)
+            Parameter stringFormatInteger = new Parameter(ParameterId.Parameter.StringFormatInteger)
             {
                 DataType = DataType.UInt8,
                 NumberOfElements = 1
@@ -137,7 +137,7 @@ namespace QuavoVik.Communication
             ParameterValue integerFormatValue = new ParameterValue((valueFormat == ValueFormat.Hexadecimal) ? 3 : 0);
             _communication.SetValue(stringFormatInteger, integerFormatValue);
 
-            Parameter stringFormatFloatingPoint = new Parameter(100794626u)
+            Parameter stringFormatFloatingPoint = new Parameter(ParameterId.Parameter.StringFormatFloatingPoint)
             {
                 DataType = DataType.UInt8,
                 NumberOfElements = 1
@@ -192,9 +192,9 @@ namespace QuavoVik.Communication
             ReadErrorCodes();
 
             //subscribe to parameters that are read
-            Read(_parameters[252379136u]);
-            _parameters[252379136u].ValueChanged += AccessModeParameter_OnValueChanged;
-            _parameters[503579137u].ValueChanged += PressureUnitParameter_OnValueChanged;
+            Read(_parameters[ParameterId.Control.AccessMode]);
+            _parameters[ParameterId.Control.AccessMode].ValueChanged += AccessModeParameter_OnValueChanged;
+            _parameters[ParameterId.Cpa.SettingsPressureUnit].ValueChanged += PressureUnitParameter_OnValueChanged;
             // The control mode parameter depends on IsCluster. That check reads a parameter, so it
             // needs the tree loaded above.
             GetControlModeParameter().ValueChanged += ControlModeParameter_OnValueChanged;
@@ -258,7 +258,7 @@ namespace QuavoVik.Communication
                 }
                 if (type == DisplayElementType.PressureControls)
                 {
-                    parameter = _parameters[503579137u];
+                    parameter = _parameters[ParameterId.Cpa.SettingsPressureUnit];
                     displayElement.ReadUnit(parameter, _communication);
                 }
             }
@@ -275,14 +275,14 @@ namespace QuavoVik.Communication
         {
             // The mode is written as a 16-bit value. The AccessModeParameter handler then raises
             // AccessModeChanged.
-            Write(_parameters[252379136u], new ParameterValue((UInt16)mode));
+            Write(_parameters[ParameterId.Control.AccessMode], new ParameterValue((UInt16)mode));
         }
 
         public AccessMode GetAccessMode()
         {
             // Returns the cached value without reading the device. It is current after connect and
             // after any later read or write.
-            return (AccessMode)_parameters[252379136u].Value.ToSInt32();
+            return (AccessMode)_parameters[ParameterId.Control.AccessMode].Value.ToSInt32();
         }
 
         public void WriteMemberIdValues(DisplayElementType type, IEnumerable<IParameter> parameterValues)
@@ -368,7 +368,7 @@ namespace QuavoVik.Communication
             displayElement.ReadButtonValues(parameter, _communication);
             if (displayElement.Type == DisplayElementType.PressureControls)
             {
-                parameter = _parameters[503579137u];
+                parameter = _parameters[ParameterId.Cpa.SettingsPressureUnit];
                 displayElement.ReadUnit(parameter, _communication);
             }
             displayElement.Refresh(_communication);
@@ -412,10 +412,10 @@ namespace QuavoVik.Communication
             switch (listType)
             {
                 case ParameterListType.ChartAnalyzer:
-                    parameterId = 503513344u;
+                    parameterId = ParameterId.Cpa.ChartAnalyzerMemberIds;
                     break;
                 case ParameterListType.InformationList:
-                    parameterId = 503644672u;
+                    parameterId = ParameterId.Cpa.InformationListMemberIds;
                     break;
                 default:
                     throw new InvalidEnumArgumentException();
@@ -458,7 +458,7 @@ namespace QuavoVik.Communication
                 // Error code entries are probed at consecutive ids spaced 256 apart, starting at
                 // index 1. Index 1 gives 101777408 + 256 = 101777664. The first id missing from
                 // the tree ends the loop, so a gap stops reading even if later entries exist.
-                uint parameterId = 101777408u + (index << 8);
+                uint parameterId = ParameterId.Parameter.ErrorCodeStrings + (index << 8);
                 if (!_parameters.Contains(parameterId))
                 {
                     break;
@@ -496,14 +496,14 @@ namespace QuavoVik.Communication
         {
             IParameter parameter;
             ParameterChangedEventArgs args = new ParameterChangedEventArgs();
-            int status = Read(_parameters[101711872u]).ToSInt32();
+            int status = Read(_parameters[ParameterId.Parameter.UpdateMechanismBitmap]).ToSInt32();
             // Each status bit flags one kind of change. Bit 1 means state, bit 2 means min/max
             // limits, and bit 4 means attributes. For each bit set, the matching counter is read
             // and the data reloaded. The same counter value is then written back, which is how the
             // device sees the change as processed. The order read, reload, write must be kept.
             if ((status & 1) == 1)
             {
-                parameter = _parameters[101712128u];
+                parameter = _parameters[ParameterId.Parameter.ParameterStateUpdateMechanism];
                 int counter = Read(parameter).ToSInt32();
                 // The state tree is refreshed before the counter is written back.
                 _communication.GetParameterTreeState(_parameters);
@@ -512,7 +512,7 @@ namespace QuavoVik.Communication
             }
             if ((status & 2) == 2)
             {
-                parameter = _parameters[101712384u];
+                parameter = _parameters[ParameterId.Parameter.ParameterLimitUpdateMechanism];
                 int counter = Read(parameter).ToSInt32();
                 _communication.GetParameterTreeMinMaxLimits(_parameters.GetAllParameters());
                 Write(parameter, new ParameterValue(counter));
@@ -520,7 +520,7 @@ namespace QuavoVik.Communication
             }
             if ((status & 4) == 4)
             {
-                parameter = _parameters[101712640u];
+                parameter = _parameters[ParameterId.Parameter.ParameterAllAttributeUpdateMechanism];
                 int counter = Read(parameter).ToSInt32();
                 // Resetting all parameters before the static reload forces every attribute to be
                 // fetched again.
@@ -545,7 +545,7 @@ namespace QuavoVik.Communication
             {
                 return "Offline";
             }
-            return Read(_parameters[252707072u]).ToString();
+            return Read(_parameters[ParameterId.System.SerialNumber]).ToString();
         }
         
         public LearnData ReadLearnData()
@@ -560,10 +560,10 @@ namespace QuavoVik.Communication
                 banks.Add(bankData);
             }
 
-            IParameter unitParameter = _parameters[503579137u];
+            IParameter unitParameter = _parameters[ParameterId.Cpa.SettingsPressureUnit];
             Read(unitParameter);
 
-            IParameter pressureFullScaleParameter = _parameters[312476672u];
+            IParameter pressureFullScaleParameter = _parameters[ParameterId.PressureSensor.PressureFullScale];
             Read(pressureFullScaleParameter);
 
             return new LearnData(banks.ToArray(), unitParameter, pressureFullScaleParameter);
@@ -577,9 +577,9 @@ namespace QuavoVik.Communication
 
         public IDeviceTime GetDeviceTime()
         {
-            IParameter taskCycleTimeParameter = _parameters[252707360u];
+            IParameter taskCycleTimeParameter = _parameters[ParameterId.System.TaskCycleTime];
             Read(taskCycleTimeParameter);
-            IParameter timetickParameter = _parameters[2566980864u];
+            IParameter timetickParameter = _parameters[ParameterId.Diagnostics.Timetick];
             Read(timetickParameter);
             // The host time is taken together with the two device readings so that DeviceTime can
             // relate device time stamps to local time.
@@ -604,18 +604,18 @@ namespace QuavoVik.Communication
                 treeItem = new ParameterTreeItem(ParameterId.InterfaceEthercat.DigitalSensorInput(i) >> 8, string.Empty);
                 GetTreeParameters(treeItem);
             }
-            treeItem = new ParameterTreeItem(4612u, string.Empty);
+            treeItem = new ParameterTreeItem(ParameterId.PressureSensor.ZeroAdjustGroup, string.Empty);
             GetTreeParameters(treeItem);
-            treeItem = new ParameterTreeItem(4613u, string.Empty);
+            treeItem = new ParameterTreeItem(ParameterId.PressureSensor.CrossoverGroup, string.Empty);
             GetTreeParameters(treeItem);
             // The pressure unit is read last so the returned settings carry the current unit.
-            Read(_parameters[503579137u]);
+            Read(_parameters[ParameterId.Cpa.SettingsPressureUnit]);
             return new PressureSensorParameters(_parameters);
         }
 
         public IPressureControllerParameters GetPressureControllerParameters()
         {
-            Read(_parameters[118489088u]);
+            Read(_parameters[ParameterId.PressureController.ControllerSelector]);
             // Controllers 1 to 4 each load their controller, control settings and ramp groups.
             for (int i = 1; i <= 4; i++)
             {
@@ -626,24 +626,24 @@ namespace QuavoVik.Communication
                 treeItem = new ParameterTreeItem(ParameterId.PressureController.Ramp(i) >> 8, string.Empty);
                 GetTreeParameters(treeItem);                
             }
-            Read(_parameters[503579137u]);
+            Read(_parameters[ParameterId.Cpa.SettingsPressureUnit]);
             return new PressureControllerParameters(_parameters);
         }
         
         public IAdaptiveLearnParameters GetAdaptiveLearnParameters()
         {
-            Read(_parameters[252707329u]);
-            Read(_parameters[252707330u]);
-            Read(_parameters[252707331u]);
+            Read(_parameters[ParameterId.System.ValveSeries]);
+            Read(_parameters[ParameterId.System.ValveVariant]);
+            Read(_parameters[ParameterId.System.NominalDiameter]);
 
-            Read(_parameters[251789312u]);
-            Read(_parameters[503709952u]);
-            Read(_parameters[503710208u]);
-            Read(_parameters[503710464u]);
-            ParameterTreeItem treeItem = new ParameterTreeItem(1872u, string.Empty);
+            Read(_parameters[ParameterId.System.ControlMode]);
+            Read(_parameters[ParameterId.InterfaceService.MinConductance]);
+            Read(_parameters[ParameterId.InterfaceService.MinConductanceWpt]);
+            Read(_parameters[ParameterId.InterfaceService.RecommendedGasFlow]);
+            ParameterTreeItem treeItem = new ParameterTreeItem(ParameterId.AdaptiveLearn.AdaptiveLearnId, string.Empty);
             GetTreeParameters(treeItem);
 
-            Read(_parameters[503579137u]);
+            Read(_parameters[ParameterId.Cpa.SettingsPressureUnit]);
 
             return new AdaptiveLearnParameters(_parameters);
         }
@@ -662,9 +662,9 @@ namespace QuavoVik.Communication
         private bool IsCluster()
         {
             bool isCluster = false;
-            if (_parameters.Contains(537723392u))
+            if (_parameters.Contains(ParameterId.Cluster.ClusterAddress))
             {
-                Parameter parameter = _parameters[537723392u];
+                Parameter parameter = _parameters[ParameterId.Cluster.ClusterAddress];
                 Read(parameter);
                 // A device counts as a cluster only if this parameter is present, visible but
                 // inactive, and holds 0. When it is missing, the result is false.
@@ -676,7 +676,7 @@ namespace QuavoVik.Communication
         private Parameter GetControlModeParameter()
         {
             // The control mode is read from a different parameter on cluster devices.
-            uint controlModeParameterId = IsCluster() ? 537067520u : 251789312u;
+            uint controlModeParameterId = IsCluster() ? ParameterId.Cluster.ControlMode : ParameterId.System.ControlMode;
             return _parameters[controlModeParameterId];
         }
 
@@ -694,7 +694,7 @@ namespace QuavoVik.Communication
 
         public uint GetStartUpCounter()
         {
-            return Read(_parameters[253755648u]).ToUInt32();
+            return Read(_parameters[ParameterId.System.StartUpCounter]).ToUInt32();
         }
 
         public void WaitForRestart(uint startUpCounter)
@@ -726,9 +726,9 @@ namespace QuavoVik.Communication
             {
                 Connect(false);
                 ParameterValue parameterValue;
-                parameterValue = Read(_parameters[2566980096u]);
+                parameterValue = Read(_parameters[ParameterId.Diagnostics.TaskIsRunning]);
                 connected &= parameterValue.ToBool();
-                parameterValue = Read(_parameters[253755648u]);
+                parameterValue = Read(_parameters[ParameterId.System.StartUpCounter]);
                 connected &= parameterValue.ToUInt32() > startUpCounterOld;
             }
             catch
@@ -746,34 +746,34 @@ namespace QuavoVik.Communication
             // can be null when its id is missing from the tree.
             Parameter parameter = (Parameter)displayElement.Parameters[0];
             deviceFunctions.HasPressureSensor = displayElement.Active && parameter != null && ParameterOptionsHelper.IsPressureParameter(parameter.Options);
-            deviceFunctions.HasAdaptiveLearn = _parameters.Contains(503709952u);
+            deviceFunctions.HasAdaptiveLearn = _parameters.Contains(ParameterId.InterfaceService.MinConductance);
             // This loads the trace log group from the device, so the call does communication and
             // is not only a lookup.
             ITraceLogParameters traceLogParameters = GetTraceLogParameters();
             deviceFunctions.HasTraceLog = traceLogParameters.Available;
-            deviceFunctions.HasGateAdjustment = GateAdjustmentParameters.IsSupported(Read(_parameters[252707329u]).ToUInt16());
+            deviceFunctions.HasGateAdjustment = GateAdjustmentParameters.IsSupported(Read(_parameters[ParameterId.System.ValveSeries]).ToUInt16());
             return deviceFunctions;
         }
 
         public bool IsInternalServiceActive()
         {
-            return Read(_parameters[256935936u]).ToSInt16() == 333;
+            return Read(_parameters[ParameterId.System.InternalService]).ToSInt16() == ParameterId.System.InternalServiceMagicNumber;
         }
 
         public bool IsErrorControlMode()
         {
             Parameter controlModeParameter = GetControlModeParameter();
             Read(controlModeParameter);
-            return controlModeParameter.Value.ToSInt32() == 14;
+            return controlModeParameter.Value.ToSInt32() == (int)ControlMode.Error;
         }
 
         public IEnumerable<uint> GetErrorModeParameterIds()
         {
             return new uint[] { 
-                    251789312u, 
-                    254805504u, 
-                    254805760u, 
-                    537067520u
+                    ParameterId.System.ControlMode, 
+                    ParameterId.System.ErrorNumber, 
+                    ParameterId.System.ErrorCode, 
+                    ParameterId.Cluster.ControlMode
                 };
         }
 
@@ -784,7 +784,7 @@ namespace QuavoVik.Communication
 
         public uint GetRestartParameterId()
         {
-            return 503448320u;
+            return ParameterId.InterfaceService.Restart;
         }
 
         public void WriteWithoutScale(IParameter parameterWrite, ParameterValue newValue)
