@@ -37,23 +37,23 @@ namespace QuavoVik.Communication.Modules
         /// </summary>
         public AdaptiveLearnParameters(ParameterDictionary parameterDictionary)
         {
-            ValveSeries = parameterDictionary[252707329u];
-            ValveVariant = parameterDictionary[252707330u];
-            NominalDiameter = parameterDictionary[252707331u];
-            MinConductance = parameterDictionary[503709952u];
-            MinConductanceWpt = parameterDictionary[503710208u];
-            PressureLimit = parameterDictionary[122685440u];
-            OpenSpeed = parameterDictionary[122684416u];
-            BankSelection = parameterDictionary[122683904u];
-            RecommendedGasFlow = parameterDictionary[503710464u];
-            Status = parameterDictionary[122684928u];
-            WarningInfo = parameterDictionary[122685184u];
-            StartLearn = parameterDictionary[122687488u];
-            ControlMode = parameterDictionary[251789312u];
-            DeleteAllLearnBankData = parameterDictionary[122716160u];
+            ValveSeries = parameterDictionary[ParameterId.System.ValveSeries];
+            ValveVariant = parameterDictionary[ParameterId.System.ValveVariant];
+            NominalDiameter = parameterDictionary[ParameterId.System.NominalDiameter];
+            MinConductance = parameterDictionary[ParameterId.InterfaceService.MinConductance];
+            MinConductanceWpt = parameterDictionary[ParameterId.InterfaceService.MinConductanceWpt];
+            PressureLimit = parameterDictionary[ParameterId.AdaptiveLearn.PressureLimit];
+            OpenSpeed = parameterDictionary[ParameterId.AdaptiveLearn.OpenSpeed];
+            BankSelection = parameterDictionary[ParameterId.AdaptiveLearn.BankSelection];
+            RecommendedGasFlow = parameterDictionary[ParameterId.InterfaceService.RecommendedGasFlow];
+            Status = parameterDictionary[ParameterId.AdaptiveLearn.Status];
+            WarningInfo = parameterDictionary[ParameterId.AdaptiveLearn.WarningInfo];
+            StartLearn = parameterDictionary[ParameterId.AdaptiveLearn.StartLearn];
+            ControlMode = parameterDictionary[ParameterId.System.ControlMode];
+            DeleteAllLearnBankData = parameterDictionary[ParameterId.AdaptiveLearn.DeleteAllLearnBankData];
             // The pressure unit id is shared with the pressure controller and pressure sensor
             // groups, so all of them read the same unit parameter.
-            PressureUnit = parameterDictionary[503579137u];
+            PressureUnit = parameterDictionary[ParameterId.Cpa.SettingsPressureUnit];
             // The scaling factor is captured once here; changing the unit afterwards does not
             // update PressureScalingFactor.
             var pressureUnit = new PressureUnit(PressureUnit as Parameter);

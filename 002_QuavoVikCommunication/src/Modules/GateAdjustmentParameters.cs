@@ -29,27 +29,27 @@ namespace QuavoVik.Communication.Modules
 
         public GateAdjustmentParameters(ParameterDictionary parameterDictionary, bool isCluster)
         {
-            HomingStatus = parameterDictionary[270536960u];
-            HomeOffset = parameterDictionary[275808274u];
-            MaximalSpeed = parameterDictionary[275808277u];
-            NominalDiameter = parameterDictionary[252707331u];
-            HomingStartCondition = parameterDictionary[270532864u];
+            HomingStatus = parameterDictionary[ParameterId.Valve.HomingStatus];
+            HomeOffset = parameterDictionary[ParameterId.Valve.HomeOffset];
+            MaximalSpeed = parameterDictionary[ParameterId.Valve.MaximalSpeed];
+            NominalDiameter = parameterDictionary[ParameterId.System.NominalDiameter];
+            HomingStartCondition = parameterDictionary[ParameterId.Valve.HomingStartCondition];
 
             // Freeze exists only for clusters and stays null otherwise.
             if (isCluster)
             {
-                ControlMode = parameterDictionary[537789184u];
-                IsolationState = parameterDictionary[537790720u];
-                ActualPosition = parameterDictionary[537790208u];
-                TargetPosition = parameterDictionary[537789952u];
-                Freeze = parameterDictionary[537788672u];
+                ControlMode = parameterDictionary[ParameterId.Cluster.ControlModeSetpoint];
+                IsolationState = parameterDictionary[ParameterId.Cluster.Isolated];
+                ActualPosition = parameterDictionary[ParameterId.Cluster.ActualPosition];
+                TargetPosition = parameterDictionary[ParameterId.Cluster.TargetPosition];
+                Freeze = parameterDictionary[ParameterId.Cluster.Freeze];
             }
             else
             {
-                ControlMode = parameterDictionary[251789312u];
-                IsolationState = parameterDictionary[269549568u];
-                ActualPosition = parameterDictionary[285278208u];
-                TargetPosition = parameterDictionary[285343744u];
+                ControlMode = parameterDictionary[ParameterId.System.ControlMode];
+                IsolationState = parameterDictionary[ParameterId.Valve.IsolationState];
+                ActualPosition = parameterDictionary[ParameterId.PositionControl.ActualPosition];
+                TargetPosition = parameterDictionary[ParameterId.PositionControl.TargetPosition];
             }
             IsCluster = isCluster;
         }

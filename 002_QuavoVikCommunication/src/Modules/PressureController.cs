@@ -39,7 +39,7 @@ namespace QuavoVik.Communication.Modules
             Mode = parameterDictionary[ParameterId.PressureController.Mode(controller)];
             StartValue = parameterDictionary[ParameterId.PressureController.StartValue(controller)];
             Type = parameterDictionary[ParameterId.PressureController.Type(controller)];
-            Unit = parameterDictionary[503579137u];
+            Unit = parameterDictionary[ParameterId.Cpa.SettingsPressureUnit];
         }
     }
 }

@@ -16,7 +16,7 @@ namespace QuavoVik.Communication.Modules
 
         public PressureControllerParameters(ParameterDictionary parameterDictionary)
         {
-            ControllerSelector = parameterDictionary[118489088u];
+            ControllerSelector = parameterDictionary[ParameterId.PressureController.ControllerSelector];
             Controller1 = new PressureController(parameterDictionary, 1);
             Controller2 = new PressureController(parameterDictionary, 2);
             Controller3 = new PressureController(parameterDictionary, 3);

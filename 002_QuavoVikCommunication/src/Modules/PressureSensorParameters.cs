@@ -24,15 +24,15 @@ namespace QuavoVik.Communication.Modules
             Sensor1 = new PressureSensor(parameterDictionary, 1);
             Sensor2 = new PressureSensor(parameterDictionary, 2);
 
-            ZeroAdjustSensorSelection = parameterDictionary[302252288u];
-            ZeroAdjustTargetPressure = parameterDictionary[302252800u];
-            ZeroAdjustExecute = parameterDictionary[302253056u];
+            ZeroAdjustSensorSelection = parameterDictionary[ParameterId.PressureSensor.ZeroAdjustSensorSelection];
+            ZeroAdjustTargetPressure = parameterDictionary[ParameterId.PressureSensor.ZeroAdjustTargetPressure];
+            ZeroAdjustExecute = parameterDictionary[ParameterId.PressureSensor.ZeroAdjustExecute];
             // Crossover ids are not in high/low order: the low threshold id is below the high one.
-            CrossoverMode = parameterDictionary[302317824u];
-            CrossoverThresholdHigh = parameterDictionary[302318336u];
-            CrossoverThresholdLow = parameterDictionary[302318080u];
-            CrossoverDelay = parameterDictionary[302318592u];
-            Unit = parameterDictionary[503579137u];
+            CrossoverMode = parameterDictionary[ParameterId.PressureSensor.CrossoverMode];
+            CrossoverThresholdHigh = parameterDictionary[ParameterId.PressureSensor.CrossoverThresholdHigh];
+            CrossoverThresholdLow = parameterDictionary[ParameterId.PressureSensor.CrossoverThresholdLow];
+            CrossoverDelay = parameterDictionary[ParameterId.PressureSensor.CrossoverDelay];
+            Unit = parameterDictionary[ParameterId.Cpa.SettingsPressureUnit];
         }
     }
 }

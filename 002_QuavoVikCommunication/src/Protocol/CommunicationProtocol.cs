@@ -83,7 +83,7 @@ namespace QuavoVik.Communication.Protocol
             // Pressure;FC010000;Independent Compensation;..."
             ParameterReader.ParseTree(SendGCommand("g:1E18", 0), parameterDictionary);
             // The presence of this parameter ID marks firmware that supports bitmap strings.
-            _supportsBitmapStrings = parameterDictionary.Contains(101720064);
+            _supportsBitmapStrings = parameterDictionary.Contains(ParameterId.Parameter.DeliverBitmapStrings);
         }
 
         public void GetParameterTreeState(ParameterDictionary parameterDictionary)
@@ -101,7 +101,7 @@ namespace QuavoVik.Communication.Protocol
             // Check if FW supports bitmap strings
             if (_supportsBitmapStrings)
             {
-                var message = new Message(Service.SetValue, 101720064, 0, DataType.Bool, new ParameterValue(true));
+                var message = new Message(Service.SetValue, ParameterId.Parameter.DeliverBitmapStrings, 0, DataType.Bool, new ParameterValue(true));
                 SendPCommand(message);               
             }
 
@@ -115,7 +115,7 @@ namespace QuavoVik.Communication.Protocol
                 // restore real value
                 if (_supportsBitmapStrings)
                 {
-                    var message = new Message(Service.SetValue, 101720064, 0, DataType.Bool, new ParameterValue(false));
+                    var message = new Message(Service.SetValue, ParameterId.Parameter.DeliverBitmapStrings, 0, DataType.Bool, new ParameterValue(false));
                     SendPCommand(message);
                 }
             }
