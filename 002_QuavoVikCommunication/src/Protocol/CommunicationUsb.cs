@@ -59,7 +59,7 @@ namespace QuavoVik.Communication.Protocol
             _packetOut.MessageCode = UsbPacket.UsbMessageCode.CmdDrasatia;
             // The eight added bytes are the packet header; the payload length is counted in
             // characters.
-            _packetOut.MessageLength = (ushort)(text.Length + 8);
+            _packetOut.MessageLength = (ushort)(text.Length + UsbPacket.HeaderSize);
             _packetOut.SetPayload(text);
 
             // call
@@ -84,7 +84,7 @@ namespace QuavoVik.Communication.Protocol
             ushort result;
             _packetOut.UniqueId = _commandUniqueId++;
             _packetOut.MessageCode = UsbPacket.UsbMessageCode.CmdGetType;
-            _packetOut.MessageLength = 8;
+            _packetOut.MessageLength = UsbPacket.HeaderSize;
 
             try
             {
@@ -104,7 +104,7 @@ namespace QuavoVik.Communication.Protocol
         {
             _packetOut.UniqueId = _commandUniqueId++;
             _packetOut.MessageCode = UsbPacket.UsbMessageCode.CmdRestart;
-            _packetOut.MessageLength = 8;
+            _packetOut.MessageLength = UsbPacket.HeaderSize;
 
             try
             {
@@ -121,7 +121,7 @@ namespace QuavoVik.Communication.Protocol
             UpdateFirmwareState result;
             _packetOut.UniqueId = _commandUniqueId++;
             _packetOut.MessageCode = UsbPacket.UsbMessageCode.CmdUpdateFirmwareState;
-            _packetOut.MessageLength = 8;
+            _packetOut.MessageLength = UsbPacket.HeaderSize;
             try
             {
                 SendMessage();

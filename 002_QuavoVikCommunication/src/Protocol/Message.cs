@@ -395,8 +395,7 @@ namespace QuavoVik.Communication.Protocol
                 foreach (string valueText in text.Split(','))
                 {
                     // [HEX-Wert]/[RS]/[Alias]
-                    const char rs = (char)0x1E;
-                    string[] parts = valueText.Split(rs);
+                    string[] parts = valueText.Split(CharRs);
                     int value = int.Parse(parts[0], System.Globalization.NumberStyles.AllowHexSpecifier);
                     enumValues.AddEnumValue(new ParameterEnumValue(value, parts[1]));
                 }

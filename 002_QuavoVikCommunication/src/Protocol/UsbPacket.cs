@@ -105,12 +105,12 @@ namespace QuavoVik.Communication.Protocol
         public UInt32 GetUInt32Value()
         {
             // Reads the first payload bytes as a little-endian value in the CPU's byte order.
-            return BitConverter.ToUInt32(_buffer, 9);
+            return BitConverter.ToUInt32(_buffer, PayloadStart);
         }
 
         public UInt16 GetUInt16Value()
         {
-            return BitConverter.ToUInt16(_buffer, 9);
+            return BitConverter.ToUInt16(_buffer, PayloadStart);
         }
 
         /// <summary>
