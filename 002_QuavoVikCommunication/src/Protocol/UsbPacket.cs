@@ -105,12 +105,12 @@ namespace QuavoVik.Communication.Protocol
         public UInt32 GetUInt32Value()
         {
             // Reads the first payload bytes as a little-endian value in the CPU's byte order.
-            return BitConverter.ToUInt32(_buffer, 9);
+            return BitConverter.ToUInt32(_buffer, PayloadStart);
         }
 
         public UInt16 GetUInt16Value()
         {
-            return BitConverter.ToUInt16(_buffer, 9);
+            return BitConverter.ToUInt16(_buffer, PayloadStart);
         }
 
         /// <summary>
@@ -129,19 +129,19 @@ namespace QuavoVik.Communication.Protocol
 
         public String GetPayload()
         {
-            String str;
+            String payload;
 
             // The buffer byte at offset MessageLength decides whether one more byte is trimmed
             // from the text. With MessageLength 20, the text is 9 or 10 characters long.
             if (Buffer[MessageLength] == 0)
             {
-                str = new System.Text.ASCIIEncoding().GetString(Buffer,PayloadStart,MessageLength - HeaderSize - 3);
+                payload = new System.Text.ASCIIEncoding().GetString(Buffer,PayloadStart,MessageLength - HeaderSize - 3);
             }
             else
             {
-                str = new System.Text.ASCIIEncoding().GetString(Buffer, PayloadStart, MessageLength - HeaderSize - 2);
+                payload = new System.Text.ASCIIEncoding().GetString(Buffer, PayloadStart, MessageLength - HeaderSize - 2);
             }
-            return str;
+            return payload;
         }
 
         public UInt16 Timestamp
