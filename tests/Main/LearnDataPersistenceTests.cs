@@ -48,7 +48,7 @@ namespace QuavoVik.Tests.Main
         {
             var bank = new LearnBankDataModel("Bank", BankData(1f));
 
-            Assert.True(bank.IsAvaliable());
+            Assert.True(bank.IsAvailable());
             Assert.Equal("Available with warnings", bank.Status);
             Assert.Equal("Short", bank.Type);
             Assert.Equal(3, bank.WarningInfo);

@@ -53,7 +53,7 @@ namespace QuavoVik.Business.LearnDataAnalyzer
         /// Status lives in the low byte of word 0; only 1 (available) and 2 (available with
         /// warnings) count as usable.
         /// </summary>
-        public bool IsAvaliable()
+        public bool IsAvailable()
         {
             uint status = _data[0] & 0xff;
             return (status == 1 || status == 2);
@@ -149,7 +149,7 @@ namespace QuavoVik.Business.LearnDataAnalyzer
         public IEnumerable<LearnBankDataModel> AvailableLearnBanks
         {
             // Evaluated lazily, so each enumeration re-checks the status of the current banks.
-            get { return _banks.Where(learnBank => learnBank.IsAvaliable()); }
+            get { return _banks.Where(learnBank => learnBank.IsAvailable()); }
         }
 
         public void AddLearnBank(LearnBankDataModel bank)
