@@ -16,7 +16,7 @@ namespace QuavoVik.Business.LearnDataAnalyzer
         private const int PressureCount = 60;            // Max count of pressure values
         private const int StartPositionIndex = 64;       // Index of first learn data position value in learn bank data
         private const int PositionCount = 60;            // Max count of position values
-        private const int TimeConstant = 1;              // Index of time constant value in learn bank data
+        private const int TimeConstantIndex = 1;         // Index of time constant value in learn bank data
 
         public static double[] GetPressureValues(uint[] data, double scalingFactor)
         {
@@ -56,7 +56,7 @@ namespace QuavoVik.Business.LearnDataAnalyzer
 
         public static float GetTimeConstant(uint[] data)
         {
-            return ConvertToFloat(data[TimeConstant]);
+            return ConvertToFloat(data[TimeConstantIndex]);
         }
 
         private static float ConvertToFloat(uint intValue)
