@@ -69,13 +69,12 @@ namespace QuavoVik.Business.ValveData
                 // split the generated filename incorrectly in Sample mode
                 var executeCommand = new Func<string>(() =>
                                                           {
-                                                              var res = ExecuteChartCommand(command);
-                                                              return res;
+                                                              return ExecuteChartCommand(command);
                                                           });
 
                 // Invoke blocks the calling thread until the UI thread has run the command and
                 // returns its reply.
-                reply = (string) Application.Current.Dispatcher.Invoke(executeCommand);
+                reply = Application.Current.Dispatcher.Invoke(executeCommand);
             }
             else if (command.StartsWith(CommandScanRate))
             {
@@ -86,11 +85,10 @@ namespace QuavoVik.Business.ValveData
                 // Need to invoke on main UI thread see above chart case
                 var executeCommand = new Func<string>(() =>
                 {
-                    var result = ExecuteTransmissionHistoryCommand(command);
-                    return result;
+                    return ExecuteTransmissionHistoryCommand(command);
                 });
 
-                reply = (string)Application.Current.Dispatcher.Invoke(executeCommand);
+                reply = Application.Current.Dispatcher.Invoke(executeCommand);
             }
             return reply;
         }
@@ -183,25 +181,25 @@ namespace QuavoVik.Business.ValveData
         private string ExecuteTransmissionHistoryCommand(string command)
         {
             var reply = ReplyInvalidCommand;
-            var transmission = CommandTokeniser.Parse(command);
+            var tokens = CommandTokeniser.Parse(command);
 
-            if (transmission.Length >= 2)
+            if (tokens.Length >= 2)
             {
-                if (transmission.Length == 3)
+                if (tokens.Length == 3)
                 {
-                    if (transmission[1] == CommandHistory && transmission[2] == CommandClear)
+                    if (tokens[1] == CommandHistory && tokens[2] == CommandClear)
                     {
                         // "transmission history clear"
                         _transmissionHistory.ClearCommand.Execute(null);
                         reply = ReplyOk;
                     }
                 }
-                else if (transmission.Length >= 4)
+                else if (tokens.Length >= 4)
                 {
-                    if (transmission[1] == CommandHistory && transmission[2] == CommandSave)
+                    if (tokens[1] == CommandHistory && tokens[2] == CommandSave)
                     {
                         // "transmission history save foo.txt"
-                        var fileName = transmission[3];
+                        var fileName = tokens[3];
                         SaveTransmissionHistory(fileName);
                         reply = ReplyOk;
                     }
@@ -249,7 +247,7 @@ namespace QuavoVik.Business.ValveData
 
                     var index = fileName.LastIndexOf(@".", System.StringComparison.Ordinal);
                     var dateTime = DateTime.Now.ToString("_yyyyMMdd_HHmmss");
-                    var fileNameWithTimeStamp = fileName.Insert(index, (dateTime));
+                    var fileNameWithTimeStamp = fileName.Insert(index, dateTime);
 
                     if (extension == ".txt")
                     {
