@@ -68,12 +68,12 @@ namespace QuavoVik.Business.ValveData
             ChartDataPersistence chartDataPersistence = new ChartDataPersistence(recordData);
             chartDataPersistence.LoadFromFile(file);
 
-            int ii = 0;
+            int seriesIndex = 0;
             // Copies series visibility by position, so the chart and the recorded data must list
             // their series in the same order.
             foreach (ValveDataSeries dataSeries in _dataManager.ChartData.DataSeries)
             {
-                recordData.DataSeries[ii++].Visible = dataSeries.Visible;
+                recordData.DataSeries[seriesIndex++].Visible = dataSeries.Visible;
             }
 
             // Load more files
@@ -130,21 +130,21 @@ namespace QuavoVik.Business.ValveData
                 return;
             }
 
-            for (int ii = 0; ii < _recordDataFile.Files.Count; ii++)
+            for (int fileIndex = 0; fileIndex < _recordDataFile.Files.Count; fileIndex++)
             {
                 // Read file
-                string sourceFile = _recordDataFile.Files[ii];
+                string sourceFile = _recordDataFile.Files[fileIndex];
                 // Numbers each output file starting at 1.
-                string saveFile = _recordDataFile.GetSaveFilePath(filePath, ii + 1);
+                string saveFile = _recordDataFile.GetSaveFilePath(filePath, fileIndex + 1);
                 RecordData recordData = new RecordData();
                 ChartDataPersistence chartDataPersistence = new ChartDataPersistence(recordData);
                 chartDataPersistence.LoadFromFile(sourceFile);
 
                 // Set visible
-                int ss = 0;
+                int seriesIndex = 0;
                 foreach (ValveDataSeries dataSeries in _dataManager.ChartData.DataSeries)
                 {
-                    recordData.DataSeries[ss++].Visible = dataSeries.Visible;
+                    recordData.DataSeries[seriesIndex++].Visible = dataSeries.Visible;
                 }
 
                 // Save
@@ -155,7 +155,7 @@ namespace QuavoVik.Business.ValveData
         private void CreateRecordDataFile(bool deleteExisting)
         {
             // Always writes a header first, so every rolled file can be loaded on its own.
-            System.IO.StreamWriter writer = _recordDataFile.Create($"ChartData", deleteExisting);
+            System.IO.StreamWriter writer = _recordDataFile.Create("ChartData", deleteExisting);
 
             ChartDataPersistence chartDataPersistence = new ChartDataPersistence(new RecordData(_device, _dataManager.ChartData));
             chartDataPersistence.SaveHeader(writer, true);
@@ -167,19 +167,18 @@ namespace QuavoVik.Business.ValveData
         /// </summary>
         public void WriteDataPoint(ValveDataPoint dataPoint)
         {
-            double timeStampMs;
+            double timeStampSeconds;
             if (_recordStartTime == null)
             {
                 _recordStartTime = dataPoint.Timestamp;
                 _fileStartTime = dataPoint.Timestamp;
-                timeStampMs = 0.0;
+                timeStampSeconds = 0.0;
             }
             else
             {
-                // Despite the name, this offset is in seconds from the first point of the whole
-                // recording, e.g. 2.5 for a point 2500 ms in. It does not restart with each new
-                // file.
-                timeStampMs = (dataPoint.Timestamp - _recordStartTime.Value).TotalSeconds;
+                // This offset is in seconds from the first point of the whole recording, e.g. 2.5
+                // for a point 2500 ms in. It does not restart with each new file.
+                timeStampSeconds = (dataPoint.Timestamp - _recordStartTime.Value).TotalSeconds;
             }
 
             if (ShouldCreateNewFile(dataPoint.Timestamp))
@@ -198,7 +197,7 @@ namespace QuavoVik.Business.ValveData
                 _fileStartTime = dataPoint.Timestamp;
             }
 
-            string chartValues = ChartDataPersistence.FormatChartValues(timeStampMs, dataPoint.Values);
+            string chartValues = ChartDataPersistence.FormatChartValues(timeStampSeconds, dataPoint.Values);
             _recordDataFile.WriteLine(chartValues);
         }
 

@@ -60,10 +60,10 @@ namespace QuavoVik.Business.ValveData
         public void AddDataPoint(ValveDataPoint dataPoint)
         {
             _timeStamps.Add(dataPoint.Timestamp);
-            int ii = 0;
+            int seriesIndex = 0;
             foreach (ValveDataSeries dataSeries in _dataSeries)
             {
-                dataSeries.Values.Add(dataPoint.Values[ii++]);
+                dataSeries.Values.Add(dataPoint.Values[seriesIndex++]);
             }
         }
 
