@@ -167,8 +167,8 @@ namespace QuavoVik.Business.ValveData
 
         private void UpdateChart(UpdateTimer updateTimer)
         {
-            IDisplayElement chartNotification = _device.GetDisplayElement(DisplayElementType.Chart);
-            if (chartNotification.Visible)
+            IDisplayElement chartElement = _device.GetDisplayElement(DisplayElementType.Chart);
+            if (chartElement.Visible)
             {
                 // Get items
                 int valveTicks = _device.UpdateDisplayElement(DisplayElementType.Chart);
@@ -181,7 +181,7 @@ namespace QuavoVik.Business.ValveData
                 if (updateTime.IsNewDataPoint(_lastUpdateTime))
                 {
                     // Create datapoint
-                    var values = chartNotification.Parameters
+                    var values = chartElement.Parameters
                         .Where(param => param != null)
                         .Select(param => param.Value.ToDouble());
 
