@@ -99,19 +99,19 @@ namespace QuavoVik.Business
         /// </summary>
         public bool Write(IParameter parameterWrite, ParameterValue newValue)
         {
-            var testResult = false;
+            var isWritten = false;
             try
             {
-                testResult = _device.Write(parameterWrite, newValue);
+                isWritten = _device.Write(parameterWrite, newValue);
             }
             catch (CommunicationException ex)
             {
                 if (HandleCommunicationException(ex, parameterWrite.Name))
                 {
-                    testResult = _device.Write(parameterWrite, newValue);
+                    isWritten = _device.Write(parameterWrite, newValue);
                 }
             }
-            return testResult;
+            return isWritten;
         }
 
         public void SetAccessMode(AccessMode mode)
@@ -317,7 +317,7 @@ namespace QuavoVik.Business
         /// </summary>
         private bool HandleCommunicationException(CommunicationException ex, string parameterName)
         {
-            string errorHint;
+            string caption;
             string messageString;
             MessageBoxImage messageBoxImage;
 
@@ -325,13 +325,13 @@ namespace QuavoVik.Business
 
             if (ex.ErrorCode <= 128)
             {
-                errorHint = "Error";
+                caption = "Error";
                 messageString = string.Format("Error setting Parameter '{0}'\r\n{1}", parameterName, ex.Message);
                 messageBoxImage = MessageBoxImage.Error;
             }
             else
             {
-                errorHint = "Warning";
+                caption = "Warning";
                 messageString = ex.Message;
                 messageBoxImage = MessageBoxImage.Warning;
             }
@@ -341,7 +341,7 @@ namespace QuavoVik.Business
             if (ex.ErrorCode == ErrorWrongAccessMode)
             {
                 messageString = "Wrong access mode." + Environment.NewLine + "Do you want to change to Local mode?";
-                if (MessageBox.Show(messageString, errorHint, MessageBoxButton.YesNo, messageBoxImage) ==
+                if (MessageBox.Show(messageString, caption, MessageBoxButton.YesNo, messageBoxImage) ==
                     MessageBoxResult.Yes)
                 {
                     SetAccessMode(AccessMode.Local);
@@ -350,7 +350,7 @@ namespace QuavoVik.Business
             }
             else
             {
-                MessageBox.Show(messageString, errorHint, MessageBoxButton.OK, messageBoxImage);
+                MessageBox.Show(messageString, caption, MessageBoxButton.OK, messageBoxImage);
             }
 
             return hasChanged;
@@ -545,19 +545,19 @@ namespace QuavoVik.Business
         /// </summary>
         public bool WriteVolatile(IParameter parameterWrite, ParameterValue newValue)
         {
-            var testResult = false;
+            var isWritten = false;
             try
             {
-                testResult = _device.WriteVolatile(parameterWrite, newValue);
+                isWritten = _device.WriteVolatile(parameterWrite, newValue);
             }
             catch (CommunicationException ex)
             {
                 if (HandleCommunicationException(ex, parameterWrite.Name))
                 {
-                    testResult = _device.WriteVolatile(parameterWrite, newValue);
+                    isWritten = _device.WriteVolatile(parameterWrite, newValue);
                 }
             }
-            return testResult;
+            return isWritten;
         }
 
         #endregion
