@@ -74,7 +74,7 @@ namespace QuavoVik.Business.Navigation
                         pressureItem.Add(new NavigationItem(MenuAdaptiveLearn, DialogType.AdaptiveLearn));
                     }
                     pressureItem.Add(new NavigationItem(MenuAdaptiveLearnData, DialogType.AdaptiveLearnData));
-                    _items.Add((pressureItem));
+                    _items.Add(pressureItem);
                 }
 
                 NavigationItem toolsItem = new NavigationItem(MenuTools);
@@ -101,7 +101,7 @@ namespace QuavoVik.Business.Navigation
             {
                 NavigationItem pressureItem = new NavigationItem(MenuPressure);
                 pressureItem.Add(new NavigationItem(MenuAdaptiveLearnData, DialogType.AdaptiveLearnData));
-                _items.Add((pressureItem));
+                _items.Add(pressureItem);
 
                 NavigationItem toolsItem = new NavigationItem(MenuTools);
                 toolsItem.Add(new NavigationItem(MenuChartAnalyzer, ShowChartAnalyzerDialog));
