@@ -47,9 +47,7 @@ namespace QuavoVik.Data
 
                 // Build file path
                 const string fileName = "Config.xml";
-                string configFilePath = Path.Combine(userDirectory, fileName);
-
-                return configFilePath;
+                return Path.Combine(userDirectory, fileName);
             }
         }
 
@@ -65,9 +63,7 @@ namespace QuavoVik.Data
 
                 // Build file path
                 const string fileName = "FilePaths.xml";
-                string configFilePath = Path.Combine(userDirectory, fileName);
-
-                return configFilePath;
+                return Path.Combine(userDirectory, fileName);
             }
         }
 
@@ -83,9 +79,7 @@ namespace QuavoVik.Data
 
                 // Build file path
                 const string fileName = "LineColors.xml";
-                string configFilePath = Path.Combine(userDirectory, fileName);
-
-                return configFilePath;
+                return Path.Combine(userDirectory, fileName);
             }
         }
 
@@ -250,13 +244,13 @@ namespace QuavoVik.Data
 
         private void WriteParameterSettings(XElement root, ParameterSettings settings)
         {
-            var chart = new XElement(TagParameters);
+            var parameters = new XElement(TagParameters);
             var element = new XElement(TagHighlightNonVolatile, settings.HighlightNonVolatile);
-            chart.Add(element);
+            parameters.Add(element);
             element = new XElement(TagAutosave, settings.Autosave);
-            chart.Add(element);
+            parameters.Add(element);
 
-            root.Add(chart);
+            root.Add(parameters);
         }
 
         private void WriteLineColors(XElement parent, LineColorSettings settings)
@@ -373,15 +367,15 @@ namespace QuavoVik.Data
 
         private void ReadParameterSettings(XElement root, ParameterSettings settings)
         {
-            var available = root.Element(TagParameters);
-            if (available != null)
+            var parameters = root.Element(TagParameters);
+            if (parameters != null)
             {
-                XElement element = available.Element(TagHighlightNonVolatile);
+                XElement element = parameters.Element(TagHighlightNonVolatile);
                 if (element != null)
                 {
                     settings.HighlightNonVolatile = (bool) element;
                 }
-                element = available.Element(TagAutosave);
+                element = parameters.Element(TagAutosave);
                 if (element != null)
                 {
                     settings.Autosave = (bool)element;
