@@ -98,12 +98,11 @@ namespace QuavoVik.Data
         {
             get
             {
-                string folder = Path.Combine(
+                return Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
                     "DRASATIA",
                     "CPA",
                     "WorkingPointTable.txt");
-                return folder;
                 
             }
         }

@@ -69,8 +69,7 @@ namespace QuavoVik.Data
                 Directory.CreateDirectory(userDirectory);
             }
 
-            string filePath = Path.Combine(userDirectory, fileName);
-            return filePath;
+            return Path.Combine(userDirectory, fileName);
         }
     }
 }
