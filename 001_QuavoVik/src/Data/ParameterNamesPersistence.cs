@@ -100,14 +100,14 @@ namespace QuavoVik.Data
             foreach (var parameterElement in root.Elements(TagParameter))
             {
                 // read value and name
-                XAttribute valueAttribute = parameterElement.Attribute(TagId);
+                XAttribute idAttribute = parameterElement.Attribute(TagId);
                 XAttribute nameAttribute = parameterElement.Attribute(TagName);
 
                 // Entries missing an Id or Name are skipped; a malformed hex Id throws.
-                if ((valueAttribute != null) && (nameAttribute != null))
+                if ((idAttribute != null) && (nameAttribute != null))
                 {
                     // HexNumber accepts no "0x" prefix, which matches the X8 output.
-                    uint id = UInt32.Parse(valueAttribute.Value, System.Globalization.NumberStyles.HexNumber);
+                    uint id = UInt32.Parse(idAttribute.Value, System.Globalization.NumberStyles.HexNumber);
                     string name = nameAttribute.Value;
 
                     // add to parameter names...
