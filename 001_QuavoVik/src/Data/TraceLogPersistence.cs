@@ -21,14 +21,14 @@ namespace QuavoVik.Data
         /// Create new data log
         /// </summary>
         /// <param name="dateTime">The date time.</param>
-        public void Create(DateTime dateTime, string Mode)
+        public void Create(DateTime dateTime, string mode)
         {
              // write new temporary file
             _tempFile.Create("TraceLog", true);
             // The date uses the current culture; the loader skips this line, so it is not parsed
             // back.
             _tempFile.WriteLine(DateTimeTag + Tab + dateTime.ToString(CultureInfo.CurrentCulture));
-            _tempFile.WriteLine(ModeTag + Tab + Mode);
+            _tempFile.WriteLine(ModeTag + Tab + mode);
         }
 
         /// <summary>
