@@ -237,16 +237,16 @@ namespace QuavoVik.Data
 
         public static string FormatChartValues(double timestamp, IEnumerable<double> values)
         {
-            StringBuilder s = new StringBuilder();
+            StringBuilder text = new StringBuilder();
             // Timestamps keep three decimals, so times are written to whole milliseconds; 1.23456
             // s becomes "1.235".
-            s.Append(timestamp.ToString("F3", CultureInfo.InvariantCulture));
+            text.Append(timestamp.ToString("F3", CultureInfo.InvariantCulture));
             foreach (double value in values)
             {
-                s.Append(CharTab);
-                s.Append(value.ToString("G7", CultureInfo.InvariantCulture));
+                text.Append(CharTab);
+                text.Append(value.ToString("G7", CultureInfo.InvariantCulture));
             }
-            return s.ToString();
+            return text.ToString();
         }
 
         /// <summary>
@@ -428,10 +428,10 @@ namespace QuavoVik.Data
         {
             // Color is optional, so older files without it still load; a missing color takes the
             // palette entry for the series' position.
-            string colorNamevalue = GetValue(data, TagColor, true);
-            if (!string.IsNullOrEmpty(colorNamevalue))
+            string colorValue = GetValue(data, TagColor, true);
+            if (!string.IsNullOrEmpty(colorValue))
             {
-                return LineColorSettings.ReadColor(colorNamevalue);
+                return LineColorSettings.ReadColor(colorValue);
             }
 
             return ApplicationConfig.Instance.LineColors.GetColor(_recordData.DataSeries.Count);
@@ -457,16 +457,16 @@ namespace QuavoVik.Data
         /// Gets the value.
         /// </summary>
         /// <param name="items">The data line items.</param>
-        /// <param name="parameter">The parameter.</param>
+        /// <param name="tag">The tag.</param>
         /// <param name="optional">if set to <c>true</c> [optional].</param>
-        private string GetValue(IEnumerable<string> items, string parameter, bool optional = false)
+        private string GetValue(IEnumerable<string> items, string tag, bool optional = false)
         {
             string result = null;
             foreach (var item in items)
             {
                 // Matching is by prefix and the last match wins, so a longer key that starts with
                 // the same tag would override it.
-                if (item.StartsWith(parameter))
+                if (item.StartsWith(tag))
                 {
                     var index = item.IndexOf(CharEquals);
                     result = item.Substring(index + 1);
