@@ -8,7 +8,7 @@ namespace QuavoVik.Data
 {
     /// <summary>
     /// Loads parameter descriptions from a semicolon-separated file next to the executable. Each
-    /// line is hex number; "M" for maximum; name; info.
+    /// line is hex number; "M" for manual; name; info.
     /// </summary>
     internal static class ParameterDescriptionPersistence
     {
@@ -34,13 +34,13 @@ namespace QuavoVik.Data
                     try
                     {
                         string[] tokens = line.Split(CharSeparator);
-                        uint number = uint.Parse(tokens[0], NumberStyles.HexNumber);
-                        bool isMaximum = tokens[1] == "M";
+                        uint id = uint.Parse(tokens[0], NumberStyles.HexNumber);
+                        bool isManual = tokens[1] == "M";
                         // A literal "\n" in the file becomes a line break, so one CSV line can
                         // carry multi-line text.
                         string name = tokens[2].Replace("\\n", "\n");
                         string info = tokens[3].Replace("\\n", "\n");
-                        service.SetDescription(number, isMaximum, name, info);
+                        service.SetDescription(id, isManual, name, info);
                     }
                     catch (Exception)
                     {
