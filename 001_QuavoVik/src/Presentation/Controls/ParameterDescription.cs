@@ -33,7 +33,7 @@ namespace QuavoVik.Presentation.Controls
         /// </summary>
         /// <param name="element"></param>
         /// <returns></returns>
-        public static uint GetIsBubbleSource(UIElement element)
+        public static uint GetParameterId(UIElement element)
         {
             return (uint)element.GetValue(ParameterIdProperty);
         }
