@@ -15,7 +15,7 @@ namespace QuavoVik.Presentation.Controls.ChartAxis
         /// Enter in either value box runs SaveCommand and is marked handled. DataContext must be a
         /// ChartAxisViewModel.
         /// </summary>
-        private void DoubleUpDown_OkPreviewKeyDown(object sender, KeyEventArgs args)
+        private void DoubleUpDown_OnPreviewKeyDown(object sender, KeyEventArgs args)
         {
             if (args.Key == Key.Return)
             {

@@ -12,7 +12,7 @@ namespace QuavoVik.Presentation.Controls.ParameterEditor
 		public FloatEditorView()
 		{
 			InitializeComponent();
-			StackPanel.IsKeyboardFocusWithinChanged += OnIsKeyboadFocusWithinChanged;
+			StackPanel.IsKeyboardFocusWithinChanged += OnIsKeyboardFocusWithinChanged;
 		}
 
 		private void FloatEditorView_OnPreviewKeyDown(object sender, KeyEventArgs args)
@@ -35,7 +35,7 @@ namespace QuavoVik.Presentation.Controls.ParameterEditor
 			}
 		}
 
-		private void OnIsKeyboadFocusWithinChanged(object sender, DependencyPropertyChangedEventArgs args)
+		private void OnIsKeyboardFocusWithinChanged(object sender, DependencyPropertyChangedEventArgs args)
 		{
 			bool oldValue = (bool)args.OldValue; 
 			bool newValue = (bool)args.NewValue;
