@@ -83,7 +83,7 @@ namespace QuavoVik.Presentation.Helpers
             // back to 0 to 100.
             double min = 0;
             double max = 0;
-            bool first = false;
+            bool hasValue = false;
 
             // Every series must have at least as many values as there are time stamps. Indexes are
             // shared across the series.
@@ -104,11 +104,11 @@ namespace QuavoVik.Presentation.Helpers
                             continue;
                         }
 
-                        if (!first)
+                        if (!hasValue)
                         {
                             min = value;
                             max = value;
-                            first = true;
+                            hasValue = true;
                         }
                         else
                         {
@@ -119,7 +119,7 @@ namespace QuavoVik.Presentation.Helpers
                 }
             }
 
-            if (first)
+            if (hasValue)
             {
                 // Avoid scale limits that are the same value.
                 // This will kill the chart as it will attempt to divide by zero when drawing the minor gridlines.

@@ -201,9 +201,9 @@ namespace QuavoVik.Presentation.ViewModels
         /// </summary>
         private bool IsElementVisible(DisplayElementType elementType)
         {
-            IDisplayElement data = _device.GetDisplayElement(elementType);
+            IDisplayElement element = _device.GetDisplayElement(elementType);
             // The result is not checked for null before Visible is read.
-            return data.Visible;
+            return element.Visible;
         }
 
         public ValveStatusViewModel ValveStatusViewModel

@@ -517,13 +517,13 @@ namespace QuavoVik.Presentation.Controls.Chart
             if (index < _chartData.Children.Count)
             {
                 var dataSeries = _chartData.Children[index];
-                var valve = (ValveDataSeries)dataSeries.Tag;
-                valve.Color = color;
+                var valveSeries = (ValveDataSeries)dataSeries.Tag;
+                valveSeries.Color = color;
                 // A hidden series stays transparent; the legend gives it the new colour when it
                 // is shown again.
-                if (valve.Visible)
+                if (valveSeries.Visible)
                 {
-                    dataSeries.ConnectionStroke = new SolidColorBrush(valve.Color);
+                    dataSeries.ConnectionStroke = new SolidColorBrush(valveSeries.Color);
                 }
                 _chartLegendViewModel.UpdateColors();
             }

@@ -21,12 +21,12 @@ namespace QuavoVik.Presentation.Controls.ChartLegend
         /// <summary>
         /// Each item's visibility event is re-raised as this legend's VisibleStateChanged.
         /// </summary>
-        public ChartLegendViewModel(IEnumerable<DataSeries> chartData)
+        public ChartLegendViewModel(IEnumerable<DataSeries> dataSeries)
         {
             _legendItems = new List<LegendItemViewModel>();
-            foreach (var data in chartData)
+            foreach (var series in dataSeries)
             {
-                var item = new LegendItemViewModel(data);
+                var item = new LegendItemViewModel(series);
                 item.VisibleStateChanged += LegendItem_OnVisibleStateChanged;
                 _legendItems.Add(item);
             }

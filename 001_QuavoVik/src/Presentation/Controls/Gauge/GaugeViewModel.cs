@@ -78,7 +78,7 @@ namespace QuavoVik.Presentation.Controls.Gauge
         /// </summary>
         public ICommand PresetCommand
         {
-            get { return _presetCommand = _presetCommand ?? new BaseCommand(obj => TargetValue = (double)obj); }
+            get { return _presetCommand = _presetCommand ?? new BaseCommand(presetValue => TargetValue = (double)presetValue); }
         }
 
         /// <summary>

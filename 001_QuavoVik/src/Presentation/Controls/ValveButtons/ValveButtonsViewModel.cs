@@ -37,7 +37,7 @@ namespace QuavoVik.Presentation.Controls.ValveButtons
         /// </summary>
         public ICommand ButtonCommand
         {
-            get { return _buttonCommand = _buttonCommand ?? new BaseCommand(obj => _device.Write(((ValveButtonViewModel)obj).Parameter, new ParameterValue(((ValveButtonViewModel)obj).Value))); }
+            get { return _buttonCommand = _buttonCommand ?? new BaseCommand(button => _device.Write(((ValveButtonViewModel)button).Parameter, new ParameterValue(((ValveButtonViewModel)button).Value))); }
         }
 
         /// <summary>
