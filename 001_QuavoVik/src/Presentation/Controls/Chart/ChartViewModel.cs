@@ -214,7 +214,7 @@ namespace QuavoVik.Presentation.Controls.Chart
 
                 // Relies on _chartData.Children following DataSeries order, as built in
                 // InitializeChartData.
-                var dataSeries = ((XYDataSeries)_chartData.Children[i++]);
+                var dataSeries = (XYDataSeries)_chartData.Children[i++];
                 dataSeries.XValuesSource = times;
                 dataSeries.ValuesSource = values;
             }
