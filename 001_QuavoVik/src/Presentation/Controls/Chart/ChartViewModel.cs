@@ -214,7 +214,7 @@ namespace QuavoVik.Presentation.Controls.Chart
 
                 // Relies on _chartData.Children following DataSeries order, as built in
                 // InitializeChartData.
-                var dataSeries = ((XYDataSeries)_chartData.Children[i++]);
+                var dataSeries = (XYDataSeries)_chartData.Children[i++];
                 dataSeries.XValuesSource = times;
                 dataSeries.ValuesSource = values;
             }
@@ -517,13 +517,13 @@ namespace QuavoVik.Presentation.Controls.Chart
             if (index < _chartData.Children.Count)
             {
                 var dataSeries = _chartData.Children[index];
-                var valve = (ValveDataSeries)dataSeries.Tag;
-                valve.Color = color;
+                var valveSeries = (ValveDataSeries)dataSeries.Tag;
+                valveSeries.Color = color;
                 // A hidden series stays transparent; the legend gives it the new colour when it
                 // is shown again.
-                if (valve.Visible)
+                if (valveSeries.Visible)
                 {
-                    dataSeries.ConnectionStroke = new SolidColorBrush(valve.Color);
+                    dataSeries.ConnectionStroke = new SolidColorBrush(valveSeries.Color);
                 }
                 _chartLegendViewModel.UpdateColors();
             }
