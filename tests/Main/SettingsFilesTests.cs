@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using QuavoVik.Data;
-using QuavoVik.Tests.Main.Dialogs8;
+using QuavoVik.Tests.Main.Dialogs;
 using Xunit;
 
 namespace QuavoVik.Tests.Main

@@ -2,7 +2,7 @@ using System;
 using QuavoVik.Presentation.Dialogs.GateAdjustment;
 using Xunit;
 
-namespace QuavoVik.Tests.Main.Dialogs8
+namespace QuavoVik.Tests.Main.Dialogs
 {
     /// <summary>
     /// The gate adjustment's window for the measured distance and the adapted home offset.

@@ -21,7 +21,7 @@ using Xunit;
 using EnumEditorViewModel = QuavoVik.Presentation.Controls.Wizards.EnumEditorViewModel;
 using FloatEditorViewModel = QuavoVik.Presentation.Controls.Wizards.FloatEditorViewModel;
 
-namespace QuavoVik.Tests.Main.Dialogs8
+namespace QuavoVik.Tests.Main.Dialogs
 {
     /// <summary>
     /// The parameter, status content, pressure and valve dialogs' jobs through their tree, list,

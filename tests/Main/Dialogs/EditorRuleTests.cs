@@ -3,7 +3,7 @@ using QuavoVik.Communication.Parameters;
 using QuavoVik.Presentation.Controls.ParameterEditor;
 using Xunit;
 
-namespace QuavoVik.Tests.Main.Dialogs8
+namespace QuavoVik.Tests.Main.Dialogs
 {
     /// <summary>
     /// The value rules of the parameter editors: limits, hex text, enum and boolean values, and

@@ -5,7 +5,7 @@ using QuavoVik.Communication.Parameters;
 using QuavoVik.Presentation.Dialogs.GasFlowRecommendation;
 using Xunit;
 
-namespace QuavoVik.Tests.Main.Dialogs8
+namespace QuavoVik.Tests.Main.Dialogs
 {
     /// <summary>
     /// The gas flow recommendation's working-point table: display units, conductance, pressure
