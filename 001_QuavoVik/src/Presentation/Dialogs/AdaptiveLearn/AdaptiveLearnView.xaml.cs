@@ -5,7 +5,7 @@ using QuavoVik.Presentation.Dialogs;
 namespace QuavoVik.Presentation.Dialogs.AdaptiveLearn
 {
     /// <summary>
-    /// Interaction logic for AdaptiveLearn.xaml
+    /// Interaction logic for AdaptiveLearnView.xaml
     /// </summary>
     public partial class AdaptiveLearnView : UserControl
     {
