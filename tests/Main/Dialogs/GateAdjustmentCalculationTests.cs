@@ -16,9 +16,9 @@ namespace QuavoVik.Tests.Main.Dialogs
 
             Assert.Equal(37.5, calculation.CalculateMeasuredDistanceMin(0.099), 9);
             Assert.Equal(40.5, calculation.CalculateMeasuredDistanceMax(0.099), 9);
-            Assert.Equal(0.069, calculation.CalcualteHomeOffsetAdaptation(0.084, 39), 9);
+            Assert.Equal(0.069, calculation.CalculateHomeOffsetAdaptation(0.084, 39), 9);
             // The centre of the window measured gives back the default offset.
-            Assert.Equal(0.084, calculation.CalcualteHomeOffsetAdaptation(0.099, 39), 9);
+            Assert.Equal(0.084, calculation.CalculateHomeOffsetAdaptation(0.099, 39), 9);
         }
 
         [Fact]

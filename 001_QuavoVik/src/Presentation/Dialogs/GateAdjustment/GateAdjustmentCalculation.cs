@@ -113,7 +113,7 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
         /// <param name="homeOffset">the home offset</param>
         /// <param name="measuredDistance">the measured distance</param>
         /// <returns>the adapted home offset</returns>
-        public double CalcualteHomeOffsetAdaptation(double homeOffset, double measuredDistance)
+        public double CalculateHomeOffsetAdaptation(double homeOffset, double measuredDistance)
         {
             // Converts the distance error to radians, e.g. for 200 with offset 0.084 and distance
             // 39: 0.084 - 1 * 0.015 = 0.069.

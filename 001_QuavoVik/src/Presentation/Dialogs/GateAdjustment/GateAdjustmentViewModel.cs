@@ -399,7 +399,7 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
 
             if (ok)
             {
-                double newHomeOffset = _calculation.CalcualteHomeOffsetAdaptation(currentHomeOffset, MeasuredDistance);
+                double newHomeOffset = _calculation.CalculateHomeOffsetAdaptation(currentHomeOffset, MeasuredDistance);
                 _device.Write(_gateAdjustment.HomeOffset, new ParameterValue(newHomeOffset));
             }
 
