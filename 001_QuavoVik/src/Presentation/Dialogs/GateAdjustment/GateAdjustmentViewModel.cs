@@ -444,15 +444,15 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
         /// </summary>
         private int ReadNominalDiameter()
         {
-            int ret = 0;
+            int nominalDiameter = 0;
             _device.Read(_gateAdjustment.NominalDiameter);
             string text = _gateAdjustment.NominalDiameter.DisplayValue;
             if (text.StartsWith("DN"))
             {
-                ret = Int32.Parse(text.Substring(2));
+                nominalDiameter = Int32.Parse(text.Substring(2));
             }
 
-            return ret;
+            return nominalDiameter;
         }
 
         private bool ShowWarningMessageStart()
