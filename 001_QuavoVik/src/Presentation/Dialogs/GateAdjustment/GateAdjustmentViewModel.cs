@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using QuavoVik.Communication.Interface;
+using QuavoVik.Communication.Modules;
 using QuavoVik.Communication.Parameters;
 using QuavoVik.Presentation.Controls.LedDisplay;
 using QuavoVik.Presentation.Helpers;
@@ -238,15 +239,15 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
                 // start condition plus a target of 0 in control mode 2.
                 if (!_gateAdjustment.IsCluster)
                 {
-                    _device.Write(_gateAdjustment.ControlMode, new ParameterValue(1));
+                    _device.Write(_gateAdjustment.ControlMode, new ParameterValue((int)ControlMode.Homing));
                 }
                 else
                 {
                     _device.WriteVolatile(
                         _gateAdjustment.HomingStartCondition, 
-                        new ParameterValue(3));
+                        new ParameterValue((int)HomingStartCondition.AtStartup));
                     _device.Write(_gateAdjustment.TargetPosition, new ParameterValue(0));
-                    _device.Write(_gateAdjustment.ControlMode, new ParameterValue(2));
+                    _device.Write(_gateAdjustment.ControlMode, new ParameterValue((int)ControlMode.Position));
                 }
 
                 ok = WaitForParameterValue(
@@ -260,7 +261,7 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
 
             if (ok)
             {
-                _device.Write(_gateAdjustment.ControlMode, new ParameterValue(2));
+                _device.Write(_gateAdjustment.ControlMode, new ParameterValue((int)ControlMode.Position));
                 _device.Write(_gateAdjustment.TargetPosition, new ParameterValue(0));
                 ok = WaitForParameterValue(
                         _gateAdjustment.ActualPosition,
@@ -271,7 +272,7 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
 
             if (ok)
             {
-                _device.Write(_gateAdjustment.ControlMode, new ParameterValue(3));
+                _device.Write(_gateAdjustment.ControlMode, new ParameterValue((int)ControlMode.Close));
                 ok = WaitForParameterValue(
                         _gateAdjustment.IsolationState,
                         p => _gateAdjustment.IsIsolationStateIsolated(),
@@ -378,7 +379,7 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
             // The target is written unscaled as 0.001, so the expected actual position is 0.1 % of
             // the target maximum; for example, a maximum of 100 gives 0.1.
             var newPosition = _gateAdjustment.TargetPosition.MaxValue.ToFloat() * 0.001f;
-            _device.Write(_gateAdjustment.ControlMode, new ParameterValue(2));
+            _device.Write(_gateAdjustment.ControlMode, new ParameterValue((int)ControlMode.Position));
             _device.WriteWithoutScale(_gateAdjustment.TargetPosition, new ParameterValue(0.001));
             ok = WaitForParameterValue(
                 _gateAdjustment.ActualPosition,
@@ -388,7 +389,7 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
 
             if (ok)
             {
-                _device.Write(_gateAdjustment.ControlMode, new ParameterValue(2));
+                _device.Write(_gateAdjustment.ControlMode, new ParameterValue((int)ControlMode.Position));
                 _device.Write(_gateAdjustment.TargetPosition, new ParameterValue(0));
                 ok = WaitForParameterValue(
                     _gateAdjustment.ActualPosition,
@@ -415,7 +416,7 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
 
             if (ok)
             {
-                _device.Write(_gateAdjustment.ControlMode, new ParameterValue(3));
+                _device.Write(_gateAdjustment.ControlMode, new ParameterValue((int)ControlMode.Close));
                 ok = WaitForParameterValue(
                         _gateAdjustment.IsolationState,
                         p => _gateAdjustment.IsIsolationStateIsolated(),
