@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using QuavoVik.Communication.Interface;
+using QuavoVik.Communication.Modules;
 using QuavoVik.Communication.Parameters;
 using QuavoVik.Presentation.Controls.Wizards;
 using QuavoVik.Presentation.Dialogs;
@@ -282,8 +283,7 @@ namespace QuavoVik.Presentation.Dialogs.AdaptiveLearn
                 "Adaptive Learn", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) == MessageBoxResult.OK)
             {
                 // Termination writes to ControlMode; StartLearn is left untouched.
-                var value = new ParameterValue(3);
-                _device.Write(_adaptiveLearnParameters.ControlMode, value);
+                _device.Write(_adaptiveLearnParameters.ControlMode, new ParameterValue((int)ControlMode.Close));
                 executed = true;
             }
             return executed;
