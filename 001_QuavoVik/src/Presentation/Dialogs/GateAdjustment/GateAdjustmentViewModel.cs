@@ -349,8 +349,7 @@ namespace QuavoVik.Presentation.Dialogs.GateAdjustment
 
         private void Adjust(object args)
         {
-            var ok = ShowWarningMessageAdjust();
-            if (ok)
+            if (ShowWarningMessageAdjust())
             {
                 _backgroundWorker.DoWork += AdjustAsync;
                 _backgroundWorker.RunWorkerAsync();
