@@ -79,13 +79,13 @@ namespace QuavoVik.Presentation.Dialogs.AdaptiveLearnData
         private void AddToolBarButtons()
         {
             AddToolBarButton(new ToolBarButtonViewModel("Load from File", new BaseCommand(action => LoadFromFile(), canExecute => true), ToolbarButtonImage.Load));
-            AddToolBarButton(new ToolBarButtonViewModel("Save to File", new BaseCommand(action => SaveToFile(), CanSaveToFile), ToolbarButtonImage.Save));
+            AddToolBarButton(new ToolBarButtonViewModel("Save to File", new BaseCommand(action => SaveToFile(), CanSave), ToolbarButtonImage.Save));
             // Valve buttons are added only if the device is connected when the dialog opens. They
             // are not added later.
             if (_device.IsConnected())
             {
                 AddToolBarButton(new ToolBarButtonViewModel("Load from Valve", new BaseCommand(action => LoadFromValve(), canExecute => true), ToolbarButtonImage.Upload));
-                AddToolBarButton(new ToolBarButtonViewModel("Save to Valve", new BaseCommand(action => SaveToValve(), CanSaveToFile), ToolbarButtonImage.Download));
+                AddToolBarButton(new ToolBarButtonViewModel("Save to Valve", new BaseCommand(action => SaveToValve(), CanSave), ToolbarButtonImage.Download));
             }
             AddHelpToolBarButton(HelpTopic.AdaptiveLearnData);
         }
@@ -195,7 +195,7 @@ namespace QuavoVik.Presentation.Dialogs.AdaptiveLearnData
         /// </summary>
         private void SaveToValve()
         {
-            var learnDataToWrite = (LearnDataModel)null;
+            LearnDataModel learnDataToWrite = null;
             if (_learnDataModel.Source == LearnDataSource.File)
             {
                 learnDataToWrite = _learnDataModel;
@@ -237,7 +237,7 @@ namespace QuavoVik.Presentation.Dialogs.AdaptiveLearnData
             }
         }
 
-        private bool CanSaveToFile(object args)
+        private bool CanSave(object args)
         {
             return (_learnDataModel != null);
         }
@@ -254,7 +254,7 @@ namespace QuavoVik.Presentation.Dialogs.AdaptiveLearnData
 
         /// <summary>
         /// A null result also clears _learnDataModel. The previous chart stays on screen, but
-        /// CanSaveToFile becomes false, for Save to Valve and Copy too.
+        /// CanSave becomes false, for Save to Valve and Copy too.
         /// </summary>
         private void Load(string filePath)
         {
@@ -289,14 +289,14 @@ namespace QuavoVik.Presentation.Dialogs.AdaptiveLearnData
         private ICommand _saveToClipboardCommand;
         public ICommand SaveToClipboardCommand =>
             _saveToClipboardCommand ??
-            (_saveToClipboardCommand = new BaseCommand(SaveToClipboard, CanSaveToFile));
+            (_saveToClipboardCommand = new BaseCommand(SaveToClipboard, CanSave));
 
         private void SaveToClipboard(object args)
         {
-            var text = new LearnDataPersistence();
+            var persistence = new LearnDataPersistence();
             var pressureUnit = _valvePressureUnit ?? _defaultPressureUnit;
 
-            text.SaveToClipboard(_learnDataModel, pressureUnit);
+            persistence.SaveToClipboard(_learnDataModel, pressureUnit);
         }
 
         /// <summary>
