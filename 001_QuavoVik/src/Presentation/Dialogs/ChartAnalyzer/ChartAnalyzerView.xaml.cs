@@ -32,14 +32,14 @@ namespace QuavoVik.Presentation.Dialogs.ChartAnalyzer {
 
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e) {
             // Only a ChartAnalyzerViewModel receives the zoom, bitmap and axis hooks.
-            if (e.NewValue is ChartAnalyzerViewModel m) {
-                m.RequestZoom = _zoomLogic.SetZoomMode;
-                m.RequestZoomState = _zoomLogic.IsZoomed;
-                m.RequestBitmap = GetBitmap;
-                m.C1AxisX = AxisTime;
-                m.C1Axis1 = AxisLeft;
-                m.C1Axis2 = AxisRight;
-                _viewModel = m;
+            if (e.NewValue is ChartAnalyzerViewModel viewModel) {
+                viewModel.RequestZoom = _zoomLogic.SetZoomMode;
+                viewModel.RequestZoomState = _zoomLogic.IsZoomed;
+                viewModel.RequestBitmap = GetBitmap;
+                viewModel.C1AxisX = AxisTime;
+                viewModel.C1Axis1 = AxisLeft;
+                viewModel.C1Axis2 = AxisRight;
+                _viewModel = viewModel;
             }
         }
 
