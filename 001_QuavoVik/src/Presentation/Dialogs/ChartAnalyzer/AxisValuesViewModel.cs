@@ -43,11 +43,11 @@ namespace QuavoVik.Presentation.Dialogs.ChartAnalyzer
             _axisTime = axisTime;
             _axisY1 = axisY1;
             _axisY2 = axisY2;
-            chart.PropertyChanged += OnPropertyChanged;
+            chart.PropertyChanged += Chart_PropertyChanged;
             chart.MouseMove += Chart_MouseMove;
         }
 
-        private void OnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
+        private void Chart_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
         {
             // The handler is attached to each new Data object, once, also when it is set again.
             if (args.PropertyName == PropertyData)
