@@ -172,9 +172,9 @@ namespace QuavoVik.Presentation.Dialogs.GasFlowRecommendation
         {
             if (args.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add)
             {
-                foreach(WorkingPointViewModel tmp in args.NewItems)
+                foreach(WorkingPointViewModel workingPoint in args.NewItems)
                 {
-                    tmp.Calculation = this;
+                    workingPoint.Calculation = this;
                 }
             }
         }
