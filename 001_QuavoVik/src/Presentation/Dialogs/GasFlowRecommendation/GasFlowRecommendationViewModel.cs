@@ -220,7 +220,7 @@ namespace QuavoVik.Presentation.Dialogs.GasFlowRecommendation
         {
             // This freshly fetched set supplies only the pressure unit and scaling factor used
             // below.
-            var parameter = _device.GetAdaptiveLearnParameters();
+            var parameters = _device.GetAdaptiveLearnParameters();
 
             foreach (var item in _viewModels)
             {
@@ -229,13 +229,13 @@ namespace QuavoVik.Presentation.Dialogs.GasFlowRecommendation
             }
 
             // Update table header pressure unit
-            if (_pressureUnit != parameter.PressureUnit.DisplayValue)
+            if (_pressureUnit != parameters.PressureUnit.DisplayValue)
             {
                 // On a unit change, the header is raised and the table is rescaled with the new
                 // scaling factor.
-                _pressureUnit = parameter.PressureUnit.DisplayValue;
+                _pressureUnit = parameters.PressureUnit.DisplayValue;
                 OnPropertyChanged(() => PressureHeadingText);
-                _workingPointTable.RefreshPressureUnit(parameter.PressureScalingFactor);
+                _workingPointTable.RefreshPressureUnit(parameters.PressureScalingFactor);
             }
 
             // The visibility depends on table rows and the device minimum conductance. Neither
@@ -293,8 +293,7 @@ namespace QuavoVik.Presentation.Dialogs.GasFlowRecommendation
                 var minConductance = _adaptiveLearnParameters.MinConductance.Value.ToDouble();
                 // Rows with zero or negative pressure or flow are ignored. A null conductance
                 // compares false, so it never triggers the warning.
-                var show = WorkingPoints.Any(item => (item.Pressure > 0) && (item.Gasflow > 0) && (item.Conductance < minConductance));
-                if (show)
+                if (WorkingPoints.Any(item => (item.Pressure > 0) && (item.Gasflow > 0) && (item.Conductance < minConductance)))
                 {
                     return Visibility.Visible;
                 }
