@@ -72,9 +72,9 @@ namespace QuavoVik.Presentation.Dialogs.Connect
 
         void BackgroundWorker_OnConnect(object sender, DoWorkEventArgs args)
         {
-            bool connect = false;
+            bool connected = false;
 
-            while (!connect)
+            while (!connected)
             {
                 if (_backgroundWorker.CancellationPending)
                 {
@@ -82,7 +82,7 @@ namespace QuavoVik.Presentation.Dialogs.Connect
                     return;
                 }
 
-                connect = Connect();
+                connected = Connect();
 
                 // Waits one second between attempts; Set from StartOffline ends the wait at once,
                 // so cancelling takes effect without delay.
