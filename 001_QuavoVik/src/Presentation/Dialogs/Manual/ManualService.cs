@@ -75,7 +75,7 @@ namespace QuavoVik.Presentation.Dialogs.Manual
 
             // The local path is passed as user state so the completion handler knows which archive
             // to extract.
-            _client.DownloadFileAsync(new Uri(Url), path, (object)path);
+            _client.DownloadFileAsync(new Uri(Url), path, path);
         }
 
         /// <summary>

@@ -67,7 +67,7 @@ namespace QuavoVik.Presentation.Dialogs.Manual
         {
             _manualService = new ManualService();
             _manualService.DownloadProgressChanged += OnProgressChanged;
-            _manualService.DownloadCompleted += OnDownlaodCompleted;
+            _manualService.DownloadCompleted += OnDownloadCompleted;
 
             NoInternetVisibility = Visibility.Collapsed;
             UpdateAvailableVisibility = Visibility.Collapsed;
@@ -215,7 +215,7 @@ namespace QuavoVik.Presentation.Dialogs.Manual
         /// </summary>
         /// <param name="sender">The sender.</param>
         /// <param name="args">The <see cref="EventArgs"/> instance containing the event data.</param>
-        private void OnDownlaodCompleted(object sender, EventArgs args)
+        private void OnDownloadCompleted(object sender, EventArgs args)
         {
             // Raised after extraction succeeded, or with the error of a failed download, which
             // leaves the dialog open.
