@@ -48,8 +48,8 @@ namespace QuavoVik.Presentation.Dialogs.Parameters
         /// </summary>
         private int _statusUpdateCount;
 
-        ICommand _copyToClipBoardCommand;
-        private Visibility _isParameterCopyToClipBoardVisible;
+        ICommand _copyIdToClipboardCommand;
+        private Visibility _contextMenuStatusBarVisibility;
 
         #region Constructor
 
@@ -153,7 +153,7 @@ namespace QuavoVik.Presentation.Dialogs.Parameters
 
             // Copying to the clipboard only makes sense for a single parameter, so the menu is
             // hidden when a group is selected.
-            ContextMenuStatusBarVisiblity = ((_lastSelectedItem is object) && (_lastSelectedItem.Parameter is object)) ? Visibility.Visible : Visibility.Collapsed;
+            ContextMenuStatusBarVisibility = ((_lastSelectedItem is object) && (_lastSelectedItem.Parameter is object)) ? Visibility.Visible : Visibility.Collapsed;
 
             UpdateStatusBarText(_lastSelectedItem);
 
@@ -177,29 +177,29 @@ namespace QuavoVik.Presentation.Dialogs.Parameters
 
         #endregion //Methods
 
-        #region CopyToClipBoard Command
+        #region CopyIdToClipboard Command
 
-        public ICommand CopyToClipBoardCommand
+        public ICommand CopyIdToClipboardCommand
         {
             get
             {
-                if (_copyToClipBoardCommand is null)
+                if (_copyIdToClipboardCommand is null)
                 {
-                    _copyToClipBoardCommand = new BaseCommand(
-                        CopyToClipBoard,
+                    _copyIdToClipboardCommand = new BaseCommand(
+                        CopyIdToClipboard,
                         (canExecute) => {return ((_lastSelectedItem is object) && (_lastSelectedItem.Parameter is object));});
                 }
-                return _copyToClipBoardCommand;
+                return _copyIdToClipboardCommand;
             }
         }
 
-        public Visibility ContextMenuStatusBarVisiblity
+        public Visibility ContextMenuStatusBarVisibility
         {
-            get { return _isParameterCopyToClipBoardVisible; }
+            get { return _contextMenuStatusBarVisibility; }
             set
             {
-                _isParameterCopyToClipBoardVisible = value;
-                OnPropertyChanged(() => ContextMenuStatusBarVisiblity);
+                _contextMenuStatusBarVisibility = value;
+                OnPropertyChanged(() => ContextMenuStatusBarVisibility);
             }
         }
         /// <summary>
@@ -207,7 +207,7 @@ namespace QuavoVik.Presentation.Dialogs.Parameters
         /// example, Id 0x1234 as "get_command" gives "p:0B0000123400", and "parameter_id" gives
         /// just "00001234". Any other value throws.
         /// </summary>
-        private void CopyToClipBoard(object type)
+        private void CopyIdToClipboard(object type)
         {
             if (type is null)
             {
@@ -240,7 +240,7 @@ namespace QuavoVik.Presentation.Dialogs.Parameters
             Clipboard.SetText(id);
         }
 
-        #endregion CopyToClipBoard Command
+        #endregion CopyIdToClipboard Command
 
 
         #region ShowAll Command
