@@ -249,8 +249,7 @@ namespace QuavoVik.Presentation.Dialogs.TraceLog
         {
           _logItems.RemoveAt(0);
         }
-        var dataString = "-- Displaying latest logs. Save to file to view all log entries.";
-        _logItems.Insert(0, dataString);
+        _logItems.Insert(0, "-- Displaying latest logs. Save to file to view all log entries.");
       }
 
       foreach (string dataString in logItems)
@@ -404,9 +403,7 @@ namespace QuavoVik.Presentation.Dialogs.TraceLog
 
     public void Save()
     {
-      var captionContent = "Trace Log";
-
-      if (MessageBox.Show("Do you want to save the trace log data?", captionContent, MessageBoxButton.YesNo,
+      if (MessageBox.Show("Do you want to save the trace log data?", "Trace Log", MessageBoxButton.YesNo,
         MessageBoxImage.Question) == MessageBoxResult.Yes)
       {
         SaveToFile(null);
