@@ -83,7 +83,6 @@ namespace QuavoVik.Update.Business
                     Success = false;
                 }
 
-                // Usamos Dispatcher si existe, de lo contrario, llamamos directamente a OnCompleted
                 if (Application.Current != null)
                 {
                     // Deferred at background priority so Completed runs on the UI thread after
